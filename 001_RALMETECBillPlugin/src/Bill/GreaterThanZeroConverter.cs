@@ -1,0 +1,65 @@
+using System;
+using System.Windows.Data;
+using System.Globalization;
+using System.Windows;
+
+/******************************
+ * 大于0 解析器
+ *****************************/
+
+namespace RALMETEC.Bill.Plugin.Bill
+{
+    /// <summary>
+    /// Returns true only for values above zero: 0.5 gives true, while 0 and -1 give false.
+    /// </summary>
+    [ValueConversion(typeof(double), typeof(bool))]
+    public class GreaterThanZeroConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // Returns UnsetValue when the target is not bool, or when the value is null or not
+            // convertible to double, so the binding uses its fallback.
+            if (!targetType.IsAssignableFrom(typeof(bool)))
+            {
+                return DependencyProperty.UnsetValue;
+            }
+
+            if (value == null)
+            {
+                return DependencyProperty.UnsetValue;
+            }
+
+            double dValueUserVar = 0.0;
+            try
+            {
+                dValueUserVar = System.Convert.ToDouble(value);
+            }
+            catch
+            {
+                return DependencyProperty.UnsetValue;
+            }
+
+            return dValueUserVar > 0.0;
+
+        }
+
+        /// <summary>
+        /// Maps true to 1.0, and false or null to 0.0, only when the target accepts double.
+        /// </summary>
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (!targetType.IsAssignableFrom(typeof(Double)))
+            {
+                return DependencyProperty.UnsetValue;
+            }
+
+            if (value == null)
+            {
+                return 0.0;
+            }
+
+            return (((bool)value) ? (1.0) : (0.0));
+        }
+
+    }
+}

@@ -1,0 +1,8 @@
+namespace RALMETEC.Bill.Plugin.Model.DcsModel
+{
+    public class DcsUploadFileModel
+    {
+        public string data { get; set; }
+        public int resCode { get; set; }
+    }
+}
