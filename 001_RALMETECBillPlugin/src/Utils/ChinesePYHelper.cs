@@ -6,6 +6,11 @@ namespace RALMETEC.Bill.Plugin.Utils
 {
     public class ChinesePYHelper
     {
+        static ChinesePYHelper()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        }
+
         /// <summary>
         /// 获取首位拼音
         /// </summary>
@@ -42,11 +47,9 @@ namespace RALMETEC.Bill.Plugin.Utils
                 {
                     return str;
                 }
-                // Non-ASCII characters are encoded with Encoding.Default, the machine's ANSI code
-                // page, so the result depends on the system locale. A single-byte encoding yields
-                // "".
+                // Non-ASCII characters are encoded in GB2312; a single-byte result yields "".
                 byte[] array = new byte[2];
-                array = System.Text.Encoding.Default.GetBytes(str);
+                array = System.Text.Encoding.GetEncoding("gb2312").GetBytes(str);
                 if (array.Length < 2)
                 {
                     return "";

@@ -5,6 +5,11 @@ namespace RALMETEC.Broker.Plugin.Utils
 {
     public class ChinesePYHelper
     {
+        static ChinesePYHelper()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        }
+
         /// <summary>
         /// Returns the first character of the mapped string, or "1" for null or empty input.
         /// </summary>

@@ -1,0 +1,18 @@
+// Stand-in for Xceed.Wpf.DataGrid: namespaces that the plug-ins' using lines name and whose
+// types they don't call yet. A namespace exists only with a type in it, hence the marker.
+
+namespace Xceed.Wpf.DataGrid
+{
+    /// <summary>Marks the namespace as present.</summary>
+    public static class NamespaceMarker
+    {
+    }
+}
+
+namespace Xceed.Wpf.DataGrid.ValidationRules
+{
+    /// <summary>Marks the namespace as present.</summary>
+    public static class NamespaceMarker
+    {
+    }
+}
