@@ -1,0 +1,24 @@
+// Stand-in for the host's CRM row models (RALMETEC.Common.Model.CRM): a contact row of the CRM
+// search grids, and the pinyin of an institution.
+using System.Collections.Generic;
+
+namespace RALMETEC.Common.Model.CRM
+{
+    public class DataGridDataPo
+    {
+        public string IdbKey { get; set; }
+        public string InstIdbKey { get; set; }
+        public string InstName { get; set; }
+        public string InstTraderName { get; set; }
+        public string TraderName { get; set; }
+        public string PinYinFull { get; set; }
+        public string Managers { get; set; }
+        public List<string> ManagerList { get; set; }
+    }
+
+    public class CrmInstPo
+    {
+        public string PinYin { get; set; }
+        public string PinYinFull { get; set; }
+    }
+}
