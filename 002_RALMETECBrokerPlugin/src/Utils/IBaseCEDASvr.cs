@@ -21,7 +21,6 @@ using fVasco.CEDAExtension.api;
 using fVasco.CEDAExtension.Helper;
 using RALMETEC.Frame.SystemCommon;
 using System.Collections.Concurrent;
-using RALMETEC.Broker.Plugin.UI.SendInstUseSetting;
 using RALMETEC.Broker.Plugin.Model.SendOrderSetting;
 using RALMETEC.Broker.Plugin.Utils;
 

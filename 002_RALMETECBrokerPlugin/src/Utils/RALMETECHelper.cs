@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
-using RALMETEC.Broker.Plugin.Report.InstantMessage;
 using RALMETEC.Data.Plugin.Org;
 
 

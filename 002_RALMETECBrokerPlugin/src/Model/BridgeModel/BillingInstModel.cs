@@ -3,17 +3,9 @@ using System.Windows.Media;
 
 namespace RALMETEC.Broker.Plugin.Model.BridgeModel
 {
-    using RALMETEC.Broker.Plugin.Collections;
-    using RALMETEC.Broker.Plugin.Helpers;
-    using RALMETEC.Broker.Plugin.Model.AmodCenter;
-    using RALMETEC.Broker.Plugin.Service;
-    using RALMETEC.Broker.Plugin.Service.DomainService;
-    using RALMETEC.Broker.Plugin.ViewModels.BridgeViewModels;
-    using RALMETEC.Broker.Plugin.ViewModels.MarketViewModels;
     using RALMETEC.Foundation.Core;
     using RALMETEC.Foundation.Core.Helpers;
     using System.Windows;
-    using RALMETEC.Broker.Plugin.ViewModels;
     using System.Data.OleDb;
 
     /// <summary>

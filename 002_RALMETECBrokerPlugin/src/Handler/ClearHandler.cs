@@ -1,0 +1,39 @@
+using System;
+using Ats.Foundation.Message;
+using RALMETEC.Common.Model.Base;
+using RALMETEC.Frame.Utils;
+
+namespace RALMETEC.Broker.Plugin.Handler
+{
+    /// <summary>
+    /// 日终清算通知：来自服务端推送(Topic_Clear)或主程序的 RALMETEC_Clear
+    /// </summary>
+    public class ClearHandler : BaseCEDAServer
+    {
+        public const string Topic_Clear = "ralmetec.broker.clear";
+
+        private static ClearHandler instance = new ClearHandler();
+
+        public static ClearHandler Instance
+        {
+            get { return instance; }
+        }
+
+        public event Action<ClearPo> OnClear;
+
+        private ClearHandler()
+        {
+            Subscribe(Topic_Clear);
+        }
+
+        public void Clear(ClearPo po)
+        {
+            OnClear?.Invoke(po);
+        }
+
+        protected override void OnMessage(string topic, string content)
+        {
+            Clear(MsgHelper.Deserialize<ClearPo>(content));
+        }
+    }
+}
