@@ -12,7 +12,7 @@ using RALMETEC.Broker.Plugin.CRM;
 using RALMETEC.Broker.Plugin.Model;
 using RALMETEC.Broker.Plugin.OrderSearch;
 using RALMETEC.Broker.Plugin.Utils;
-using RALMETEC.Broker.Plugin.Utils.CommonEnum;
+using static RALMETEC.Broker.Plugin.Utils.CommonEnum;
 using RALMETEC.Common.FileHelper;
 using RALMETEC.Frame.Handler;
 using RALMETEC.Frame.Model;

@@ -8,82 +8,82 @@ namespace RALMETEC.Broker.Plugin.Model
     /// </summary>
     public class OrderDetailPo
     {
-        public string execId;
-        public string orderId;
-        public decimal? seq;
+        public string execId { get; set; }
+        public string orderId { get; set; }
+        public decimal? seq { get; set; }
         /// <summary>
         /// 见 EOrderStatus：0 新意向，E/F BrokerB 确认/拒绝，G/H BrokerA 确认/拒绝，C 撤销，D 删除
         /// </summary>
-        public string orderStatus;
-        public string delflag;
+        public string orderStatus { get; set; }
+        public string delflag { get; set; }
         /// <summary>
         /// 1 表示该笔确认后需要经纪人查看
         /// </summary>
-        public int isConfirmOperation;
+        public int isConfirmOperation { get; set; }
         /// <summary>
         /// 未读该笔的经纪人 id，逗号分隔
         /// </summary>
-        public string brokerunread;
-        public string closebyidbkey;
+        public string brokerunread { get; set; }
+        public string closebyidbkey { get; set; }
 
-        public string goodsCode;
-        public string goodsShortName;
-        public string goodstype;
-        public string goodsSubType;
-        public string timeToMaturity;
+        public string goodsCode { get; set; }
+        public string goodsShortName { get; set; }
+        public string goodstype { get; set; }
+        public string goodsSubType { get; set; }
+        public string timeToMaturity { get; set; }
 
-        public decimal? price;
-        public decimal? qty;
-        public decimal? quoteqty;
-        public string PriceFormat;
-        public bool IsGVN;
-        public bool IsInternalQuote;
+        public decimal? price { get; set; }
+        public decimal? qty { get; set; }
+        public decimal? quoteqty { get; set; }
+        public string PriceFormat { get; set; }
+        public bool IsGVN { get; set; }
+        public bool IsInternalQuote { get; set; }
         /// <summary>
         /// 对手交易员的 QQ 号
         /// </summary>
-        public string inf2;
+        public string inf2 { get; set; }
         /// <summary>
         /// 报价时的价格
         /// </summary>
-        public string inf3;
+        public string inf3 { get; set; }
 
-        public string settlementType;
-        public string settlementtype2;
-        public string settlementdate;
-        public string settlementdate2;
-        public string dealdate;
-        public string dealdate2;
+        public string settlementType { get; set; }
+        public string settlementtype2 { get; set; }
+        public string settlementdate { get; set; }
+        public string settlementdate2 { get; set; }
+        public string dealdate { get; set; }
+        public string dealdate2 { get; set; }
         /// <summary>
         /// 交换等结算备注
         /// </summary>
-        public string remarks;
-        public string SettleDisplay;
+        public string remarks { get; set; }
+        public string SettleDisplay { get; set; }
 
-        public string brokerIdA;
-        public string brokerNameA;
-        public string bankIdA;
-        public string bankCodeA;
-        public string bankagentIdA;
-        public string bankAgentNameA;
-        public string TraderAInfo;
+        public string brokerIdA { get; set; }
+        public string brokerNameA { get; set; }
+        public string bankIdA { get; set; }
+        public string bankCodeA { get; set; }
+        public string bankagentIdA { get; set; }
+        public string bankAgentNameA { get; set; }
+        public string TraderAInfo { get; set; }
 
-        public string brokerIdB;
-        public string brokerNameB;
-        public string bankCodeB;
-        public string bankAgentIdB;
-        public string bankAgentNameB;
-        public string TraderBInfo;
+        public string brokerIdB { get; set; }
+        public string brokerNameB { get; set; }
+        public string bankCodeB { get; set; }
+        public string bankAgentIdB { get; set; }
+        public string bankAgentNameB { get; set; }
+        public string TraderBInfo { get; set; }
 
-        public int bridgeSeq;
-        public string bridgefee;
-        public string bridgefee2;
-        public string bridgesendto;
-        public string bridgesendto2;
-        public string bridgechannel;
-        public string bridgechannel2;
-        public bridgeOrder bridgeOrder;
-        public string OldOrderTxt;
-        public string OrderTxt;
+        public int bridgeSeq { get; set; }
+        public string bridgefee { get; set; }
+        public string bridgefee2 { get; set; }
+        public string bridgesendto { get; set; }
+        public string bridgesendto2 { get; set; }
+        public string bridgechannel { get; set; }
+        public string bridgechannel2 { get; set; }
+        public bridgeOrder bridgeOrder { get; set; }
+        public string OldOrderTxt { get; set; }
+        public string OrderTxt { get; set; }
 
         /// <summary>
         /// 显示的序号：过桥序号优先

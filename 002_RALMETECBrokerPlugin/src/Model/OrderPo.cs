@@ -7,11 +7,11 @@ namespace RALMETEC.Broker.Plugin.Model
     /// </summary>
     public class OrderPo
     {
-        public string id;
+        public string id { get; set; }
         /// <summary>
         /// 创建时间，毫秒时间戳
         /// </summary>
-        public long? createTime;
-        public List<OrderDetailPo> execOrders = new List<OrderDetailPo>();
+        public long? createTime { get; set; }
+        public List<OrderDetailPo> execOrders { get; set; } = new List<OrderDetailPo>();
     }
 }

@@ -193,7 +193,7 @@ namespace RALMETEC.Broker.Plugin.UI.OperationRecord
 
                 Dispatcher.Invoke(new Action(() =>
                 {
-                    RALMETECHandler.Instance.OnClickPrice(ClickPriceType.Fwd);
+                    RALMETECHandler.Instance.OnClickPrice(ClickPriceType.Fwd, null, false);
                 }));
             }
         }

@@ -1,4 +1,4 @@
-namespace RALMETEC.Broker.Plugin.UI.UserControls
+namespace RALMETEC.Broker.Plugin.UI.CustomUI
 {
     using System.Windows;
 

@@ -30,7 +30,7 @@ namespace RALMETEC.Broker.Plugin.ViewModel.CrossBridge
                 // each for institution and trader.
                 if (string.IsNullOrEmpty(b.TraderPinYin))
                 {
-                    var inst = Common.CRM.CRMDataHandler.Instance.GetInstByIdbKey(b.bankId);
+                    var inst = RALMETEC.Common.CRM.CRMDataHandler.Instance.GetInstByIdbKey(b.bankId);
                     b.PinYin = inst.PinYin;
                     b.PinYinFull = inst.PinYinFull;
                     var trader = CRM.CRMService.Instance.GetContactByIdbKey(b.bankAgentId);

@@ -1,6 +1,5 @@
 using RALMETEC.Broker.Plugin.CRM;
 using RALMETEC.Broker.Plugin.Model.SendOrderSetting;
-using RALMETEC.Broker.Plugin.UI.AppCommon;
 using RALMETEC.Broker.Plugin.Utils;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
