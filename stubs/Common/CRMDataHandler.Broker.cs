@@ -21,6 +21,11 @@ namespace RALMETEC.Common.CRM
             return Query("select * from contact where namecn like @p0 or pinyin like @p0 or pinyinfull like @p0 limit " + resultNum, "%" + key + "%");
         }
 
+        public DataTable SearchContactByInstId(string instId, int resultNum)
+        {
+            return Query("select * from contact where instid = @p0 limit " + resultNum, instId);
+        }
+
         public DataTable SearchContactByKey(string idbKey)
         {
             return Query("select * from contact where idbkey = @p0", idbKey);

@@ -121,6 +121,7 @@ namespace RALMETEC.Broker.Plugin.CopyUI
 
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
+            Close();
         }
 
         private void GroupList_SelectionChanged(object sender, SelectionChangedEventArgs e)

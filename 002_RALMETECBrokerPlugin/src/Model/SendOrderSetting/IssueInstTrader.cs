@@ -9,14 +9,21 @@ namespace RALMETEC.Broker.Plugin.Model.SendOrderSetting
     {
         public string InstId { get; set; }
         public string InstTraderId { get; set; }
+        public string InstTraderName { get; set; }
         public string InstIssueId { get; set; }
         public string InstExchangeContactsId { get; set; }
+        public string InstExchangeContactsName { get; set; }
         public string InstExchangeContactsQQ { get; set; }
     }
 
+    /// <summary>
+    /// QueryType 见 QueryType：发单组、组内机构、机构的交易员
+    /// </summary>
     public class QueryIssueInstRequest
     {
+        public int QueryType { get; set; }
         public string GroupId { get; set; }
+        public string InstId { get; set; }
     }
 
     public class QueryIssueInstReply : BaseReplyPo
