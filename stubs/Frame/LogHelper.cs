@@ -19,6 +19,8 @@ namespace RALMETEC.Frame.Utils
 
         public static void Warn(string msg) => Write("WARN", msg);
 
+        public static void Warn(string msg, Exception ex) => Write("WARN", msg + " " + ex);
+
         public static void Error(string msg) => Write("ERROR", msg);
 
         public static void Error(Exception ex) => Write("ERROR", ex?.ToString());
