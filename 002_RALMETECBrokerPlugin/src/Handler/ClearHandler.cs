@@ -19,16 +19,31 @@ namespace RALMETEC.Broker.Plugin.Handler
             get { return instance; }
         }
 
-        public event Action<ClearPo> OnClear;
+        private Action<ClearPo> onClear;
+
+        /// <summary>
+        /// 有人监听时订阅清算主题(重复订阅无妨)
+        /// </summary>
+        public event Action<ClearPo> OnClear
+        {
+            add
+            {
+                Subscribe(Topic_Clear);
+                onClear += value;
+            }
+            remove
+            {
+                onClear -= value;
+            }
+        }
 
         private ClearHandler()
         {
-            Subscribe(Topic_Clear);
         }
 
         public void Clear(ClearPo po)
         {
-            OnClear?.Invoke(po);
+            onClear?.Invoke(po);
         }
 
         protected override void OnMessage(string topic, string content)

@@ -57,7 +57,7 @@ namespace RALMETEC.Broker.Plugin.Utils
         }
 
         /// <summary>
-        /// 重新加载当天订单；第一次调用时订阅订单推送与订单流程配置
+        /// 重新加载当天订单，并订阅订单推送与订单流程配置
         /// </summary>
         public void Load()
         {
@@ -70,9 +70,10 @@ namespace RALMETEC.Broker.Plugin.Utils
                 server.OnLookOverOrder += Server_OnLookOverOrder;
                 server.OnOtherBridgeOrder += Server_OnOtherBridgeOrder;
                 server.OnConfig += OrderHelper.SetOrderFlow;
-                server.SubScribe(new string[] { server.Topic_Prefix_Order + sid, server.LookOverTopic + sid, server.TopicOtherBridgeOrder + sid });
-                server.ConfigSubScribeWithImage(new string[] { server.Topic_Prefix_Config + ConfigType.IDCBROKER_ORDER_FLOW });
             }
+            // 每次加载都重新订阅(重复订阅无妨)，重连后的加载也就恢复了推送
+            server.SubScribe(new string[] { server.Topic_Prefix_Order + sid, server.LookOverTopic + sid, server.TopicOtherBridgeOrder + sid });
+            server.ConfigSubScribeWithImage(new string[] { server.Topic_Prefix_Config + ConfigType.IDCBROKER_ORDER_FLOW });
             var reply = server.QueryOrders(NewRequest());
             orders.Clear();
             dicExpectAStatus.Clear();
