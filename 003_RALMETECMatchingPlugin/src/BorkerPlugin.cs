@@ -92,7 +92,7 @@ namespace RALMETEC.Matching.Plugin
             SummaryPanel countpanel = new SummaryPanel();
             SummaryViewModel countmodel = new SummaryViewModel();
             Onitem3MouseEnter += countmodel.Instance_Set;
-            var newstyle3 = buyTeacherPanel.TryFindResource("WinTabItemStyle");
+            var newstyle3 = countpanel.TryFindResource("WinTabItemStyle");
             item3.Style = newstyle3 as Style;
             countpanel.DataContext = countmodel;
 
@@ -110,6 +110,9 @@ namespace RALMETEC.Matching.Plugin
             Application.Panel.SelectionChanged += OnSelectItemChange;
 
             Application.Subscribe("RALMETEC_Clear", this);
+
+            // The pushes start once the three view models listen, so the current data reaches them.
+            MatchingHandler.Instance.Start();
 
 
             // base.load runs last, after the tabs and subscriptions are set up.
@@ -146,6 +149,8 @@ namespace RALMETEC.Matching.Plugin
         public override void BeforeTerminating()
         {
             Application.Panel.Items.Remove(item);
+            Application.Panel.Items.Remove(item2);
+            Application.Panel.Items.Remove(item3);
         }
 
         public override void onNotify(string name, object o)

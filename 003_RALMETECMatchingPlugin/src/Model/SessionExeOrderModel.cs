@@ -1,6 +1,5 @@
 using RALMETEC.Matching.Plugin.ViewModel;
 using System.Collections.Generic;
-using System.Windows;
 using System.Windows.Input;
 
 namespace RALMETEC.Matching.Plugin.Model
@@ -16,7 +15,10 @@ namespace RALMETEC.Matching.Plugin.Model
         public List<ExecorderModel> execordersList { get; set; }
 
         public string Thebidtime { get; set; }
-        public Visibility VisibilityHint { get; set; }
+        /// <summary>
+        /// 无确认单提示的 Visibility；类型为 object，报文模型里不含 WPF 类型
+        /// </summary>
+        public object VisibilityHint { get; set; }
 
         private bool isCheck;
         public bool IsCheck

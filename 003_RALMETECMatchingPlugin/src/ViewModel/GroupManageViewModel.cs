@@ -288,13 +288,13 @@ namespace RALMETEC.Matching.Plugin.ViewModel
         /// </summary>
         private void OnDeleteGroupMemberExecute()
         {
-            if (GroupDataPoList == null || SelectGroup == null)
+            if (GroupMemberList == null || SelectGroup == null)
             {
                 return;
             }
-            if (GroupMemberList == null)
+            if (GroupDataPoList == null)
             {
-                GroupMemberList = new ObservableCollection<GroupMemberModel>();
+                GroupDataPoList = new ObservableCollection<GroupMemberModel>();
             }
             // Loops over a copy because rows are removed from GroupMemberList during the loop.
             foreach (var item in new List<GroupMemberModel>(GroupMemberList))
@@ -471,8 +471,8 @@ namespace RALMETEC.Matching.Plugin.ViewModel
                 }
                 else
                 {
-                    // A null list, not an empty one, signals no results; add and remove return
-                    // early while it is null.
+                    // A null list, not an empty one, signals no results; add returns early while
+                    // it is null, and remove starts a new one.
                     GroupDataPoList = null;
                     PoCount = "0";
                 }
