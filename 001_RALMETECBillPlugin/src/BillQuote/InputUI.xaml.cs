@@ -26,7 +26,7 @@ namespace RALMETEC.Bill.Plugin.BillQuote
     /// <summary>
     /// InputUI.xaml 的交互逻辑
     /// </summary>
-    public partial class InputUI : Window, INotifyPropertyChanged
+    public partial class InputUI : Window, INotifyPropertyChanged, IProcessUI
     {
         private static InputUI inputUI;
         private ExcelHelper _excelHelper;

@@ -1973,7 +1973,7 @@ namespace RALMETEC.Bill.Plugin.Utils
             {
                 if (String.IsNullOrEmpty(sql))
                 {
-                    sql += string.Format("Maturitydate >= '{0}'", searchPo.Maturitydate2);
+                    sql += string.Format("Maturitydate <= '{0}'", searchPo.Maturitydate2);
                 }
                 else
                 {
@@ -2079,7 +2079,7 @@ namespace RALMETEC.Bill.Plugin.Utils
                     }
 
                     if (acceptBank != "")
-                        acceptBank = acceptBank + " or DirectBank is null or DirectBank = ''";
+                        acceptBank = acceptBank + " or Acceptbank is null or Acceptbank = ''";
                 }
                 else
                 {
@@ -2435,10 +2435,9 @@ namespace RALMETEC.Bill.Plugin.Utils
                             directBank += string.Format(" or DirectHeadbankname in ({0})", D.Substring(0, D.Length - 1));
                         }
                     }
-                    // This branch tests searchPo.Acceptbank for "5", not Directbank for "D".
                     if (searchPo.Directbank.Contains("C"))
                     {
-                        if (searchPo.Acceptbank.Contains("5"))
+                        if (searchPo.Directbank.Contains("D"))
                         {
                             if (String.IsNullOrEmpty(directBank))
                             {

@@ -17,7 +17,7 @@ namespace RALMETEC.Bill.Plugin.Utils
             {
                 int enum_id = (int)en;
                 //枚举值
-                string enum_value = Enum.GetName(typeof(T), en);
+                string enum_value = System.Enum.GetName(typeof(T), en);
                 //枚举ID
                 string enum_key = enum_id.ToString();
                 comboxModel m = new comboxModel();
@@ -80,7 +80,7 @@ namespace RALMETEC.Bill.Plugin.Utils
         /// <returns></returns>
         public static string[] GetNamesArr<T>()
         {
-            return Enum.GetNames(typeof(T));
+            return System.Enum.GetNames(typeof(T));
         }
 
         /// <summary>
@@ -91,7 +91,7 @@ namespace RALMETEC.Bill.Plugin.Utils
         public static Array GetValues<T>()
         {
             // T must be an enum type, otherwise Enum.GetValues throws ArgumentException.
-            return Enum.GetValues(typeof(T));
+            return System.Enum.GetValues(typeof(T));
         }
     }
 }

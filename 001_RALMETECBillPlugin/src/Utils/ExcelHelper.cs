@@ -48,9 +48,9 @@ namespace RALMETEC.Bill.Plugin.Utils
         /// </summary>
         private string unit = "";
 
-        private InputUI ui;
+        private IProcessUI ui;
 
-        public InputUI Ui
+        public IProcessUI Ui
         {
             get { return ui; }
             set { ui = value; }
@@ -683,7 +683,7 @@ namespace RALMETEC.Bill.Plugin.Utils
         /// LinqToExcel variant that finds header rows by configured names. Sheets lacking a Billid
         /// or Qty column are skipped. Any exception returns null for the whole file.
         /// </summary>
-        public DataTable ReadExcelByLinqToExcel(string path, InputUI inputui)
+        public DataTable ReadExcelByLinqToExcel(string path, IProcessUI inputui)
         {
             Dictionary<string, DataTable> dataTable = new Dictionary<string, DataTable>();
             try
@@ -755,11 +755,11 @@ namespace RALMETEC.Bill.Plugin.Utils
                                 // "1235". A non-numeric Qty throws, and the outer catch then
                                 // returns null for the whole file.
                                 string decmoalQty = string.Format("{0:0}", decimal.Parse(newRow["Qty"].ToString()));
+                                newRow["Qty"] = decmoalQty;
                                 if (!string.IsNullOrEmpty(unit))
                                 {
                                     newRow["Qty"] = (decimal.Parse(decmoalQty) * 10000).ToString();
                                 }
-                                newRow["Qty"] = decmoalQty;
                                 dt.Rows.Add(newRow);
                             }
                             if (ui != null)
@@ -788,7 +788,7 @@ namespace RALMETEC.Bill.Plugin.Utils
         /// excel转换成table
         /// </summary>
         /// <param name="path">文件路径</param>
-        public DataTable ReadExcelToDataTable(string path, InputUI inputui, out int flag)
+        public DataTable ReadExcelToDataTable(string path, IProcessUI inputui, out int flag)
         {
             // flag stays 0 except for a column-count mismatch between sheets, when it becomes 99
             // and the result is null.
@@ -1158,11 +1158,11 @@ namespace RALMETEC.Bill.Plugin.Utils
                     if ((!string.IsNullOrEmpty(newRow["Billid"].ToString()) && !regNum.IsMatch(newRow["Billid"].ToString())) && !string.IsNullOrEmpty(newRow["Qty"].ToString()))
                     {
                         string decmoalQty = string.Format("{0:0}", decimal.Parse(newRow["Qty"].ToString()));
+                        newRow["Qty"] = decmoalQty;
                         if (!string.IsNullOrEmpty(unit))
                         {
                             newRow["Qty"] = (decimal.Parse(decmoalQty) * 10000).ToString();
                         }
-                        newRow["Qty"] = decmoalQty;
                         dt.Rows.Add(newRow);
                     }
 

@@ -350,7 +350,7 @@ namespace RALMETEC.Bill.Plugin.Utils.DcsConsts
                 }
                 if (!col_NameDic.Values.Contains("Maturitydate"))
                 {
-                    msg = "表中缺少到期日列;";
+                    msg = msg + "表中缺少到期日列;";
                     flag = 99;
                 }
                 if (!col_NameDic.Values.Contains("Qty"))
