@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using Ats.Foundation.Message;
+using Newtonsoft.Json;
+using RALMETEC.Bill.Plugin.Utils;
+using RALMETEC.Common.CRM;
+using RALMETEC.Frame.Utils;
+
+namespace RALMETEC.Tests.Bill
+{
+    /// <summary>
+    /// Joins the bill plug-in's singletons to the bus for a test: the local cache in a temp file,
+    /// the session, and the push topics subscribed again (another test may have reset the bus).
+    /// </summary>
+    internal static class BillTestEnv
+    {
+        private static readonly string cacheFile = Path.Combine(Path.GetTempPath(), "ralmetec-bill-" + Guid.NewGuid().ToString("N") + ".db");
+        private static readonly string crmFile = Path.Combine(Path.GetTempPath(), "ralmetec-bill-crm-" + Guid.NewGuid().ToString("N") + ".db");
+
+        public static void Join()
+        {
+            if (SqliteHelper.Instance.DbPath != cacheFile)
+            {
+                SqliteHelper.Instance.DbPath = cacheFile;
+            }
+            CRMDataHandler.Instance.DatabaseFile = crmFile;
+            LocalEnv.ServerInfo.Host = "127.0.0.1";
+            LocalEnv.UserInfo.UserId = "u1";
+            LocalEnv.UserInfo.UserName = "tester";
+            BillCEDASvr svr = BillCEDASvr.Instance;
+            var handlers = new object[] { InstBankHandler.Instance, BillOfferHandler.Instance };
+            svr.SubScribe(svr.Topic_Offer, svr.Topic_creditGroup, svr.Topic_offerReview, svr.Topic_SystemParas, svr.Topic_HeadBank,
+                svr.Topic_InstInfo, svr.Topic_BankInfo, svr.Topic_dcsOrderUpdateTopic, svr.Topic_dcsOperationFailedTopic);
+        }
+
+        /// <summary>Plays the bill server for one request topic.</summary>
+        public static void Reply<TReq>(string topic, Func<TReq, object> answer)
+        {
+            MessageBus.RegisterHandler(BillCEDASvr.Instance.SvrId, "ralmetec.bill." + topic,
+                req => JsonConvert.SerializeObject(answer(JsonConvert.DeserializeObject<TReq>(req))));
+        }
+
+        public static void Push<T>(string topic, T message)
+        {
+            MessageBus.Publish(topic, MsgHelper.Serializer(message));
+        }
+    }
+}
