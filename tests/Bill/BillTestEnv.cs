@@ -25,9 +25,8 @@ namespace RALMETEC.Tests.Bill
             }
             CRMDataHandler.Instance.DatabaseFile = crmFile;
             LocalEnv.ServerInfo.Host = "127.0.0.1";
-            LocalEnv.UserInfo.UserId = "u1";
-            LocalEnv.UserInfo.UserName = "tester";
             BillCEDASvr svr = BillCEDASvr.Instance;
+            // The handlers hook the service events when they are first made.
             var handlers = new object[] { InstBankHandler.Instance, BillOfferHandler.Instance };
             svr.SubScribe(svr.Topic_Offer, svr.Topic_creditGroup, svr.Topic_offerReview, svr.Topic_SystemParas, svr.Topic_HeadBank,
                 svr.Topic_InstInfo, svr.Topic_BankInfo, svr.Topic_dcsOrderUpdateTopic, svr.Topic_dcsOperationFailedTopic);
