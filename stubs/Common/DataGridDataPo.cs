@@ -1,6 +1,7 @@
 // Stand-in for the host's CRM row models (RALMETEC.Common.Model.CRM): a contact row of the CRM
 // search grids, and the pinyin of an institution.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace RALMETEC.Common.Model.CRM
 {
@@ -13,7 +14,14 @@ namespace RALMETEC.Common.Model.CRM
         public string TraderName { get; set; }
         public string PinYinFull { get; set; }
         public string Managers { get; set; }
-        public List<string> ManagerList { get; set; }
+        private List<string> managerList;
+
+        /// <summary>The managers, from the comma-separated Managers unless set.</summary>
+        public List<string> ManagerList
+        {
+            get { return managerList ?? (Managers ?? "").Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries).ToList(); }
+            set { managerList = value; }
+        }
     }
 
     public class CrmInstPo
