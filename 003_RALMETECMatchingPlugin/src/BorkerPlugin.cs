@@ -10,6 +10,7 @@ using System;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
+using Consts = RALMETEC.Matching.Plugin.Utils.Consts;
 
 namespace RALMETEC.Matching.Plugin
 {
