@@ -1,8 +1,10 @@
 // Stand-in for the host framework's file helper (RALMETEC.Frame.Utils.FileHelper): uploads a file
-// over HTTP as a multipart form.
+// over HTTP as a multipart form; sends the newest log files on the bus topic RALMETEC_Logs.
 using System;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
+using Ats.Foundation.Message;
 
 namespace RALMETEC.Frame.Utils
 {
@@ -32,6 +34,22 @@ namespace RALMETEC.Frame.Utils
             {
                 LogHelper.Error("upload " + file, ex);
                 return null;
+            }
+        }
+
+        public const string Topic_Logs = "RALMETEC_Logs";
+
+        /// <summary>Sends at most fileCount log files of the log folder, newest first.</summary>
+        public static void SendLogs(int fileCount)
+        {
+            var folder = new DirectoryInfo(Path.GetDirectoryName(LogHelper.LogFile));
+            if (!folder.Exists)
+            {
+                return;
+            }
+            foreach (var file in folder.GetFiles("*.log").OrderByDescending(f => f.LastWriteTime).Take(fileCount))
+            {
+                MessageBus.Publish(Topic_Logs, file.Name + "\n" + File.ReadAllText(file.FullName));
             }
         }
     }
