@@ -11,6 +11,7 @@ using System.Windows;
 using System.Windows.Controls;
 using RALMETEC.Frame.Plugin;
 using RALMETEC.Frame.Utils;
+using RALMETEC.Frame.Utils.Cfg;
 
 namespace RALMETEC.Host
 {
@@ -70,7 +71,12 @@ namespace RALMETEC.Host
         private static readonly string[][] Notices =
         {
             new[] { "清算", "RALMETEC_Clear" },
+            new[] { "设置", "RALMETEC_Broker_Design" },
+            new[] { "机构分组", "RALMETEC_Broker_InstGroup" },
         };
+
+        /// <summary>The menu commands the host hands on through SysEventManage.</summary>
+        private static readonly string[] Commands = { "明细", "过桥", "消息", "已删除的订单" };
 
         private readonly List<AbstractPlugin> plugins;
 
@@ -87,6 +93,15 @@ namespace RALMETEC.Host
                 item.Click += (s, e) => Notify(notice[1], null);
                 menu.Items.Add(item);
             }
+            foreach (string command in Commands)
+            {
+                var item = new MenuItem { Header = command };
+                item.Click += (s, e) => SysEventManage.Publish(ETopic.Copy, command);
+                menu.Items.Add(item);
+            }
+            var unread = new TextBlock { Margin = new Thickness(10, 0, 0, 0) };
+            menu.Items.Add(unread);
+            SysEventManage.Subscribe(ETopic.MessageNotice, new NoticeObserver(n => Dispatcher.Invoke(() => unread.Text = "未读消息: " + n)));
             var pages = new TabControl();
             foreach (var plugin in plugins)
             {
@@ -110,6 +125,22 @@ namespace RALMETEC.Host
             {
                 plugin.Application.Notify(topic, o);
             }
+        }
+    }
+
+    /// <summary>Shows what a plug-in reports on a SysEventManage topic.</summary>
+    public class NoticeObserver : RALMETEC.Frame.Utils.Cfg.IObserver<string>
+    {
+        private readonly Action<string> show;
+
+        public NoticeObserver(Action<string> show)
+        {
+            this.show = show;
+        }
+
+        public void Action(string value)
+        {
+            show(value);
         }
     }
 }
