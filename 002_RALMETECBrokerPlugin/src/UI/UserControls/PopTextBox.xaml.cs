@@ -108,7 +108,7 @@ namespace RALMETEC.Broker.Plugin.UI.UserControls
                 TBoxName.Focus();
                 // Raised with an empty term before PopDataList.Count is read, so items a handler
                 // adds to the list are shown.
-                TextChanged(TBoxName.Text, string.Empty);
+                TextChanged(this, string.Empty);
                 if (PopDataList.Count > 0)
                 {
                     PopData.DataContext = PopDataList;
