@@ -161,7 +161,7 @@ namespace RALMETEC.Broker.Plugin.Utils
             return day + (dealDate == settlementDate ? "+0" : "+1");
         }
 
-        private static string JoinSides(string ofr, string bid)
+        internal static string JoinSides(string ofr, string bid)
         {
             if (string.IsNullOrEmpty(ofr))
             {

@@ -25,5 +25,6 @@ namespace RALMETEC.Broker.Plugin.Model.OperationRecord
         public string brokerreadflag;
         public string bankAgentIdA;
         public string bankAgentIdB;
+        public Model.CrossBridge.bridgeOrder bridgeOrder;
     }
 }

@@ -1,6 +1,5 @@
 using RALMETEC.Broker.Plugin.Design;
 using RALMETEC.Broker.Plugin.Model.DesignModel;
-using RALMETEC.Broker.Plugin.UI.SendOrderSetting;
 using RALMETEC.Broker.Plugin.ViewModel.UserControl;
 using System;
 using System.Collections.Generic;
