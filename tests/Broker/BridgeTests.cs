@@ -143,5 +143,53 @@ namespace RALMETEC.Tests.Broker
 
             Assert.Equal(new[] { "e3", "e2", "e1" }, BridgeHelper.GetBridgeOrders(orders, EFilterType.全部, null, true).Select(d => d.execId));
         }
+
+        [Theory]
+        [InlineData("0000", 2)]
+        [InlineData("8005", 0)]
+        public void BatchRunBringsBackItsCodeAndTheBridgesToConfirm(string code, int bridges)
+        {
+            var data = Enumerable.Range(0, bridges).Select(i => new BatchCrossBridgeModel { InstId = "i" + i, ProcessDetails = { ["e" + i] = new BridgeOrderModel { ExecId = "e" + i, OrderId = "o" + i } } }).ToList();
+            MessageBus.RegisterHandler(Svr, "runBatchCrossBridgeOrders", r => MsgHelper.Serializer(new BatchCrossBridgeResponse { Code = code, ExecutableOrderSize = 10, Data = code == "0000" ? data : null }));
+            MessageBus.RegisterHandler(Svr, "queryBatchCrossBridgeOrders", r => MsgHelper.Serializer(new BatchCrossBridgeResponse { Code = "0000", Data = data }));
+
+            var run = BrokerCEDAServer.Instance.RunBatchCrossBridgeOrders().Result;
+
+            Assert.Equal(code, run.Code);
+            Assert.Equal(code == "0000" ? bridges : 0, run.Data?.Count ?? 0);
+            Assert.Equal(bridges, BrokerCEDAServer.Instance.QueryBatchCrossBridgeOrders().Result.Count);
+        }
+
+        [Fact]
+        public void BatchRunWithoutAReplyIsAFailureNotANullReply()
+        {
+            MessageBus.RegisterHandler(Svr, "runBatchCrossBridgeOrders", null);
+            MessageBus.RegisterHandler(Svr, "queryBatchCrossBridgeOrders", null);
+
+            Assert.False(BrokerCEDAServer.Instance.RunBatchCrossBridgeOrders().Result.IsSuccess());
+            Assert.Empty(BrokerCEDAServer.Instance.QueryBatchCrossBridgeOrders().Result);
+        }
+
+        [Fact]
+        public void BridgeConfigIsSavedAndReadBackRowByRow()
+        {
+            var saved = new List<JToken>();
+            MessageBus.RegisterHandler(Svr, "updateBridgeConfig", r => { saved.Add(JToken.Parse(r)); return "{\"Code\":\"0000\"}"; });
+            MessageBus.RegisterHandler(Svr, "queryBridgeConfig", r => MsgHelper.Serializer(new BridgeConfigInfoResponse { Code = "0000", datas = saved[0].ToObject<List<BridgeConfigInfo>>() }));
+            var rows = new List<BridgeConfigInfo>
+            {
+                new BridgeConfigInfo { Priority = 1, InstId = "i1", InstTraderId = "t1", BridgeOrderQuota = 20, InstBlackListSettingList = new List<BlackListInstitution> { new BlackListInstitution { BlackListInstId = "x1" } } },
+                new BridgeConfigInfo { Priority = 3, InstId = "i2", InstTraderId = "t2", BridgeOrderQuota = 5, InstBlackListSettingList = new List<BlackListInstitution>() },
+            };
+
+            BrokerCEDAServer.Instance.UpdateBridgeConfig(rows).Wait();
+            var read = BrokerCEDAServer.Instance.QueryBridgeConfig().Result;
+
+            Assert.Equal(new[] { 1, 3 }, read.Select(c => c.Priority));
+            Assert.Equal(20, read[0].BridgeOrderQuota);
+            Assert.Equal("x1", read[0].InstBlackListSettingList.Single().BlackListInstId);
+            MessageBus.RegisterHandler(Svr, "queryBridgeConfig", null);
+            Assert.Null(BrokerCEDAServer.Instance.QueryBridgeConfig().Result);
+        }
     }
 }

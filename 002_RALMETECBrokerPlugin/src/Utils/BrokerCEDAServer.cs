@@ -183,9 +183,12 @@ namespace RALMETEC.Broker.Plugin.Utils
             return Task.Run(() => Request<BatchCrossBridgeResponse>("queryBatchCrossBridgeOrders", new BaseRequestPo())?.Data ?? new List<BatchCrossBridgeModel>());
         }
 
+        /// <summary>
+        /// 无应答时 Code 为空，按失败处理
+        /// </summary>
         public Task<BatchCrossBridgeResponse> RunBatchCrossBridgeOrders()
         {
-            return Task.Run(() => Request<BatchCrossBridgeResponse>("runBatchCrossBridgeOrders", new BaseRequestPo()));
+            return Task.Run(() => Request<BatchCrossBridgeResponse>("runBatchCrossBridgeOrders", new BaseRequestPo()) ?? new BatchCrossBridgeResponse { Msg = "no reply" });
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using RALMETEC.Broker.Plugin.Model;
 using RALMETEC.Broker.Plugin.Model.CrossBridge;
 using RALMETEC.Broker.Plugin.Model.DesignModel;
-using RALMETEC.Broker.Plugin.ViewModel.Common;
 using RALMETEC.Broker.Plugin.UI.BridgeDesign;
 using RALMETEC.Broker.Plugin.Utils;
 using RALMETEC.Frame.Utils;
