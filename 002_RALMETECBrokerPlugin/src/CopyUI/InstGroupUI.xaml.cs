@@ -27,8 +27,8 @@ namespace RALMETEC.Broker.Plugin.CopyUI
 
             this.Height = 30;
             _groupInfo = groupInfo;
-            // A default group (flag "1") never shows its delete button and cannot be renamed.
-            if (_groupInfo.defaultFlag == "1")
+            // A default group (flag "T") never shows its delete button and cannot be renamed.
+            if (_groupInfo.defaultFlag == "T")
             {
                 bt_delete.Visibility = Visibility.Hidden;
             }
@@ -50,7 +50,7 @@ namespace RALMETEC.Broker.Plugin.CopyUI
 
         private void tb_groupName_MouseEnter(object sender, MouseEventArgs e)
         {
-            if (_groupInfo.defaultFlag == "1")
+            if (_groupInfo.defaultFlag == "T")
             {
                 return;
             }
@@ -71,7 +71,7 @@ namespace RALMETEC.Broker.Plugin.CopyUI
             // A double-click switches to rename mode and does not toggle selection.
             if (e.ClickCount == 2)
             {
-                if (_groupInfo.defaultFlag == "1")
+                if (_groupInfo.defaultFlag == "T")
                 {
                     return;
                 }

@@ -402,9 +402,9 @@ namespace RALMETEC.Broker.Plugin.UI.Settle
             }
             IsWeekChange = true;
             ListBoxItem selectItem = lbWeek.SelectedItem as ListBoxItem;
-            // When this returns, IsWeekChange stays set.
             if (selectItem == null || selectItem.Content == null)
             {
+                IsWeekChange = false;
                 return;
             }
             foreach (ListBoxItem item in lbWeek.Items)
