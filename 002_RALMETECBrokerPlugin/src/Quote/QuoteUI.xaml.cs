@@ -1,7 +1,9 @@
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using RALMETEC.Broker.Plugin.Model;
 using RALMETEC.Broker.Plugin.Model.Quote;
+using RALMETEC.Broker.Plugin.UI;
 using RALMETEC.Broker.Plugin.Utils;
 using RALMETEC.Frame.Utils;
 
@@ -15,6 +17,19 @@ namespace RALMETEC.Broker.Plugin.Quote
         public QuoteUI()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// 结算方式在结算方式窗口中选；不限为 "+1,明天+0"
+        /// </summary>
+        private void btnSettle_Click(object sender, RoutedEventArgs e)
+        {
+            string settle = btnSettle.Content.ToString();
+            var win = new SettlementUI { Owner = Window.GetWindow(this) };
+            win.SettlementPo = new SettlementPo { Settle = settle, IsSpot = !settle.Contains("周") && !settle.Contains(".") && settle != "明天+1" };
+            win.setValue();
+            win.OnSettyleChange += po => btnSettle.Content = po.Settle ?? settle;
+            win.ShowDialog();
         }
 
         private async void btnQuote_Click(object sender, RoutedEventArgs e)
@@ -32,7 +47,7 @@ namespace RALMETEC.Broker.Plugin.Quote
                 direction = (cbDirection.SelectedItem as ComboBoxItem)?.Content.ToString(),
                 price = price,
                 volume = volume,
-                settlementType = (cbSettle.SelectedItem as ComboBoxItem)?.Content.ToString()
+                settlementType = btnSettle.Content.ToString()
             };
             var reply = await Task.Run(() => CalDateCEDASvr.Instance.RequestQuote(quote));
             tbMsg.Text = reply == null ? "服务无响应" : (reply.IsSuccess() ? "报价成功" : reply.Msg);

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using RALMETEC.Broker.Plugin.Model;
+using RALMETEC.Broker.Plugin.UI.Settle;
 using RALMETEC.Broker.Plugin.Utils;
 using RALMETEC.Common.CRM;
 using RALMETEC.Frame.Utils;
@@ -112,6 +113,22 @@ namespace RALMETEC.Broker.Plugin.UI
                 ShowTraderARow(true);
                 tbTraderAName.Focus();
             }
+        }
+
+        /// <summary>
+        /// 双击结算方式打开交割方式窗口，确定后按变了的一侧修改结算类型
+        /// </summary>
+        private void tbSettle_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            if (e.ClickCount != 2)
+            {
+                return;
+            }
+            OnDoubleClickChild?.Invoke(true);
+            var win = new SettleUIWin { Owner = Window.GetWindow(this) };
+            win.SetValue(orderDetailPo);
+            win.OnSettyleChange += (s, settlement) => OrderHelper.ChangeSettle(orderPo.id, orderDetailPo, settlement);
+            win.ShowDialog();
         }
 
         private void ShowTraderARow(bool show)

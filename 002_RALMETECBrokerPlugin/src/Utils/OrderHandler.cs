@@ -82,7 +82,7 @@ namespace RALMETEC.Broker.Plugin.Utils
             {
                 foreach (var order in reply.datas)
                 {
-                    orders[order.id] = order;
+                    orders[order.id] = WithOrderId(order);
                 }
             }
             else
@@ -170,15 +170,24 @@ namespace RALMETEC.Broker.Plugin.Utils
             UpdateOrder?.Invoke(RALMETECHelper.Copy(order));
         }
 
+        /// <summary>
+        /// 各笔成交记下所属订单的 id，确认、拒绝等修改按它发送
+        /// </summary>
+        private static OrderPo WithOrderId(OrderPo order)
+        {
+            order.execOrders?.ForEach(d => d.orderId = order.id);
+            return order;
+        }
+
         private void Server_OnOrder(OrderPo order)
         {
-            orders[order.id] = order;
+            orders[order.id] = WithOrderId(order);
             UpdateOrder?.Invoke(RALMETECHelper.Copy(order));
         }
 
         private void Server_OnLookOverOrder(OrderPo order)
         {
-            orders[order.id] = order;
+            orders[order.id] = WithOrderId(order);
             UpdateLookOverOrder?.Invoke(RALMETECHelper.Copy(order));
         }
 

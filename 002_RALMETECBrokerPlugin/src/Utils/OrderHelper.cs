@@ -72,6 +72,48 @@ namespace RALMETEC.Broker.Plugin.Utils
             return new UpdateOrderRequestPo { id = orderId, execOrders = new List<UpdateExecOrderPo> { exec } };
         }
 
+        /// <summary>
+        /// 结算方式窗口(SettleUIWin)的结果：Ofr、Bid 两侧中结算方式或日期变了的一侧各发一个修改，备注(交换)变了时两侧都发；
+        /// A 方出给(IsGVN)时 Ofr 侧为 A 方，否则 Bid 侧为 A 方
+        /// </summary>
+        public static void ChangeSettle(string orderId, OrderDetailPo o, SettlementPo s)
+        {
+            bool remarks = (s.Remarks ?? "") != (o.remarks ?? "");
+            var ofr = SettleExec(o, o.IsGVN, s.Settle ?? o.settlementtype2, s.TradeDate, s.SettlementDate, s.Remarks);
+            var bid = SettleExec(o, !o.IsGVN, s.BidSettle ?? o.settlementType, s.BidTradeDate, s.BidSettlementDate, s.Remarks);
+            var execs = new List<UpdateExecOrderPo>();
+            if (remarks || !SameSettle(ofr, o.settlementtype2, o.dealdate2, o.settlementdate2))
+            {
+                execs.Add(ofr);
+            }
+            if (remarks || !SameSettle(bid, o.settlementType, o.dealdate, o.settlementdate))
+            {
+                execs.Add(bid);
+            }
+            if (execs.Count > 0)
+            {
+                ChangeOrder(new UpdateOrderRequestPo { id = orderId, execOrders = execs });
+            }
+        }
+
+        private static UpdateExecOrderPo SettleExec(OrderDetailPo o, bool isA, string settle, string tradeDate, string settlementDate, string remarks)
+        {
+            return new UpdateExecOrderPo
+            {
+                execId = o.execId,
+                commandType = (int)(isA ? ECommandType.修改结算类型A : ECommandType.修改结算类型B),
+                settlementType = settle,
+                dealdate = tradeDate?.Replace("-", ""),
+                settlementdate = settlementDate?.Replace("-", ""),
+                remarks = remarks
+            };
+        }
+
+        private static bool SameSettle(UpdateExecOrderPo exec, string settle, string dealdate, string settlementdate)
+        {
+            return exec.settlementType == settle && (exec.dealdate ?? "") == (dealdate ?? "") && (exec.settlementdate ?? "") == (settlementdate ?? "");
+        }
+
         public static void SetOrderFlow(ConfigReplyPo config)
         {
             if (config == null || config.param == null)

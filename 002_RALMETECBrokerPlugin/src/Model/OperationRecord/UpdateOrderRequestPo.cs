@@ -25,5 +25,12 @@ namespace RALMETEC.Broker.Plugin.Model.OperationRecord
         public string brokerreadflag;
         public string bankAgentIdA;
         public string bankAgentIdB;
+        /// <summary>
+        /// 修改结算类型A/B：该侧的结算方式、交易日与结算日(yyyyMMdd)，及交换等备注
+        /// </summary>
+        public string settlementType;
+        public string dealdate;
+        public string settlementdate;
+        public string remarks;
     }
 }
