@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using RALMETEC.Broker.Plugin.Model;
+using RALMETEC.Broker.Plugin.OrderFlow;
 using RALMETEC.Broker.Plugin.UI.Settle;
 using RALMETEC.Broker.Plugin.Utils;
 using RALMETEC.Common.CRM;
@@ -103,6 +104,23 @@ namespace RALMETEC.Broker.Plugin.UI
         private void btnSend_Click(object sender, RoutedEventArgs e)
         {
             SendMsg?.Invoke();
+        }
+
+        /// <summary>
+        /// 给对手方交易员发 QQ 消息，内容预填本笔成交
+        /// </summary>
+        private void btnQQ_Click(object sender, RoutedEventArgs e)
+        {
+            var win = new TransactionFlowGUI
+            {
+                Title = "发送QQ消息",
+                Content = new SendQQUI { orderDetailPo = orderDetailPo, QQMsg = string.Join(" ", tbGoods.Text, tbPrice.Text, tbQty.Text, tbSettle.Text) },
+                Width = 420,
+                SizeToContent = SizeToContent.Height,
+                Owner = Window.GetWindow(this),
+                WindowStartupLocation = WindowStartupLocation.CenterOwner
+            };
+            win.ShowDialog();
         }
 
         private void bdTraderA_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Ats.Foundation.Message;
+using Newtonsoft.Json.Linq;
+using RALMETEC.Broker.Plugin.Model;
+using RALMETEC.Broker.Plugin.Utils;
+using RALMETEC.Frame.Utils;
+using Xunit;
+
+namespace RALMETEC.Tests.Broker
+{
+    /// <summary>A QQ message to the counter-party: through the local QQ client, or over the bus.</summary>
+    [Collection("bus")]
+    public class QQMsgTests
+    {
+        /// <summary>The log's lines that hold text, waiting up to 5 s for count of them.</summary>
+        private static List<string> LoggedLines(string text, int count)
+        {
+            var lines = new List<string>();
+            var watch = Stopwatch.StartNew();
+            while (lines.Count < count && watch.ElapsedMilliseconds < 5000)
+            {
+                Thread.Sleep(20);
+                if (File.Exists(LogHelper.LogFile))
+                {
+                    using (var reader = new StreamReader(new FileStream(LogHelper.LogFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                    {
+                        lines = reader.ReadToEnd().Split('\n').Where(l => l.Contains(text)).ToList();
+                    }
+                }
+            }
+            return lines;
+        }
+
+        [Fact]
+        public void QueuedMessagesReachTheLocalClientInOrder()
+        {
+            string mark = Guid.NewGuid().ToString("N");
+
+            QQMsgHandler.Instance.AddMsg(new QQMsg { Num = "10001", MsgInfo = mark + " first" });
+            QQMsgHandler.Instance.AddMsg(new QQMsg { Num = "10002", MsgInfo = mark + " second" });
+
+            var lines = LoggedLines(mark, 2);
+            Assert.Equal(2, lines.Count);
+            Assert.Contains("QQ to 10001: " + mark + " first", lines[0]);
+            Assert.Contains("QQ to 10002: " + mark + " second", lines[1]);
+        }
+
+        [Fact]
+        public void WithoutTheLocalClientTheMessageGoesToTheServer()
+        {
+            JToken sent = null;
+            MessageBus.RegisterHandler("BrokerSvr", "sendQQ", r => { sent = JToken.Parse(r); return "{\"Code\":\"0000\"}"; });
+
+            var reply = BrokerCEDAServer.Instance.SendQQ(new SendQQMsgRequestPo { bankAgentCode = "t2", inf1 = "240205 3.10 5000 +1" });
+
+            Assert.True(reply.IsSuccess());
+            Assert.Equal("t2", (string)sent["bankAgentCode"]);
+            Assert.Equal("240205 3.10 5000 +1", (string)sent["inf1"]);
+        }
+    }
+}
