@@ -34,6 +34,30 @@ namespace RALMETEC.Broker.Plugin.Utils
         private GoodsPricingHandler()
         {
             BrokerCEDAServer.Instance.OnGoodsPrice += Instance_OnGoodsPrice;
+            RALMETECHandler.Instance.OnPriceCheck += Instance_OnPriceCheck;
+        }
+
+        /// <summary>
+        /// A click on a quote marks it clicked, a spot quote by id and a forward quote by FwdId. A
+        /// click with no quote marks nothing.
+        /// </summary>
+        private void Instance_OnPriceCheck(Model.Manual.ClickPriceType clickPriceType, object e, bool isMouseDrag)
+        {
+            GoodsVolumePo quote = e as GoodsVolumePo;
+            if (quote == null)
+            {
+                return;
+            }
+            if (clickPriceType == Model.Manual.ClickPriceType.Fwd)
+            {
+                quote.isFwdCheck = true;
+                ClickPriceCacheImpl.Instance.AddOrUpdateStatus(quote.goodCode, quote.FwdId, true);
+            }
+            else
+            {
+                quote.isCheck = true;
+                ClickPriceCacheImpl.Instance.AddOrUpdateStatus(quote.goodCode, quote.id, true);
+            }
         }
 
         private void Instance_OnGoodsPrice(GoodsPricePo po)

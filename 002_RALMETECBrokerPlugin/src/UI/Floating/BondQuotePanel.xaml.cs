@@ -14,8 +14,8 @@ namespace RALMETEC.Broker.Plugin.UI.Floating
 
         protected override void ShowPrice(GoodsPricePo price)
         {
-            lbBid.ItemsSource = Rows(price?.bid, false);
-            lbOfr.ItemsSource = Rows(price?.ofr, false);
+            Show(lbBid, price?.bid);
+            Show(lbOfr, price?.ofr);
         }
     }
 }

@@ -12,10 +12,15 @@ namespace RALMETEC.Broker.Plugin.UI.Floating
             InitializeComponent();
         }
 
+        protected override bool IsFwd
+        {
+            get { return true; }
+        }
+
         protected override void ShowPrice(GoodsPricePo price)
         {
-            lbBid.ItemsSource = Rows(price?.bidFwd, true);
-            lbOfr.ItemsSource = Rows(price?.ofrFwd, true);
+            Show(lbBid, price?.bidFwd);
+            Show(lbOfr, price?.ofrFwd);
         }
     }
 }

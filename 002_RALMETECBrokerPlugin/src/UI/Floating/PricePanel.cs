@@ -1,18 +1,33 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using RALMETEC.Broker.Plugin.Model;
+using RALMETEC.Broker.Plugin.Model.Manual;
+using RALMETEC.Broker.Plugin.OrderRule;
+using RALMETEC.Broker.Plugin.UI.Manual;
+using RALMETEC.Broker.Plugin.UI.Manual.Cache;
 using RALMETEC.Broker.Plugin.Utils;
 
 namespace RALMETEC.Broker.Plugin.UI.Floating
 {
     /// <summary>
     /// 浮动价格窗口中的报价面板：显示 GoodsPo 这只券在 GoodsPricingHandler 中的最新价格，
-    /// reset() 重取，显示期间该券每有新价格即刷新
+    /// reset() 重取，显示期间该券每有新价格即刷新；点一行报价即点价并打开手动下单
     /// </summary>
     public abstract class PricePanel : UserControl
     {
         public GoodsPo GoodsPo { get; set; }
+
+        /// <summary>
+        /// 面板显示的是远期报价
+        /// </summary>
+        protected virtual bool IsFwd
+        {
+            get { return false; }
+        }
 
         protected PricePanel()
         {
@@ -48,17 +63,56 @@ namespace RALMETEC.Broker.Plugin.UI.Floating
         /// <summary>
         /// 一侧报价的显示行：价格 结算方式，已点价的加 √(远期看 isFwdCheck)
         /// </summary>
-        protected static List<string> Rows(List<GoodsVolumePo> quotes, bool isFwd)
+        protected void Show(ListBox list, List<GoodsVolumePo> quotes)
         {
             var rows = new List<string>();
             if (quotes != null)
             {
                 foreach (GoodsVolumePo quote in quotes)
                 {
-                    rows.Add(quote.price + "  " + quote.SettlementDisplay + ((isFwd ? quote.isFwdCheck : quote.isCheck) ? "  √" : ""));
+                    rows.Add(quote.price + "  " + quote.SettlementDisplay + ((IsFwd ? quote.isFwdCheck : quote.isCheck) ? "  √" : ""));
                 }
             }
-            return rows;
+            list.Tag = quotes;
+            list.ItemsSource = rows;
+        }
+
+        protected void BidRow_Click(object sender, MouseButtonEventArgs e)
+        {
+            ClickPrice((ListBox)sender, true);
+        }
+
+        protected void OfrRow_Click(object sender, MouseButtonEventArgs e)
+        {
+            ClickPrice((ListBox)sender, false);
+        }
+
+        /// <summary>
+        /// 以点的报价点价(RALMETECHandler.OnClickPrice)，该侧有点过价的报价时经 OrderRuleHandler 打开手动下单：
+        /// 现券带点过价的现券报价，远期带点过价的远期报价；点 bid 为出给(GVN)
+        /// </summary>
+        private void ClickPrice(ListBox list, bool isGVN)
+        {
+            var quotes = list.Tag as List<GoodsVolumePo>;
+            if (quotes == null || list.SelectedIndex < 0)
+            {
+                return;
+            }
+            RALMETECHandler.Instance.OnClickPrice(IsFwd ? ClickPriceType.Fwd : ClickPriceType.Fix, quotes[list.SelectedIndex], false);
+            var volumeDatas = quotes.Select(q => new VolumeData { Vo = q }).ToList();
+            if (OrderRuleHandler.IsSpotOrFwd(volumeDatas, IsFwd))
+            {
+                if (IsFwd)
+                {
+                    var clicked = quotes.Where(q => ClickPriceCacheImpl.Instance.GetStatusById(q.goodCode, q.FwdId)).ToList();
+                    OrderRuleHandler.ClickUnderlineFwdOrder(Window.GetWindow(this), clicked, GoodsPo, isGVN);
+                }
+                else
+                {
+                    OrderRuleHandler.ClickUnderlineOrder(Window.GetWindow(this), volumeDatas, GoodsPo, isGVN, false);
+                }
+            }
+            reset();
         }
     }
 }

@@ -21,8 +21,8 @@ namespace RALMETEC.Broker.Plugin.UI.Floating
 
         protected override void ShowPrice(GoodsPricePo price)
         {
-            lbBid.ItemsSource = Rows(price == null ? null : (OnlyShowSpot ? price.bidSpot : price.bid), false);
-            lbOfr.ItemsSource = Rows(price == null ? null : (OnlyShowSpot ? price.ofrSpot : price.ofr), false);
+            Show(lbBid, price == null ? null : (OnlyShowSpot ? price.bidSpot : price.bid));
+            Show(lbOfr, price == null ? null : (OnlyShowSpot ? price.ofrSpot : price.ofr));
         }
     }
 }
