@@ -101,7 +101,9 @@ namespace RALMETEC.Host
             }
             var unread = new TextBlock { Margin = new Thickness(10, 0, 0, 0) };
             menu.Items.Add(unread);
-            SysEventManage.Subscribe(ETopic.MessageNotice, new NoticeObserver(n => Dispatcher.Invoke(() => unread.Text = "未读消息: " + n)));
+            var unreadCount = new UnreadCount();
+            unreadCount.Changed += n => Dispatcher.Invoke(() => unread.Text = "未读消息: " + n);
+            SysEventManage.Subscribe(ETopic.MessageNotice, unreadCount);
             var pages = new TabControl();
             foreach (var plugin in plugins)
             {
@@ -125,22 +127,6 @@ namespace RALMETEC.Host
             {
                 plugin.Application.Notify(topic, o);
             }
-        }
-    }
-
-    /// <summary>Shows what a plug-in reports on a SysEventManage topic.</summary>
-    public class NoticeObserver : RALMETEC.Frame.Utils.Cfg.IObserver<string>
-    {
-        private readonly Action<string> show;
-
-        public NoticeObserver(Action<string> show)
-        {
-            this.show = show;
-        }
-
-        public void Action(string value)
-        {
-            show(value);
         }
     }
 }

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using RALMETEC.Broker.Plugin.Model.Message;
 using RALMETEC.Broker.Plugin.Model.Message.ServerDataModel;
 using RALMETEC.Broker.Plugin.Utils;
-using RALMETEC.Frame.Utils;
 
 namespace RALMETEC.Broker.Plugin.UI.Message
 {
@@ -31,8 +30,11 @@ namespace RALMETEC.Broker.Plugin.UI.Message
 
         public async void ReflashMessageInfo()
         {
-            var request = new MessageRequestPo { page = 1, pageSize = PageSize, brokerId = LocalEnv.UserInfo.UserId };
-            var reply = await Task.Run(() => BrokerCEDAServer.Instance.QueryMessageInfo(request));
+            ShowMessages(await Task.Run(() => MessageHelper.QueryMessages(PageSize)));
+        }
+
+        private void ShowMessages(MessageReplyPo reply)
+        {
             if (reply != null && reply.IsSuccess())
             {
                 dgMessage.ItemsSource = (reply.datas ?? new List<MessageInfoPo>()).Select(m => new MeaasgeInfoModel(m)).ToList();
@@ -54,9 +56,7 @@ namespace RALMETEC.Broker.Plugin.UI.Message
             GoToRecordDetial?.Invoke(message.ExecId);
             if (message.State != "已读")
             {
-                var request = new UpdateMessageRequestPo { ids = new List<string> { message.Id }, reviewFlag = "1" };
-                await Task.Run(() => BrokerCEDAServer.Instance.UpdateMessageInfo(request));
-                ReflashMessageInfo();
+                ShowMessages(await Task.Run(() => MessageHelper.ReadMessage(message.Id, PageSize)));
             }
         }
     }
