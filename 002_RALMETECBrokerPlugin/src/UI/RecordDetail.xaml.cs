@@ -4,6 +4,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using RALMETEC.Broker.Plugin.Model;
+using RALMETEC.Broker.Plugin.OrderFlow;
+using RALMETEC.Broker.Plugin.UI.Settle;
 using RALMETEC.Broker.Plugin.Utils;
 using RALMETEC.Common.CRM;
 using RALMETEC.Frame.Utils;
@@ -104,6 +106,23 @@ namespace RALMETEC.Broker.Plugin.UI
             SendMsg?.Invoke();
         }
 
+        /// <summary>
+        /// 给对手方交易员发 QQ 消息，内容预填本笔成交
+        /// </summary>
+        private void btnQQ_Click(object sender, RoutedEventArgs e)
+        {
+            var win = new TransactionFlowGUI
+            {
+                Title = "发送QQ消息",
+                Content = new SendQQUI { orderDetailPo = orderDetailPo, QQMsg = string.Join(" ", tbGoods.Text, tbPrice.Text, tbQty.Text, tbSettle.Text) },
+                Width = 420,
+                SizeToContent = SizeToContent.Height,
+                Owner = Window.GetWindow(this),
+                WindowStartupLocation = WindowStartupLocation.CenterOwner
+            };
+            win.ShowDialog();
+        }
+
         private void bdTraderA_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             if (e.ClickCount == 2 && string.IsNullOrEmpty(orderDetailPo.TraderAInfo))
@@ -112,6 +131,22 @@ namespace RALMETEC.Broker.Plugin.UI
                 ShowTraderARow(true);
                 tbTraderAName.Focus();
             }
+        }
+
+        /// <summary>
+        /// 双击结算方式打开交割方式窗口，确定后按变了的一侧修改结算类型
+        /// </summary>
+        private void tbSettle_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            if (e.ClickCount != 2)
+            {
+                return;
+            }
+            OnDoubleClickChild?.Invoke(true);
+            var win = new SettleUIWin { Owner = Window.GetWindow(this) };
+            win.SetValue(orderDetailPo);
+            win.OnSettyleChange += (s, settlement) => OrderHelper.ChangeSettle(orderPo.id, orderDetailPo, settlement);
+            win.ShowDialog();
         }
 
         private void ShowTraderARow(bool show)
