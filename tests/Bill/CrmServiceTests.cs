@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Linq;
 using RALMETEC.Bill.Plugin.CRM;
@@ -7,15 +8,14 @@ using Xunit;
 namespace RALMETEC.Tests.Bill
 {
     [Collection("bus")]
-    public class CrmServiceTests
+    public class CrmServiceTests : IDisposable
     {
         private readonly ICRMService crm = CRMService.Instance;
+        private readonly SharedState state = BillTestEnv.Join();
 
         public CrmServiceTests()
         {
-            BillTestEnv.Join();
             CRMDataHandler store = CRMDataHandler.Instance;
-            store.Execute("delete from broker; delete from inst; delete from contact;");
             string broker = "insert into broker (Idb_key, AccountId, AccountName, Account, PinYin, Term_ids) values (@p0, @p1, @p2, @p3, @p4, @p5)";
             store.Execute(broker, "b1", "a1", "李四", "lisi", "ls", "bill,bond");
             store.Execute(broker, "b2", "a2", "李四四", "lisisi", "lss", "bill");
@@ -24,6 +24,11 @@ namespace RALMETEC.Tests.Bill
             string contact = "insert into contact (idbkey, instid, instname, namecn, pinyinfull, managers, biztype) values (@p0, @p1, @p2, @p3, @p4, @p5, @p6)";
             store.Execute(contact, "c1", "i1", "招商银行", "王五", "wangwu", "b1", "bill");
             store.Execute(contact, "c2", "i1", "招商银行", "赵六", "zhaoliu", "b2", "bond");
+        }
+
+        public void Dispose()
+        {
+            state.Dispose();
         }
 
         [Theory]

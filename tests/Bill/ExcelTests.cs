@@ -16,7 +16,7 @@ namespace RALMETEC.Tests.Bill
     /// excelImportSetting parameter, and exported.
     /// </summary>
     [Collection("bus")]
-    public class ExcelTests
+    public class ExcelTests : IDisposable
     {
         private static readonly string[][] sheet =
         {
@@ -27,18 +27,19 @@ namespace RALMETEC.Tests.Bill
             new[] { "合计", "512.4", null, null }
         };
 
+        private readonly SharedState state = BillTestEnv.Join();
+
         public ExcelTests()
         {
-            BillTestEnv.Join();
             BillTestEnv.Push(BillCEDASvr.Instance.Topic_SystemParas, new BillSystemParameter
             {
                 excelImportSetting = "{\"Billid\":[\"票据号码\"],\"Qty\":[\"票面金额(万元)\"],\"Maturitydate\":[\"到期日\"],\"Acceptbank\":[\"承兑人\"]}"
             });
         }
 
-        private static string TempFile(string extension)
+        public void Dispose()
         {
-            return Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + extension);
+            state.Dispose();
         }
 
         private static void AssertImported(DataTable dt)
@@ -52,7 +53,7 @@ namespace RALMETEC.Tests.Bill
         [Fact]
         public void XlsxImportMapsHeadersAndScalesTenThousands()
         {
-            string file = TempFile(".xlsx");
+            string file = state.TempFile(".xlsx");
             using (var package = new ExcelPackage())
             {
                 ExcelWorksheet ws = package.Workbook.Worksheets.Add("票据");
@@ -73,7 +74,7 @@ namespace RALMETEC.Tests.Bill
         [Fact]
         public void XlsImportMapsHeadersAndScalesTenThousands()
         {
-            string file = TempFile(".xls");
+            string file = state.TempFile(".xls");
             var workbook = new HSSFWorkbook();
             ISheet ws = workbook.CreateSheet("票据");
             for (int r = 0; r < sheet.Length; r++)
@@ -102,7 +103,7 @@ namespace RALMETEC.Tests.Bill
         [Fact]
         public void ExportWritesCaptionsAndBills()
         {
-            string file = TempFile(".xlsx");
+            string file = state.TempFile(".xlsx");
             DataTable dt = new ExcelHelper(false).dtDetails.Clone();
             dt.Rows.Add("1", "110000000001", "5000000", "2025-06-30", "2025-01-01", "中国工商银行北京分行");
 

@@ -10,11 +10,13 @@ using Xunit;
 namespace RALMETEC.Tests.Bill
 {
     [Collection("bus")]
-    public class InstBankTests
+    public class InstBankTests : IDisposable
     {
-        public InstBankTests()
+        private readonly SharedState state = BillTestEnv.Join();
+
+        public void Dispose()
         {
-            BillTestEnv.Join();
+            state.Dispose();
         }
 
         [Fact]

@@ -13,13 +13,14 @@ using Xunit;
 namespace RALMETEC.Tests.Bill
 {
     [Collection("bus")]
-    public class OfferBookTests
+    public class OfferBookTests : IDisposable
     {
         private readonly BillCEDASvr svr = BillCEDASvr.Instance;
+        private readonly SharedState state = BillTestEnv.Join();
 
-        public OfferBookTests()
+        public void Dispose()
         {
-            BillTestEnv.Join();
+            state.Dispose();
         }
 
         private static RalmetecBrokerBillOffer Offer(string id, string side, params RalmetecBrokerBillOfferdetail[] details)
@@ -73,7 +74,7 @@ namespace RALMETEC.Tests.Bill
         [Fact]
         public void OfferPushUpdatesTheBookAndTheReservations()
         {
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+            string file = state.TempFile(".config");
             File.WriteAllText(file, "<root><Bid><BidId>1</BidId><RalmetecBrokerBillOffer><Id>P1</Id>"
                 + "<OfferDetails><Billid>B1</Billid></OfferDetails><OfferDetails><Billid>B2</Billid></OfferDetails>"
                 + "</RalmetecBrokerBillOffer></Bid></root>");

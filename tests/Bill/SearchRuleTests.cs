@@ -13,11 +13,12 @@ namespace RALMETEC.Tests.Bill
     /// bank cache.
     /// </summary>
     [Collection("bus")]
-    public class SearchRuleTests
+    public class SearchRuleTests : IDisposable
     {
+        private readonly SharedState state = BillTestEnv.Join();
+
         public SearchRuleTests()
         {
-            BillTestEnv.Join();
             BillCEDASvr svr = BillCEDASvr.Instance;
             BillTestEnv.Push(svr.Topic_BankInfo, Bank("k1", "中国工商银行股份有限公司", "B"));
             BillTestEnv.Push(svr.Topic_BankInfo, Bank("k2", "北京银行股份有限公司", "C"));
@@ -36,6 +37,11 @@ namespace RALMETEC.Tests.Bill
                     Bill("d5", "", "k1", "2000000", "2025-04-01", "丁")
                 }
             });
+        }
+
+        public void Dispose()
+        {
+            state.Dispose();
         }
 
         private static RalmetecBrokerBillBankinfo Bank(string id, string head, string type)

@@ -12,14 +12,20 @@ using Xunit;
 namespace RALMETEC.Tests.Broker
 {
     [Collection("bus")]
-    public class OrderHandlerTests
+    public class OrderHandlerTests : IDisposable
     {
         private readonly IBrokerCEDAServer server = BrokerCEDAServer.Instance;
         private readonly OrderHandler handler = OrderHandler.Instance;
+        private readonly SharedState state = new SharedState();
 
         public OrderHandlerTests()
         {
             LocalEnv.UserInfo = new UserInfo { UserId = "1001", SessionID = "s1" };
+        }
+
+        public void Dispose()
+        {
+            state.Dispose();
         }
 
         private static OrderPo Order(string id, long createTime, params OrderDetailPo[] details)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
 using Ats.Foundation.Message;
 using Newtonsoft.Json.Linq;
 using RALMETEC.Broker.Plugin.Model;
@@ -15,9 +14,6 @@ namespace RALMETEC.Tests.Broker
     [Collection("bus")]
     public class OrderHelperTests
     {
-        private static readonly string Today = DateTimeEx.ServerTime.ToString("yyyyMMdd");
-        private static readonly string Later = DateTimeEx.ServerTime.AddDays(10).ToString("yyyyMMdd");
-
         [Theory]
         [InlineData("true", "false", 3000, 3000, true)]
         [InlineData("false", "true", 3000, 3000, false)]
@@ -62,19 +58,20 @@ namespace RALMETEC.Tests.Broker
         [Fact]
         public void HistorySettlementIsCountedFromTheDatesAgainstToday()
         {
-            string tomorrow = DateTimeEx.ServerTime.AddDays(1).ToString("yyyyMMdd");
+            DateTime now = DateTimeEx.ServerTime;
+            string today = now.ToString("yyyyMMdd"), tomorrow = now.AddDays(1).ToString("yyyyMMdd"), later = now.AddDays(10).ToString("yyyyMMdd");
             MessageBus.RegisterHandler("BrokerSvr", "calSettleDate", r => MsgHelper.Serializer(new CalSettleDateReplyPo { Code = "0000", Data = new CalSettleDatePo { dealDate = tomorrow } }));
             ConvertTextHelper.GetNextDate();
 
-            var sameDay = new OrderDetailPo { dealdate2 = Today, settlementdate2 = Today, dealdate = Today, settlementdate = Today };
-            var mixed = new OrderDetailPo { dealdate2 = Today, settlementdate2 = tomorrow, dealdate = tomorrow, settlementdate = tomorrow };
-            var later = new OrderDetailPo { dealdate2 = Later, settlementdate2 = Later, dealdate = Later, settlementdate = Later };
+            var sameDay = new OrderDetailPo { dealdate2 = today, settlementdate2 = today, dealdate = today, settlementdate = today };
+            var mixed = new OrderDetailPo { dealdate2 = today, settlementdate2 = tomorrow, dealdate = tomorrow, settlementdate = tomorrow };
+            var laterDay = new OrderDetailPo { dealdate2 = later, settlementdate2 = later, dealdate = later, settlementdate = later };
 
             Assert.Equal("+0", OrderHelper.GetHistoryDisplaySettle(sameDay));
             Assert.Equal("+1/明天+0", OrderHelper.GetHistoryDisplaySettle(mixed));
-            Assert.Equal(Later.Substring(4, 2) + "." + Later.Substring(6, 2) + "+0", OrderHelper.GetHistoryDisplaySettle(later));
+            Assert.Equal(later.Substring(4, 2) + "." + later.Substring(6, 2) + "+0", OrderHelper.GetHistoryDisplaySettle(laterDay));
             Assert.True(OrderHelper.TodayReceipt(mixed));
-            Assert.False(OrderHelper.TodayReceipt(later));
+            Assert.False(OrderHelper.TodayReceipt(laterDay));
         }
 
         [Fact]
@@ -84,12 +81,32 @@ namespace RALMETEC.Tests.Broker
             var twoSent = new CountdownEvent(2);
             MessageBus.RegisterHandler("BrokerSvr", "updateExecOrder", r => { sent.Add(JToken.Parse(r)); twoSent.Signal(); return "{\"Code\":\"0000\"}"; });
             MessageBus.RegisterHandler("BrokerSvr", "updateExecOrders", r => { sent.Add(JToken.Parse(r)); twoSent.Signal(); return "{\"Code\":\"0000\"}"; });
-            Task.Factory.StartNew(OrderHelper.HandleOrder, TaskCreationOptions.LongRunning);
-
-            RecordDetailDomain.sendOrder(new OrderDetailPo { orderId = "o1", execId = "e1" }, "G");
-            OrderHelper.ChangeOrderEx(new List<RALMETEC.Broker.Plugin.Model.OperationRecord.UpdateOrderRequestPo> { OrderHelper.GetUpdateOrderPoNew("t9", ECommandType.修改TraderA, "o2", "e2") });
-
-            Assert.True(twoSent.Wait(5000));
+            // The loop runs for the life of the program; interrupting its wait is the only way it ends.
+            var loop = new Thread(() =>
+            {
+                try
+                {
+                    OrderHelper.HandleOrder();
+                }
+                catch (ThreadInterruptedException)
+                {
+                }
+            });
+            loop.Start();
+            try
+            {
+                RecordDetailDomain.sendOrder(new OrderDetailPo { orderId = "o1", execId = "e1" }, "G");
+                OrderHelper.ChangeOrderEx(new List<RALMETEC.Broker.Plugin.Model.OperationRecord.UpdateOrderRequestPo> { OrderHelper.GetUpdateOrderPoNew("t9", ECommandType.修改TraderA, "o2", "e2") });
+                Assert.True(twoSent.Wait(5000));
+            }
+            finally
+            {
+                do
+                {
+                    loop.Interrupt();
+                }
+                while (!loop.Join(100));
+            }
             var confirm = sent[0]["execOrders"][0];
             Assert.Equal("o1", (string)sent[0]["id"]);
             Assert.Equal((int)ECommandType.A确认, (int)confirm["commandType"]);

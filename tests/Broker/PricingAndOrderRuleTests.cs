@@ -17,6 +17,7 @@ namespace RALMETEC.Tests.Broker
     {
         private readonly GoodsPricingHandler handler = GoodsPricingHandler.Instance;
         private readonly ClickPriceCacheImpl clicks = ClickPriceCacheImpl.Instance;
+        private readonly SharedState state = new SharedState();
 
         public PricingAndOrderRuleTests()
         {
@@ -25,7 +26,7 @@ namespace RALMETEC.Tests.Broker
 
         public void Dispose()
         {
-            SystemParamHandler.GlobSystemParameter = new SystemParameter();
+            state.Dispose();
         }
 
         /// <summary>A price whose bid quotes (id, price) each have a forward entry of the same id; the server sends every list.</summary>

@@ -1,6 +1,6 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
-using System.IO;
 using System.Linq;
 using Ats.Foundation.Message;
 using RALMETEC.Broker.Plugin.CRM;
@@ -13,8 +13,15 @@ using Xunit;
 namespace RALMETEC.Tests.Broker
 {
     [Collection("bus")]
-    public class SettingsAndCrmTests
+    public class SettingsAndCrmTests : IDisposable
     {
+        private readonly SharedState state = new SharedState();
+
+        public void Dispose()
+        {
+            state.Dispose();
+        }
+
         [Fact]
         public void SystemParameterOfTheUserComesFromItsPushedImage()
         {
@@ -33,7 +40,7 @@ namespace RALMETEC.Tests.Broker
         [Fact]
         public void BrokerSearchLeavesOutTheAuthoriserAndInstLookupTakesAQuotedList()
         {
-            CRMDataHandler.Instance.DatabaseFile = Path.Combine(Path.GetTempPath(), "broker-crm-" + Path.GetRandomFileName() + ".db");
+            CRMDataHandler.Instance.DatabaseFile = state.TempFile(".db");
             CRMDataHandler.Instance.Execute("insert into broker (Idb_key, Account, AccountName, PinYin, Term_ids) values (@p0, @p1, @p2, @p3, @p4)", "b1", "zhangsan", "张三", "zs", "bond");
             CRMDataHandler.Instance.Execute("insert into broker (Idb_key, Account, AccountName, PinYin, Term_ids) values (@p0, @p1, @p2, @p3, @p4)", "b2", "zhangsi", "张四", "zs", "bond");
             CRMDataHandler.Instance.Execute("insert into inst (idbkey, shortnamecn) values (@p0, @p1)", "i1", "甲银行");

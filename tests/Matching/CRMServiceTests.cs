@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using RALMETEC.Common.CRM;
 using RALMETEC.Matching.Plugin.Utils;
@@ -10,12 +9,11 @@ namespace RALMETEC.Tests.Matching
     [Collection("bus")]
     public class CRMServiceTests : IDisposable
     {
-        private readonly string file = Path.Combine(Path.GetTempPath(), "matching-crm-" + Guid.NewGuid().ToString("N") + ".db");
-        private readonly string before = CRMDataHandler.Instance.DatabaseFile;
+        private readonly SharedState state = new SharedState();
 
         public CRMServiceTests()
         {
-            CRMDataHandler.Instance.DatabaseFile = file;
+            CRMDataHandler.Instance.DatabaseFile = state.TempFile(".db");
             Contact("c1", "i1", "工商银行", "张三", "zs", "zhangsan", "q1", "iq1");
             Contact("c2", "i1", "工商银行", "李四", "ls", "lisi", "q2", "iq1");
             Contact("c3", "i2", "招商银行", "王五", "ww", "wangwu", "q3", "iq2");
@@ -24,8 +22,7 @@ namespace RALMETEC.Tests.Matching
 
         public void Dispose()
         {
-            CRMDataHandler.Instance.DatabaseFile = before;
-            File.Delete(file);
+            state.Dispose();
         }
 
         private static void Contact(params object[] v)

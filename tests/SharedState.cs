@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using RALMETEC.Broker.Plugin.Model;
+using RALMETEC.Broker.Plugin.Utils;
+using RALMETEC.Common.CRM;
+using RALMETEC.Frame.Utils;
+using BillConsts = RALMETEC.Bill.Plugin.Utils.Consts;
+
+namespace RALMETEC.Tests
+{
+    /// <summary>
+    /// The settings the plug-ins share and tests change: the CRM file, the bill reservation file,
+    /// the session user, the server host and the broker's system parameter. Made before a test
+    /// changes them and disposed after it, it puts them back and deletes the temp files it handed out.
+    /// </summary>
+    internal sealed class SharedState : IDisposable
+    {
+        private readonly string crmFile = CRMDataHandler.Instance.DatabaseFile;
+        private readonly string xmlPath = BillConsts.Xmlpath;
+        private readonly UserInfo user = LocalEnv.UserInfo;
+        private readonly string host = LocalEnv.ServerInfo.Host;
+        private readonly SystemParameter systemParameter = SystemParamHandler.GlobSystemParameter;
+        private readonly List<string> files = new List<string>();
+
+        /// <summary>A new path in the temp folder, deleted on dispose.</summary>
+        public string TempFile(string extension)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "ralmetec-test-" + Guid.NewGuid().ToString("N") + extension);
+            files.Add(file);
+            return file;
+        }
+
+        public void Dispose()
+        {
+            CRMDataHandler.Instance.DatabaseFile = crmFile;
+            BillConsts.Xmlpath = xmlPath;
+            LocalEnv.UserInfo = user;
+            LocalEnv.ServerInfo.Host = host;
+            SystemParamHandler.GlobSystemParameter = systemParameter;
+            files.ForEach(File.Delete);
+        }
+    }
+}
