@@ -93,7 +93,8 @@ namespace RALMETEC.Tests.Bill
             Assert.Equal(2, banks.GetBanksByNameOrShortName("招行").id);
             Assert.Equal("招商银行股份有限公司", banks.GetHeadBanksById(2).bankfullname);
             Assert.Null(banks.GetHeadBanksById(9));
-            Assert.True(banks.IsContainBank(new List<string> { "工行" }, "工行北京分行"));
+            Assert.True(banks.IsContainBank(new List<string> { "招行", "工行" }, "工行北京分行"));
+            Assert.False(banks.IsContainBank(new List<string> { "招行" }, "工行北京分行"));
         }
     }
 }

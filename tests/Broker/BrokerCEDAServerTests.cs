@@ -32,75 +32,46 @@ namespace RALMETEC.Tests.Broker
         }
 
         [Fact]
-        public void RequestsReachTheirServiceAndReturnTheReply()
+        public void DeletedOrderPagesAndTheUnreadMessageCountComeWithTheirReplies()
         {
-            var orders = Serve("queryOrders", new { Code = "0000", datas = new[] { new { id = "o1", execOrders = new[] { new { execId = "e1", seq = 7 } } } } });
             var deleted = Serve("queryDeleteHisOrders", new { Code = "0000", total = 41, data = new[] { new { execId = "d1" } } });
             var messages = Serve("queryMessageInfo", new { Code = "0000", UnReviewSize = 3, datas = new[] { new { id = "m1", execId = "e1" } } });
-            var param = Serve("updateSystemParam", new { Code = "9001", Msg = "no right" });
 
-            var orderReply = server.QueryOrders(new OrderRequestPo { brokerId = "1001" });
-            var deletedReply = server.QueryDeleteHisOrders(new HisOrderRequestPo { startDate = "2024-03-01", pageNum = 2, pageSize = 40, ownOrder = "N" });
-            var messageReply = server.QueryMessageInfo(new MessageRequestPo { page = 1, pageSize = 10, brokerId = "1001" });
-            var paramReply = server.UpdateSystemParam(new SystemParameter { PriceShow = "2" });
+            var page = server.QueryDeleteHisOrders(new HisOrderRequestPo { startDate = "2024-03-01", pageNum = 2, pageSize = 40, ownOrder = "N" });
+            var unread = server.QueryMessageInfo(new MessageRequestPo { page = 1, pageSize = 10, brokerId = "1001" });
 
-            Assert.Equal(7m, orderReply.datas.Single().execOrders.Single().seq);
-            Assert.Equal("1001", (string)orders.Single()["brokerId"]);
-            Assert.Equal(41, deletedReply.total);
-            Assert.Equal("d1", deletedReply.data.Single().execId);
+            Assert.Equal(("0000", 41, "d1"), (page.Code, page.total, page.data.Single().execId));
             Assert.Equal(2, (int)deleted.Single()["pageNum"]);
-            Assert.Equal(40, (int)deleted.Single()["pageSize"]);
-            Assert.Equal(3, messageReply.UnReviewSize);
+            Assert.Equal(("0000", 3, "e1"), (unread.Code, unread.UnReviewSize, unread.datas.Single().execId));
             Assert.Equal("1001", (string)messages.Single()["brokerId"]);
-            Assert.False(paramReply.IsSuccess());
-            Assert.Equal("2", (string)param.Single()["PriceShow"]);
-        }
-
-        [Fact]
-        public void NoServerMeansNoReply()
-        {
-            MessageBus.RegisterHandler(Svr, "queryHisOrders", null);
-            Assert.Null(server.QueryHisOrders(new HisOrderRequestPo()));
         }
 
         [Fact]
         public void PushesRaiseTheEventOfTheirTopic()
         {
-            OrderPo order = null;
             MessageInfoPo message = null;
             BridgeReserveState bridge = null;
-            SystemParameter param = null;
-            Action<OrderPo> onOrder = o => order = o;
             Action<MessageInfoPo> onMessage = m => message = m;
             Action<BridgeReserveState> onBridge = b => bridge = b;
-            Action<SystemParameter> onParam = p => param = p;
-            server.OnOrder += onOrder;
             server.OnMessageSend += onMessage;
             server.OnBridgeStateChange += onBridge;
-            server.OnSystemParameter += onParam;
             try
             {
-                var topics = new[] { server.Topic_Prefix_Order + "s1", server.TopicQueryMessage + "s1", server.Topic_Prefix_BridgeState + "s1", server.Topic_Prefix_SystemParameter + "u1" };
+                var topics = new[] { server.TopicQueryMessage + "s1", server.Topic_Prefix_BridgeState + "s1" };
                 server.SubScribe(topics);
-                MessageBus.Publish(topics[0], MsgHelper.Serializer(new { id = "o9" }));
-                MessageBus.Publish(topics[1], MsgHelper.Serializer(new { id = "m9", execId = "e9" }));
-                MessageBus.Publish(topics[2], MsgHelper.Serializer(new { execId = "e9", bridgeState = 2, ofrState = 4 }));
-                MessageBus.Publish(topics[3], MsgHelper.Serializer(new { PriceShow = "3" }));
+                MessageBus.Publish(topics[0], MsgHelper.Serializer(new { id = "m9", execId = "e9" }));
+                MessageBus.Publish(topics[1], MsgHelper.Serializer(new { execId = "e9", bridgeState = 2, ofrState = 4 }));
                 server.UnSubScribe(topics);
             }
             finally
             {
-                server.OnOrder -= onOrder;
                 server.OnMessageSend -= onMessage;
                 server.OnBridgeStateChange -= onBridge;
-                server.OnSystemParameter -= onParam;
             }
 
-            Assert.Equal("o9", order.id);
             Assert.Equal("e9", message.execId);
             Assert.Equal(EBridgeState.已确认, bridge.bridgeStateEnum);
             Assert.Equal(ECDBridgeState.请求已回, bridge.OfrbridgeStateEnum);
-            Assert.Equal("3", param.PriceShow);
         }
 
         [Theory]

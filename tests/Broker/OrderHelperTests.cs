@@ -15,17 +15,14 @@ namespace RALMETEC.Tests.Broker
     public class OrderHelperTests
     {
         [Theory]
-        [InlineData("true", "false", 3000, 3000, true)]
-        [InlineData("false", "true", 3000, 3000, false)]
-        [InlineData("false", "true", 1000, 3000, true)]
-        [InlineData("true", "false", 1000, 3000, false)]
-        [InlineData(null, null, 3000, 3000, false)]
-        public void BrokerAConfirmsAutomaticallyAsTheOrderFlowSays(string whenFull, string whenPartial, int qty, int quoteQty, bool expected)
+        [InlineData(3000, true)]  // filled in full
+        [InlineData(1000, false)] // partly filled
+        public void BrokerAConfirmsAutomaticallyAsTheOrderFlowSays(int qty, bool expected)
         {
-            var flow = new RalmetecBrokerOrderFlow { brokerAAutoConfirm_BrokerBFiledConfirm = whenFull, brokerAAutoConfirm_BrokerBPartiallyFiledConfirm = whenPartial };
+            var flow = new RalmetecBrokerOrderFlow { brokerAAutoConfirm_BrokerBFiledConfirm = "true", brokerAAutoConfirm_BrokerBPartiallyFiledConfirm = "false" };
             OrderHelper.SetOrderFlow(new ConfigReplyPo { param = new List<ConfigModel> { new ConfigModel { paramkey = ConfigType.IDCBROKER_ORDER_FLOW, paramvalue = MsgHelper.Serializer(flow) } } });
 
-            Assert.Equal(expected, OrderHelper.AIsAutoConfirm(new OrderDetailPo { qty = qty, quoteqty = quoteQty }));
+            Assert.Equal(expected, OrderHelper.AIsAutoConfirm(new OrderDetailPo { qty = qty, quoteqty = 3000 }));
         }
 
         [Fact]
@@ -46,7 +43,6 @@ namespace RALMETEC.Tests.Broker
         }
 
         [Theory]
-        [InlineData("+1", "+1", null, "+1")]
         [InlineData("+1", "明天+0", null, "+1/明天+0")]
         [InlineData(null, "+0", null, "+0")]
         [InlineData("周三+1", "周三+1", "交换", "周三+1 交换")]

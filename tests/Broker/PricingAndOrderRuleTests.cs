@@ -82,20 +82,22 @@ namespace RALMETEC.Tests.Broker
         public void ANewPriceOrSettlementMakesAQuoteClickableAgain()
         {
             string code = "P" + Guid.NewGuid().ToString("N");
-            foreach (string id in new[] { "q1", "q1F", "q2", "gone" })
+            foreach (string id in new[] { "q1", "q1F", "q2", "q3", "gone" })
             {
                 clicks.AddOrUpdateStatus(code, id, true);
             }
-            FirstPrice(Price(code, ("q1", 100m), ("q2", 101m)));
+            FirstPrice(Price(code, ("q1", 100m), ("q2", 101m), ("q3", 102m)));
 
-            Push(Price(code, ("q1", 100.5m), ("q2", 101m)));
+            GoodsPricePo next = Price(code, ("q1", 100.5m), ("q2", 101m), ("q3", 102m));
+            next.bid[1].SettlementDisplay = "+0";
+            Push(next);
             GoodsPricePo price = handler.GetNewPrice(code);
 
-            Assert.Equal(new[] { false, true }, price.bid.Select(q => q.isCheck));
-            Assert.Equal(new[] { false, true }, price.bidFwd.Select(q => q.isCheck));
+            Assert.Equal(new[] { false, false, true }, price.bid.Select(q => q.isCheck));
+            Assert.Equal(new[] { false, false, true }, price.bidFwd.Select(q => q.isCheck));
             Assert.All(price.bidFwd, q => Assert.Equal(code, q.goodCode));
             Assert.False(clicks.GetStatusById(code, "q1F"));
-            Assert.True(clicks.GetStatusById(code, "q2"));
+            Assert.True(clicks.GetStatusById(code, "q3"));
             Assert.False(clicks.GetStatusById(code, "gone"));
         }
 

@@ -23,11 +23,19 @@ namespace RALMETEC.Tests.Broker
         }
 
         [Fact]
-        public void SystemParameterOfTheUserComesFromItsPushedImage()
+        public void SystemParameterOfTheUserComesFromItsPushAndChangesGoToTheServer()
         {
             LocalEnv.UserInfo = new UserInfo { UserId = "1001", SessionID = "s1" };
+            string topic = BrokerCEDAServer.Instance.Topic_Prefix_SystemParameter + "1001";
             var sp = new SystemParameter { PriceShow = "3", ClientAppSettings = new Dictionary<string, string> { { Constant.WithResidualQuantity, "true" }, { Constant.WithShortNameLGB, "false" } } };
-            MessageBus.Publish(BrokerCEDAServer.Instance.Topic_Prefix_SystemParameter + "1001", sp);
+            MessageBus.Publish(topic, sp);
+            // The server merges the change into the user's parameter and pushes it.
+            MessageBus.RegisterHandler("BrokerSvr", "updateSystemParam", r =>
+            {
+                sp.PriceShow = MsgHelper.Deserialize<SystemParameter>(r).PriceShow;
+                MessageBus.Publish(topic, sp);
+                return "{\"Code\":\"0000\"}";
+            });
 
             SystemParamHandler.Instance.Load();
 
@@ -35,6 +43,8 @@ namespace RALMETEC.Tests.Broker
             Assert.False(SystemParamHandler.AppSettingIsTrue(Constant.WithShortNameLGB));
             Assert.False(SystemParamHandler.AppSettingIsTrue("unknown"));
             Assert.True(SystemParamHandler.IsManualMode());
+            SystemParamHandler.Instance.UpdateSystemParameter(new SystemParameter { PriceShow = "1" });
+            Assert.False(SystemParamHandler.IsManualMode());
         }
 
         [Fact]
