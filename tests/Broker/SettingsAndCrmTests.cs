@@ -1,6 +1,6 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
-using System.IO;
 using System.Linq;
 using Ats.Foundation.Message;
 using RALMETEC.Broker.Plugin.CRM;
@@ -13,14 +13,29 @@ using Xunit;
 namespace RALMETEC.Tests.Broker
 {
     [Collection("bus")]
-    public class SettingsAndCrmTests
+    public class SettingsAndCrmTests : IDisposable
     {
+        private readonly SharedState state = new SharedState();
+
+        public void Dispose()
+        {
+            state.Dispose();
+        }
+
         [Fact]
-        public void SystemParameterOfTheUserComesFromItsPushedImage()
+        public void SystemParameterOfTheUserComesFromItsPushAndChangesGoToTheServer()
         {
             LocalEnv.UserInfo = new UserInfo { UserId = "1001", SessionID = "s1" };
+            string topic = BrokerCEDAServer.Instance.Topic_Prefix_SystemParameter + "1001";
             var sp = new SystemParameter { PriceShow = "3", ClientAppSettings = new Dictionary<string, string> { { Constant.WithResidualQuantity, "true" }, { Constant.WithShortNameLGB, "false" } } };
-            MessageBus.Publish(BrokerCEDAServer.Instance.Topic_Prefix_SystemParameter + "1001", sp);
+            MessageBus.Publish(topic, sp);
+            // The server merges the change into the user's parameter and pushes it.
+            MessageBus.RegisterHandler("BrokerSvr", "updateSystemParam", r =>
+            {
+                sp.PriceShow = MsgHelper.Deserialize<SystemParameter>(r).PriceShow;
+                MessageBus.Publish(topic, sp);
+                return "{\"Code\":\"0000\"}";
+            });
 
             SystemParamHandler.Instance.Load();
 
@@ -28,12 +43,14 @@ namespace RALMETEC.Tests.Broker
             Assert.False(SystemParamHandler.AppSettingIsTrue(Constant.WithShortNameLGB));
             Assert.False(SystemParamHandler.AppSettingIsTrue("unknown"));
             Assert.True(SystemParamHandler.IsManualMode());
+            SystemParamHandler.Instance.UpdateSystemParameter(new SystemParameter { PriceShow = "1" });
+            Assert.False(SystemParamHandler.IsManualMode());
         }
 
         [Fact]
         public void BrokerSearchLeavesOutTheAuthoriserAndInstLookupTakesAQuotedList()
         {
-            CRMDataHandler.Instance.DatabaseFile = Path.Combine(Path.GetTempPath(), "broker-crm-" + Path.GetRandomFileName() + ".db");
+            CRMDataHandler.Instance.DatabaseFile = state.TempFile(".db");
             CRMDataHandler.Instance.Execute("insert into broker (Idb_key, Account, AccountName, PinYin, Term_ids) values (@p0, @p1, @p2, @p3, @p4)", "b1", "zhangsan", "张三", "zs", "bond");
             CRMDataHandler.Instance.Execute("insert into broker (Idb_key, Account, AccountName, PinYin, Term_ids) values (@p0, @p1, @p2, @p3, @p4)", "b2", "zhangsi", "张四", "zs", "bond");
             CRMDataHandler.Instance.Execute("insert into inst (idbkey, shortnamecn) values (@p0, @p1)", "i1", "甲银行");
