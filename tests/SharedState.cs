@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using RALMETEC.Broker.Plugin.Model;
 using RALMETEC.Broker.Plugin.Utils;
 using RALMETEC.Common.CRM;
@@ -39,6 +40,38 @@ namespace RALMETEC.Tests
             LocalEnv.ServerInfo.Host = host;
             SystemParamHandler.GlobSystemParameter = systemParameter;
             files.ForEach(File.Delete);
+        }
+    }
+
+    /// <summary>
+    /// The broker's order loop on a thread of its own for one test. The loop runs for the life of the
+    /// program; interrupting its wait is the only way it ends, which dispose does.
+    /// </summary>
+    internal sealed class OrderLoop : IDisposable
+    {
+        private readonly Thread loop = new Thread(() =>
+        {
+            try
+            {
+                OrderHelper.HandleOrder();
+            }
+            catch (ThreadInterruptedException)
+            {
+            }
+        });
+
+        public OrderLoop()
+        {
+            loop.Start();
+        }
+
+        public void Dispose()
+        {
+            do
+            {
+                loop.Interrupt();
+            }
+            while (!loop.Join(100));
         }
     }
 }

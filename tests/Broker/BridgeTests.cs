@@ -1,7 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
 using Ats.Foundation.Message;
 using Newtonsoft.Json.Linq;
 using RALMETEC.Broker.Plugin.Model;
@@ -14,13 +14,19 @@ using Xunit;
 namespace RALMETEC.Tests.Broker
 {
     [Collection("bus")]
-    public class BridgeTests
+    public class BridgeTests : IDisposable
     {
         private const string Svr = "BrokerSvr";
+        private readonly SharedState state = new SharedState();
 
         public BridgeTests()
         {
             LocalEnv.UserInfo = new UserInfo { UserId = "1001", FullName = "经纪人甲", SessionID = "s1" };
+        }
+
+        public void Dispose()
+        {
+            state.Dispose();
         }
 
         private static UserBridge Bridge(string id, string inst, string trader)
@@ -93,12 +99,13 @@ namespace RALMETEC.Tests.Broker
             var sent = new List<JToken>();
             var one = new CountdownEvent(1);
             MessageBus.RegisterHandler(Svr, "updateExecOrder", r => { sent.Add(JToken.Parse(r)); one.Signal(); return "{\"Code\":\"0000\"}"; });
-            Task.Factory.StartNew(OrderHelper.HandleOrder, TaskCreationOptions.LongRunning);
+            using (new OrderLoop())
+            {
+                Assert.Null(BridgeHelper.SendBridge("8", Bridge("b1", "i1", "t1"), ECommandType.添加桥));
+                Assert.Equal("e1", BridgeHelper.SendBridge(" 7", Bridge("b1", "i1", "t1"), ECommandType.添加桥).execId);
 
-            Assert.Null(BridgeHelper.SendBridge("8", Bridge("b1", "i1", "t1"), ECommandType.添加桥));
-            Assert.Equal("e1", BridgeHelper.SendBridge(" 7", Bridge("b1", "i1", "t1"), ECommandType.添加桥).execId);
-
-            Assert.True(one.Wait(5000));
+                Assert.True(one.Wait(5000));
+            }
             var exec = sent.Single()["execOrders"][0];
             Assert.Equal("o1", (string)sent[0]["id"]);
             Assert.Equal((int)ECommandType.添加桥, (int)exec["commandType"]);

@@ -77,31 +77,11 @@ namespace RALMETEC.Tests.Broker
             var twoSent = new CountdownEvent(2);
             MessageBus.RegisterHandler("BrokerSvr", "updateExecOrder", r => { sent.Add(JToken.Parse(r)); twoSent.Signal(); return "{\"Code\":\"0000\"}"; });
             MessageBus.RegisterHandler("BrokerSvr", "updateExecOrders", r => { sent.Add(JToken.Parse(r)); twoSent.Signal(); return "{\"Code\":\"0000\"}"; });
-            // The loop runs for the life of the program; interrupting its wait is the only way it ends.
-            var loop = new Thread(() =>
-            {
-                try
-                {
-                    OrderHelper.HandleOrder();
-                }
-                catch (ThreadInterruptedException)
-                {
-                }
-            });
-            loop.Start();
-            try
+            using (new OrderLoop())
             {
                 RecordDetailDomain.sendOrder(new OrderDetailPo { orderId = "o1", execId = "e1" }, "G");
                 OrderHelper.ChangeOrderEx(new List<RALMETEC.Broker.Plugin.Model.OperationRecord.UpdateOrderRequestPo> { OrderHelper.GetUpdateOrderPoNew("t9", ECommandType.修改TraderA, "o2", "e2") });
                 Assert.True(twoSent.Wait(5000));
-            }
-            finally
-            {
-                do
-                {
-                    loop.Interrupt();
-                }
-                while (!loop.Join(100));
             }
             var confirm = sent[0]["execOrders"][0];
             Assert.Equal("o1", (string)sent[0]["id"]);

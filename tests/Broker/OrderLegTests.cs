@@ -1,7 +1,7 @@
+using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
 using Ats.Foundation.Message;
 using Newtonsoft.Json.Linq;
 using RALMETEC.Broker.Plugin.Model;
@@ -13,16 +13,18 @@ namespace RALMETEC.Tests.Broker
 {
     /// <summary>What an order leg sends: its settlement change and its confirm, through the order loop.</summary>
     [Collection("bus")]
-    public class OrderLegTests
+    public class OrderLegTests : IDisposable
     {
-        static OrderLegTests()
-        {
-            Task.Factory.StartNew(OrderHelper.HandleOrder, TaskCreationOptions.LongRunning);
-        }
+        private readonly SharedState state = new SharedState();
 
         public OrderLegTests()
         {
             LocalEnv.UserInfo = new UserInfo { UserId = "1001", SessionID = "s1" };
+        }
+
+        public void Dispose()
+        {
+            state.Dispose();
         }
 
         /// <summary>Plays the server's updateExecOrder: returns the one request that send makes.</summary>
@@ -30,9 +32,12 @@ namespace RALMETEC.Tests.Broker
         {
             var sent = new BlockingCollection<JToken>();
             MessageBus.RegisterHandler("BrokerSvr", "updateExecOrder", r => { sent.Add(JToken.Parse(r)); return "{\"Code\":\"0000\"}"; });
-            send();
-            Assert.True(sent.TryTake(out var request, 5000));
-            return request;
+            using (new OrderLoop())
+            {
+                send();
+                Assert.True(sent.TryTake(out var request, 5000));
+                return request;
+            }
         }
 
         [Fact]

@@ -18,6 +18,7 @@ namespace RALMETEC.Tests.Broker
         [Fact]
         public void ReadingAMessageBringsTheHostsCountDown()
         {
+            using var state = new SharedState();
             LocalEnv.UserInfo = new UserInfo { UserId = "1001", SessionID = "s1" };
             int unread = 3;
             var marked = new List<JToken>();
