@@ -12,7 +12,6 @@ using System.Windows.Controls;
 using RALMETEC.Bill.Plugin.Utils;
 using RALMETEC.Common.Model.CRM;
 using RALMETEC.Common.Extend;
-using RALMETEC.Bill.Plugin.Message;
 using RALMETEC.Bill.Plugin.Enum;
 using RALMETEC.Bill.Plugin.CRM;
 using RALMETEC.Common;

@@ -1,4 +1,3 @@
-using RALMETEC.Bill.Plugin.Common;
 using RALMETEC.Bill.Plugin.Model;
 using System;
 using System.Windows;
