@@ -34,6 +34,7 @@ namespace RALMETEC.Frame.UI
     public class MessageBoxGUI : Window
     {
         private readonly TextBlock tbMsg = new TextBlock { TextWrapping = TextWrapping.Wrap, Margin = new Thickness(10) };
+        private bool isDialog;
 
         /// <summary>Handed to OnOk when the user confirms.</summary>
         public object Data { get; set; }
@@ -50,7 +51,7 @@ namespace RALMETEC.Frame.UI
             var ok = new Button { Content = "确定", Width = 80, Margin = new Thickness(10) };
             ok.Click += (s, e) =>
             {
-                if (System.Windows.Interop.ComponentDispatcher.IsThreadModal)
+                if (isDialog)
                 {
                     DialogResult = true;
                 }
@@ -68,6 +69,13 @@ namespace RALMETEC.Frame.UI
             panel.Children.Add(tbMsg);
             panel.Children.Add(buttons);
             Content = panel;
+        }
+
+        /// <summary>Opens the box modally; OK then sets its DialogResult.</summary>
+        public new bool? ShowDialog()
+        {
+            isDialog = true;
+            return base.ShowDialog();
         }
 
         public void setWarnMsg(string msg)

@@ -99,6 +99,11 @@ namespace LinqToExcel
             {
                 return cell.BooleanCellValue;
             }
+            if (type == CellType.String)
+            {
+                // A formula's text result, as the sheet shows it.
+                return cell.StringCellValue;
+            }
             return formatter.FormatCellValue(cell);
         }
     }

@@ -763,6 +763,7 @@ namespace RALMETEC.Bill.Plugin.BillQuoteAudit
         private void ReshInputUI(QuotationAuditModel quotationAuditModel)
         {
             this.Icon = LocalEnv.ServerInfo.AppImage;
+            _quotationAuditModel = (QuotationAuditModel)quotationAuditModel.Clone();
             InitData(quotationAuditModel);
         }
 

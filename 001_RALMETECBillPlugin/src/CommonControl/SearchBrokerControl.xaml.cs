@@ -109,9 +109,6 @@ namespace RALMETEC.Bill.Plugin.CommonControl
             // tbBroker.Text above neither runs a second search nor raises TextValueChanged.
             tbBroker.TextChanged += tbBroker_TextChanged;
         }
-        /// <summary>
-        /// No handler for this method is attached in the markup or constructor shown.
-        /// </summary>
         private void SearchBrokerControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             tbBroker.Text = this.DataContext == null ? "" : this.DataContext.ToString();

@@ -17,12 +17,8 @@ namespace RALMETEC.Bill.Plugin.CommonControl
             get { return (string)GetValue(DataProperty); }
             set { this.SetValue(DataProperty, value); }
         }
-        /// <summary>
-        /// The default given here is null while the type is bool; the wrapper's cast to bool needs
-        /// a value set first.
-        /// </summary>
         public static readonly DependencyProperty ValidationResultDataProperty =
-       DependencyProperty.Register("ValidationResult", typeof(bool), typeof(ValidationTextBox), new FrameworkPropertyMetadata(null, null));
+       DependencyProperty.Register("ValidationResult", typeof(bool), typeof(ValidationTextBox), new FrameworkPropertyMetadata(false, null));
         public bool ValidationResult
         {
             get { return (bool)GetValue(ValidationResultDataProperty); }

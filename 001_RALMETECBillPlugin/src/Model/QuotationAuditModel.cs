@@ -117,6 +117,12 @@ namespace RALMETEC.Bill.Plugin.Model
             }
         }
 
+        /// <summary>The broker's name, which the review grid's broker box shows for its row.</summary>
+        public override string ToString()
+        {
+            return BrokernameDisPlay;
+        }
+
         public string Texttopic
         {
             set

@@ -880,13 +880,13 @@ namespace RALMETEC.Bill.Plugin.Utils
 
         /// <summary>
         /// Worksheet cells are 1-based. Rows are scanned from the given row until some cell matches
-        /// a configured header. The return value is the row after the header row, where data
-        /// starts.
+        /// a configured header, or up to the sheet's last row. The return value is the row after
+        /// the header row, where data starts.
         /// </summary>
         private int getColumnName(ExcelWorksheet worksheet, DataTable dt, int cols, Dictionary<int, string> col_NameDic, int row)
         {
             int columnfirstrow = row;
-            while (col_NameDic.Count == 0)
+            while (col_NameDic.Count == 0 && columnfirstrow <= worksheet.Dimension.End.Row)
             {
                 ExcelImportSettingPo po = BillOfferHandler.Instance.excelPo;
                 for (int j = 1; j < cols + 1; j++)

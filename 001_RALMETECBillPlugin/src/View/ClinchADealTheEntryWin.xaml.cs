@@ -62,6 +62,16 @@ namespace RALMETEC.Bill.Plugin.View
         /// </summary>
         private bool TextChangeFlag = false;
         private bool IsDoubleClick = false;
+        private bool isDialog = false;
+
+        /// <summary>
+        /// Opens the window modally and notes it, so that a deal sent sets the DialogResult.
+        /// </summary>
+        public new bool? ShowDialog()
+        {
+            isDialog = true;
+            return base.ShowDialog();
+        }
         /// <summary>
         /// 构造方法
         /// </summary>
@@ -975,7 +985,7 @@ namespace RALMETEC.Bill.Plugin.View
                 {
                     // DialogResult is set only when the window was opened modally; setting it on a
                     // window shown with Show would throw.
-                    if (this.DialogResult.HasValue)
+                    if (isDialog)
                     {
                         this.DialogResult = true;
                     }

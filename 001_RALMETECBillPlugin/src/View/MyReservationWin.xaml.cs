@@ -507,7 +507,7 @@ namespace RALMETEC.Bill.Plugin.View
                                     {
                                         offerids.Add(item.Id);
                                     }
-                                    if (!billids.Contains(detail.Id))
+                                    if (!billids.Contains(detail.Billid))
                                     {
                                         billids.Add(detail.Billid);
                                     }

@@ -575,7 +575,7 @@ namespace RALMETEC.Bill.Plugin.View
                     json = json + "\"" + a.ToString() + "\",";
                 }
 
-                json = json.Remove(json.Length - 1, 1) + "]";
+                json = json.TrimEnd(',') + "]";
 
                 jsarr["Billid"] = json.ToString();
 
@@ -588,7 +588,7 @@ namespace RALMETEC.Bill.Plugin.View
                     json1 = json1 + "\"" + a.ToString() + "\",";
                 }
 
-                json1 = json1.Remove(json1.Length - 1, 1) + "]";
+                json1 = json1.TrimEnd(',') + "]";
 
                 jsarr["Issuedate"] = json1.ToString();
 
@@ -601,7 +601,7 @@ namespace RALMETEC.Bill.Plugin.View
                     json2 = json2 + "\"" + a.ToString() + "\",";
                 }
 
-                json2 = json2.Remove(json2.Length - 1, 1) + "]";
+                json2 = json2.TrimEnd(',') + "]";
 
                 jsarr["Maturitydate"] = json2.ToString();
 
@@ -614,7 +614,7 @@ namespace RALMETEC.Bill.Plugin.View
                     json3 = json3 + "\"" + a.ToString() + "\",";
                 }
 
-                json3 = json3.Remove(json3.Length - 1, 1) + "]";
+                json3 = json3.TrimEnd(',') + "]";
 
                 jsarr["Acceptbank"] = json3.ToString();
 
@@ -625,7 +625,7 @@ namespace RALMETEC.Bill.Plugin.View
                     json4 = json4 + "\"" + a.ToString() + "\",";
                 }
 
-                json4 = json4.Remove(json4.Length - 1, 1) + "]";
+                json4 = json4.TrimEnd(',') + "]";
 
                 jsarr["Acceptbanknum"] = json4.ToString();
 
@@ -637,7 +637,7 @@ namespace RALMETEC.Bill.Plugin.View
                     json5 = json5 + "\"" + a.ToString() + "\",";
                 }
 
-                json5 = json5.Remove(json5.Length - 1, 1) + "]";
+                json5 = json5.TrimEnd(',') + "]";
 
                 jsarr["Directbank"] = json5.ToString();
 
@@ -648,7 +648,7 @@ namespace RALMETEC.Bill.Plugin.View
                     json6 = json6 + "\"" + a.ToString() + "\",";
                 }
 
-                json6 = json6.Remove(json6.Length - 1, 1) + "]";
+                json6 = json6.TrimEnd(',') + "]";
 
                 jsarr["Directbanknum"] = json6.ToString();
 
@@ -659,7 +659,7 @@ namespace RALMETEC.Bill.Plugin.View
                     json7 = json7 + "\"" + a.ToString() + "\",";
                 }
 
-                json7 = json7.Remove(json7.Length - 1, 1) + "]";
+                json7 = json7.TrimEnd(',') + "]";
 
                 jsarr["Drawee"] = json7.ToString();
 
@@ -671,7 +671,7 @@ namespace RALMETEC.Bill.Plugin.View
                     json8 = json8 + "\"" + a.ToString() + "\",";
                 }
 
-                json8 = json8.Remove(json8.Length - 1, 1) + "]";
+                json8 = json8.TrimEnd(',') + "]";
 
                 jsarr["Draweeinstid"] = json8.ToString();
 
@@ -683,7 +683,7 @@ namespace RALMETEC.Bill.Plugin.View
                     json9 = json9 + "\"" + a.ToString() + "\",";
                 }
 
-                json9 = json9.Remove(json9.Length - 1, 1) + "]";
+                json9 = json9.TrimEnd(',') + "]";
 
                 jsarr["Qty"] = json9.ToString();
 
@@ -695,7 +695,7 @@ namespace RALMETEC.Bill.Plugin.View
                     json10 = json10 + "\"" + a.ToString() + "\",";
                 }
 
-                json10 = json10.Remove(json10.Length - 1, 1) + "]";
+                json10 = json10.TrimEnd(',') + "]";
 
                 jsarr["Payee"] = json10.ToString();
 
@@ -708,7 +708,7 @@ namespace RALMETEC.Bill.Plugin.View
                     json11 = json11 + "\"" + a.ToString() + "\",";
                 }
 
-                json11 = json11.Remove(json11.Length - 1, 1) + "]";
+                json11 = json11.TrimEnd(',') + "]";
 
                 jsarr["Payeeinstid"] = json11.ToString();
 
@@ -720,7 +720,7 @@ namespace RALMETEC.Bill.Plugin.View
                     json12 = json12 + "\"" + a.ToString() + "\",";
                 }
 
-                json12 = json12.Remove(json12.Length - 1, 1);
+                json12 = json12.TrimEnd(',');
                 json12 = json12 + "]";
 
                 jsarr["Adjust"] = json12.ToString();
