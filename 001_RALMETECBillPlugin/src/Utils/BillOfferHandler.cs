@@ -11,6 +11,7 @@ using RALMETEC.Bill.Plugin.Enum;
 using Newtonsoft.Json;
 using RALMETEC.Bill.Plugin.Model.DcsModel;
 using System.Xml;
+using System.Xml.Linq;
 using RALMETEC.Bill.Plugin.CRM;
 using Newtonsoft.Json.Linq;
 using RALMETEC.Common.CRM;
@@ -1619,6 +1620,60 @@ namespace RALMETEC.Bill.Plugin.Utils
                     }
                 }
                 // Saved once after all groups are processed.
+                doc.Save(xmlPf);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error(ex);
+            }
+        }
+
+        /// <summary>
+        /// Reserves the ticked bills (IsToExport) of the offers for the bid: they go into the XML
+        /// file at Consts.Xmlpath in the layout that MyReservationWin reads and DelReservation
+        /// edits, that is one group node per bid with its BidId first, then a
+        /// RalmetecBrokerBillOffer node per offer and an OfferDetails node per bill. A bill already
+        /// reserved is kept once. Any failure is logged.
+        /// </summary>
+        public void AddReservation(string bidId, IEnumerable<RalmetecBrokerBillOffer> offers)
+        {
+            try
+            {
+                string xmlPf = Path.Combine(Consts.Xmlpath);
+                XDocument doc = File.Exists(xmlPf) ? XDocument.Load(xmlPf) : new XDocument(new XElement("Reservations"));
+                XElement bid = doc.Root.Elements().FirstOrDefault(x => (string)x.Element("BidId") == bidId);
+                if (bid == null)
+                {
+                    bid = new XElement("Bid", new XElement("BidId", bidId));
+                    doc.Root.Add(bid);
+                }
+                foreach (RalmetecBrokerBillOffer offer in offers.Where(o => o.OfferDetails != null))
+                {
+                    XElement node = bid.Elements("RalmetecBrokerBillOffer").FirstOrDefault(x => (string)x.Element("Id") == offer.Id);
+                    foreach (RalmetecBrokerBillOfferdetail detail in offer.OfferDetails.Where(x => x.IsToExport))
+                    {
+                        if (node == null)
+                        {
+                            node = new XElement("RalmetecBrokerBillOffer", new XElement("Id", offer.Id), new XElement("Acceptbank", offer.Acceptbank),
+                                new XElement("Directbank", offer.Directbank), new XElement("Maturitydate", offer.Maturitydate), new XElement("QtyUnit", offer.QtyUnit),
+                                new XElement("PriceNum", offer.PriceNum), new XElement("Brokername", offer.Brokername), new XElement("Bankcode", offer.Bankcode),
+                                new XElement("Remark", offer.Remark));
+                            bid.Add(node);
+                        }
+                        if (!node.Elements("OfferDetails").Any(x => (string)x.Element("Billid") == detail.Billid))
+                        {
+                            node.Add(new XElement("OfferDetails", new XElement("Billid", detail.Billid), new XElement("Issuedate", detail.Issuedate),
+                                new XElement("Maturitydate", detail.Maturitydate), new XElement("QtyNum", detail.QtyNum), new XElement("Drawee", detail.Drawee),
+                                new XElement("Acceptbank", detail.Acceptbank), new XElement("Directbank", detail.Directbank), new XElement("Adjust", detail.Adjust),
+                                new XElement("Acceptbanknum", detail.Acceptbanknum), new XElement("Directbanknum", detail.Directbanknum)));
+                        }
+                    }
+                }
+                if (!bid.Elements("RalmetecBrokerBillOffer").Any())
+                {
+                    bid.Remove();
+                }
+                Directory.CreateDirectory(Path.GetDirectoryName(xmlPf));
                 doc.Save(xmlPf);
             }
             catch (Exception ex)

@@ -79,6 +79,8 @@ namespace RALMETEC.Bill.Plugin.View
         /// <param name="e"></param>
         private void btReservation_Click(object sender, RoutedEventArgs e)
         {
+            // The bills ticked on this offer are reserved for it before the reservations show.
+            BillOfferHandler.Instance.AddReservation(this.brokerBillOffer.Id, new[] { this.brokerBillOffer });
             MyReservationWin myReservationWin = new MyReservationWin(this.brokerBillOffer);
             // ShowDialog blocks this window until the reservation dialog closes.
             myReservationWin.ShowDialog();

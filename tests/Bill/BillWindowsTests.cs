@@ -1,0 +1,119 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+using OfficeOpenXml;
+using RALMETEC.Bill.Plugin.Model;
+using RALMETEC.Bill.Plugin.Utils;
+using Xunit;
+
+namespace RALMETEC.Tests.Bill
+{
+    /// <summary>
+    /// What the quote entry, inquiry and settings windows do outside WPF: the bill-list import,
+    /// the reservation file, the WeChat ids.
+    /// </summary>
+    [Collection("bus")]
+    public class BillWindowsTests
+    {
+        public BillWindowsTests()
+        {
+            BillTestEnv.Join();
+            BillTestEnv.Push(BillCEDASvr.Instance.Topic_SystemParas, new BillSystemParameter
+            {
+                excelImportSetting = "{\"Billid\":[\"票据号码\"],\"Qty\":[\"票面金额\"]}"
+            });
+        }
+
+        private static string TempFile(string extension)
+        {
+            return Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + extension);
+        }
+
+        [Fact]
+        public void ReservedBillsAreWrittenAndLeaveTheFileOnceDealt()
+        {
+            Consts.Xmlpath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "filereservation.config");
+            var offer = new RalmetecBrokerBillOffer
+            {
+                Id = "V1", Side = "2", Status = "0", Detailsflag = "1", Qty = "1", Unit = "亿", Price = "1.8", PriceNum = "1.80", Maturitydate = "2025-05-20",
+                OfferDetails = new ObservableCollection<RalmetecBrokerBillOfferdetail>(new[] { "B1", "B2", "B3" }.Select(b =>
+                    new RalmetecBrokerBillOfferdetail { Id = "V1" + b, Offerid = "V1", Billid = b, Qty = "100", Status = "0", QtyNum = 100, IsToExport = b != "B3" }))
+            };
+
+            BillOfferHandler.Instance.AddReservation("V1", new[] { offer });
+            BillOfferHandler.Instance.AddReservation("V1", new[] { offer });
+            offer.OfferDetails[0].Status = "1";
+            BillTestEnv.Push(BillCEDASvr.Instance.Topic_Offer, offer);
+
+            XElement bid = XDocument.Load(Consts.Xmlpath).Root.Elements().Single();
+            Assert.Equal("BidId", ((XElement)bid.FirstNode).Name.LocalName);
+            XElement reserved = bid.Element("RalmetecBrokerBillOffer");
+            Assert.Equal(("V1", "1.80"), (reserved.Element("Id").Value, reserved.Element("PriceNum").Value));
+            Assert.Equal(new[] { "B2" }, reserved.Elements("OfferDetails").Select(d => d.Element("Billid").Value));
+            Assert.Equal("100", reserved.Element("OfferDetails").Element("QtyNum").Value);
+        }
+
+        [Fact]
+        public void XlsxWithoutKnownHeadersEndsWithoutBillColumns()
+        {
+            string file = TempFile(".xlsx");
+            using (var package = new ExcelPackage())
+            {
+                ExcelWorksheet ws = package.Workbook.Worksheets.Add("票据");
+                ws.Cells[1, 1].Value = "编号";
+                ws.Cells[2, 1].Value = "110000000001";
+                File.WriteAllBytes(file, package.GetAsByteArray());
+            }
+
+            Task<DataTable> import = Task.Run(() => new ExcelHelper().ReadExcelToDataTable(file, null, out int flag));
+
+            Assert.True(import.Wait(TimeSpan.FromSeconds(30)));
+            Assert.False(import.Result.Columns.Contains("Billid"));
+        }
+
+        [Fact]
+        public void XlsImportReadsWhatAFormulaCellShows()
+        {
+            string file = TempFile(".xls");
+            var workbook = new HSSFWorkbook();
+            ISheet ws = workbook.CreateSheet("票据");
+            IRow header = ws.CreateRow(0);
+            header.CreateCell(0).SetCellValue("票据号码");
+            header.CreateCell(1).SetCellValue("票面金额");
+            IRow row = ws.CreateRow(1);
+            row.CreateCell(0).SetCellFormula("\"1100\"&\"00000001\"");
+            row.CreateCell(1).SetCellValue(100);
+            HSSFFormulaEvaluator.EvaluateAllFormulaCells(workbook);
+            using (var fs = File.Create(file))
+            {
+                workbook.Write(fs);
+            }
+
+            DataTable dt = new ExcelHelper().ReadExcelByLinqToExcel(file, null);
+
+            Assert.Equal("110000000001", Assert.Single(dt.Rows.Cast<DataRow>())["Billid"]);
+        }
+
+        [Fact]
+        public void WechatIdsAreReadApartAndSavedTogether()
+        {
+            BillTestEnv.Reply<object>("queryWechatnum", req => new WechatnumReply { Code = "0000", Data = new WechatnumBase { wechatnum = "wx1,,wx2" } });
+            string saved = null;
+            BillTestEnv.Reply<WechatnumReplyPo>("updateWechatnum", req =>
+            {
+                saved = req.wechatnum;
+                return new WechatnumReply { Code = "0000" };
+            });
+
+            Assert.Equal(new[] { "wx1", "wx2" }, BillOfferHandler.Instance.GetWechatnumInfo());
+            Assert.Equal("0000", BillOfferHandler.Instance.UpdateWechatnumInfo("wx1,wx3").Code);
+            Assert.Equal("wx1,wx3", saved);
+        }
+    }
+}
