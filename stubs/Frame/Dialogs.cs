@@ -35,6 +35,7 @@ namespace RALMETEC.Frame.UI
     {
         private readonly TextBlock tbMsg = new TextBlock { TextWrapping = TextWrapping.Wrap, Margin = new Thickness(10) };
         private bool isDialog;
+        private bool confirmed;
 
         /// <summary>Handed to OnOk when the user confirms.</summary>
         public object Data { get; set; }
@@ -51,6 +52,7 @@ namespace RALMETEC.Frame.UI
             var ok = new Button { Content = "确定", Width = 80, Margin = new Thickness(10) };
             ok.Click += (s, e) =>
             {
+                confirmed = true;
                 if (isDialog)
                 {
                     DialogResult = true;
@@ -61,7 +63,14 @@ namespace RALMETEC.Frame.UI
             };
             var cancel = new Button { Content = "取消", Width = 80, Margin = new Thickness(10) };
             cancel.Click += (s, e) => Close();
-            Closed += (s, e) => MClosed?.Invoke();
+            // MClosed tells of a box closed without OK.
+            Closed += (s, e) =>
+            {
+                if (!confirmed)
+                {
+                    MClosed?.Invoke();
+                }
+            };
             var buttons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Center };
             buttons.Children.Add(ok);
             buttons.Children.Add(cancel);
