@@ -12,7 +12,6 @@ using System.Windows.Controls;
 using RALMETEC.Bill.Plugin.Utils;
 using RALMETEC.Common.Model.CRM;
 using RALMETEC.Common.Extend;
-using RALMETEC.Bill.Plugin.Message;
 using RALMETEC.Bill.Plugin.Enum;
 using RALMETEC.Bill.Plugin.CRM;
 using RALMETEC.Common;
@@ -764,6 +763,7 @@ namespace RALMETEC.Bill.Plugin.BillQuoteAudit
         private void ReshInputUI(QuotationAuditModel quotationAuditModel)
         {
             this.Icon = LocalEnv.ServerInfo.AppImage;
+            _quotationAuditModel = (QuotationAuditModel)quotationAuditModel.Clone();
             InitData(quotationAuditModel);
         }
 
