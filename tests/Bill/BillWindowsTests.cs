@@ -19,26 +19,27 @@ namespace RALMETEC.Tests.Bill
     /// the reservation file, the WeChat ids.
     /// </summary>
     [Collection("bus")]
-    public class BillWindowsTests
+    public class BillWindowsTests : IDisposable
     {
+        private readonly SharedState state = BillTestEnv.Join();
+
         public BillWindowsTests()
         {
-            BillTestEnv.Join();
             BillTestEnv.Push(BillCEDASvr.Instance.Topic_SystemParas, new BillSystemParameter
             {
                 excelImportSetting = "{\"Billid\":[\"票据号码\"],\"Qty\":[\"票面金额\"]}"
             });
         }
 
-        private static string TempFile(string extension)
+        public void Dispose()
         {
-            return Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + extension);
+            state.Dispose();
         }
 
         [Fact]
         public void ReservedBillsAreWrittenAndLeaveTheFileOnceDealt()
         {
-            Consts.Xmlpath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "filereservation.config");
+            Consts.Xmlpath = state.TempFile(".config");
             var offer = new RalmetecBrokerBillOffer
             {
                 Id = "V1", Side = "2", Status = "0", Detailsflag = "1", Qty = "1", Unit = "亿", Price = "1.8", PriceNum = "1.80", Maturitydate = "2025-05-20",
@@ -62,7 +63,7 @@ namespace RALMETEC.Tests.Bill
         [Fact]
         public void XlsxWithoutKnownHeadersEndsWithoutBillColumns()
         {
-            string file = TempFile(".xlsx");
+            string file = state.TempFile(".xlsx");
             using (var package = new ExcelPackage())
             {
                 ExcelWorksheet ws = package.Workbook.Worksheets.Add("票据");
@@ -80,7 +81,7 @@ namespace RALMETEC.Tests.Bill
         [Fact]
         public void XlsImportReadsWhatAFormulaCellShows()
         {
-            string file = TempFile(".xls");
+            string file = state.TempFile(".xls");
             var workbook = new HSSFWorkbook();
             ISheet ws = workbook.CreateSheet("票据");
             IRow header = ws.CreateRow(0);
