@@ -1,11 +1,6 @@
 using Atf.Data;
 using Atf.MQIII;
-using RALMETEC.Bill.Plugin.ConvertEntity;
-using RALMETEC.Bill.Plugin.DataManager;
-using RALMETEC.Bill.Plugin.Kernel.AtsFormat;
 using RALMETEC.Bill.Plugin.Model;
-using RALMETEC.Bill.Plugin.OfferModels;
-using RALMETEC.Bill.Plugin.Tables;
 using RALMETEC.Bill.Plugin.Utils;
 using RALMETEC.Frame.Utils;
 using NPOI.OpenXmlFormats.Dml.Diagram;
@@ -336,7 +331,9 @@ namespace RALMETEC.Bill.Plugin.Bill
                     // broker or counterparty.
                     if (ischeck) sqlCondition = " Status='1' AND (Brokername='" + LocalEnv.UserInfo.FullName.Replace("'", "''") + "' OR Opponentbroker='" + LocalEnv.UserInfo.FullName.Replace("'", "''") + "')  ";
                     // The database work runs on a thread-pool thread. Every change to bound
-                    // collections or grid state goes back through Dispatcher.Invoke.
+                    // collections or grid state goes back through Dispatcher.Invoke; the views
+                    // are read here, on the UI thread.
+                    bool offerView = rbBillOffer.IsChecked.Value, transView = rbTransaction.IsChecked.Value, deleteView = rbDelete.IsChecked.Value;
                     System.Threading.ThreadPool.QueueUserWorkItem(state =>
                     {
                         try
@@ -347,7 +344,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                             Dictionary<string, List<RalmetecBrokerBillOfferdetail>> DbilldetailDict = new Dictionary<string, List<RalmetecBrokerBillOfferdetail>>();
                             Dictionary<string, List<RalmetecBrokerBillOffer>> DbeillDict = new Dictionary<string, List<RalmetecBrokerBillOffer>>();
                             List<RalmetecBrokerBillOfferdetail> billdetailList = new List<RalmetecBrokerBillOfferdetail>();
-                            if (rbBillOffer.IsChecked.Value)
+                            if (offerView)
                             {
                                 List<RalmetecBrokerBillOffer> Browofferlist = new List<RalmetecBrokerBillOffer>();
                                 // Names that contain a backslash skip the detail query, so
@@ -382,8 +379,8 @@ namespace RALMETEC.Bill.Plugin.Bill
                                             // limit rating from that offer and has its group
                                             // cleared. A detail with an unknown offer takes its
                                             // bill type as the limit rating.
-                                            if (!string.IsNullOrEmpty(item.Billid) && !string.IsNullOrEmpty(item.OfferId)
-                                                && DefaultOfferDic.TryGetValue(item.OfferId, out offer))
+                                            if (!string.IsNullOrEmpty(item.Billid) && !string.IsNullOrEmpty(item.Offerid)
+                                                && DefaultOfferDic.TryGetValue(item.Offerid, out offer))
                                             {
                                                 item.Limitratingvarieties = offer.Limitratingvarieties;
                                                 {
@@ -393,7 +390,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                             }
                                             else
                                             {
-                                                if (DefaultOfferDic.ContainsKey(item.OfferId) == false)
+                                                if (DefaultOfferDic.ContainsKey(item.Offerid) == false)
                                                 {
                                                     item.Limitratingvarieties = item2.BillType;
                                                 }
@@ -403,13 +400,13 @@ namespace RALMETEC.Bill.Plugin.Bill
                                             // find its bills. Offers below are keyed by Id in the
                                             // same way. When an Id repeats, only the first entry
                                             // is used later, through FirstOrDefault.
-                                            if (!DbilldetailDict.ContainsKey(item.OfferId))
+                                            if (!DbilldetailDict.ContainsKey(item.Offerid))
                                             {
-                                                DbilldetailDict.Add(item.OfferId, new List<RalmetecBrokerBillOfferdetail>() { item });
+                                                DbilldetailDict.Add(item.Offerid, new List<RalmetecBrokerBillOfferdetail>() { item });
                                             }
                                             else
                                             {
-                                                DbilldetailDict[item.OfferId].Add(item);
+                                                DbilldetailDict[item.Offerid].Add(item);
                                             }
                                         }
                                         catch (Exception e)
@@ -440,20 +437,20 @@ namespace RALMETEC.Bill.Plugin.Bill
                             #region Trans
                             Dictionary<string, List<RalmetecBrokerBillOfferdetail>> DbilldetailDict2 = new Dictionary<string, List<RalmetecBrokerBillOfferdetail>>();
                             Dictionary<string, List<RalmetecBrokerBillOffer>> DbeillDict2 = new Dictionary<string, List<RalmetecBrokerBillOffer>>();
-                            if (rbTransaction.IsChecked.Value)
+                            if (transView)
                             {
                                 List<RalmetecBrokerBillOfferdetail> billdetailList2 = RalmetecDao.GetRalmetecBrokerBillOfferdetail2("And " + sqlCondition, LocalEnv.UserInfo.UserName);
                                 if (billdetailList2 != null && billdetailList2.Count > 0)
                                 {
                                     foreach (var item in billdetailList2)
                                     {
-                                        if (!DbilldetailDict2.ContainsKey(item.OfferId))
+                                        if (!DbilldetailDict2.ContainsKey(item.Offerid))
                                         {
-                                            DbilldetailDict2.Add(item.OfferId, new List<RalmetecBrokerBillOfferdetail>() { item });
+                                            DbilldetailDict2.Add(item.Offerid, new List<RalmetecBrokerBillOfferdetail>() { item });
                                         }
                                         else
                                         {
-                                            DbilldetailDict2[item.OfferId].Add(item);
+                                            DbilldetailDict2[item.Offerid].Add(item);
                                         }
                                     }
                                 }
@@ -478,20 +475,20 @@ namespace RALMETEC.Bill.Plugin.Bill
                             #region delete
                             Dictionary<string, List<RalmetecBrokerBillOfferdetail>> DbilldetailDict3 = new Dictionary<string, List<RalmetecBrokerBillOfferdetail>>();
                             Dictionary<string, List<RalmetecBrokerBillOffer>> DbeillDict3 = new Dictionary<string, List<RalmetecBrokerBillOffer>>();
-                            if (rbDelete.IsChecked.Value)
+                            if (deleteView)
                             {
                                 List<RalmetecBrokerBillOfferdetail> billdetailList3 = RalmetecDao.GetRalmetecBrokerBillOfferdetail3(sqlCondition);
                                 if (billdetailList3 != null && billdetailList3.Count > 0)
                                 {
                                     foreach (var item in billdetailList3)
                                     {
-                                        if (!DbilldetailDict3.ContainsKey(item.OfferId))
+                                        if (!DbilldetailDict3.ContainsKey(item.Offerid))
                                         {
-                                            DbilldetailDict3.Add(item.OfferId, new List<RalmetecBrokerBillOfferdetail>() { item });
+                                            DbilldetailDict3.Add(item.Offerid, new List<RalmetecBrokerBillOfferdetail>() { item });
                                         }
                                         else
                                         {
-                                            DbilldetailDict3[item.OfferId].Add(item);
+                                            DbilldetailDict3[item.Offerid].Add(item);
                                         }
                                     }
                                 }
@@ -515,7 +512,7 @@ namespace RALMETEC.Bill.Plugin.Bill
 
                             List<RalmetecBrokerBillOffer> listOffer = new List<RalmetecBrokerBillOffer>();
                             List<RalmetecBrokerBillOffer> Tz = new List<RalmetecBrokerBillOffer>();
-                            if (rbTransaction.IsChecked.Value)
+                            if (transView)
                             {
                                 #region 交易传统
 
@@ -528,7 +525,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                     {
                                         RalmetecBrokerBillOffer las = new RalmetecBrokerBillOffer();
                                         las = toOffer(d.Value.FirstOrDefault());
-                                        las.Qty = 0;
+                                        las.Qty = "0";
                                         TransOfferDic.Add(d.Key, las);
                                     }
                                     var offerDetails = d.Value.FirstOrDefault().OfferDetails.Cast<RalmetecBrokerBillOfferdetail>().ToList();
@@ -569,7 +566,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                             det.Maturitydate = null;
                                             det.Maturitydate2 = null;
                                         }
-                                        det.Maturitydate = DateTime.TryParse(det.Maturitydate.ToString(), out date) ? date : (DateTime?)null;
+                                        det.Maturitydate = DateTime.TryParse(det.Maturitydate, out date) ? date.ToString("yyyy-MM-dd") : null;
                                         tempOfferDetails.Add(det);
                                     }
                                     TransOfferDic.TryGetValue(d.Key, out RalmetecBrokerBillOffer OfferValueS);
@@ -632,7 +629,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                         // later.
                                         foreach (var OfferValueS in Tz.ToList())
                                     {
-                                            OldTransOfferDic.Add(OfferValueS.Id, OfferValueS);
+                                            OldTransOfferDic[OfferValueS.Id] = OfferValueS;
 
                                             int ct = 0;
                                             foreach (RalmetecBrokerBillOfferdetail odt in OfferValueS.OfferDetails)
@@ -655,7 +652,7 @@ namespace RALMETEC.Bill.Plugin.Bill
 
                                 #endregion
                             }
-                            else if (rbBillOffer.IsChecked.Value)
+                            else if (offerView)
                             {
                                 #region 询价
                                 //获取query值，将同一条询价下面的询价详情给放到询价list对应的属性中
@@ -668,7 +665,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                         DefaultOfferDic.Remove(d2.Key);
                                         RalmetecBrokerBillOffer las = new RalmetecBrokerBillOffer();
                                         las = toOffer(d2.Value.FirstOrDefault());
-                                        las.Qty = 0;
+                                        las.Qty = "0";
                                         DefaultOfferDic.Add(d2.Key, las);
                                     }
                                     var offerDetails2 = d2.Value.FirstOrDefault().OfferDetails.Cast<RalmetecBrokerBillOfferdetail>().ToList();
@@ -685,12 +682,12 @@ namespace RALMETEC.Bill.Plugin.Bill
                                         {
                                             det.Pod = det.Directbankname;
                                         }
-                                        DefaultOfferDic.TryGetValue(det.OfferId, out RalmetecBrokerBillOffer o);
+                                        DefaultOfferDic.TryGetValue(det.Offerid, out RalmetecBrokerBillOffer o);
                                         //询价详情内的被修改过的数据去更新之前的数据（数据状态更改状态Stime记录）
-                                        if (DbilldetailDict.ContainsKey(o.ID) && DbilldetailDict[o.ID].FirstOrDefault() != null && o.Status == '0' &&
-                                            !string.IsNullOrEmpty(DbilldetailDict[o.ID].FirstOrDefault().Stime) && det.Billid == DbilldetailDict[o.ID].FirstOrDefault().Billid)
+                                        if (DbilldetailDict.ContainsKey(o.Id) && DbilldetailDict[o.Id].FirstOrDefault() != null && o.Status == "0" &&
+                                            !string.IsNullOrEmpty(DbilldetailDict[o.Id].FirstOrDefault().Stime) && det.Billid == DbilldetailDict[o.Id].FirstOrDefault().Billid)
                                         {
-                                            var obj = DbilldetailDict[o.ID].FirstOrDefault();
+                                            var obj = DbilldetailDict[o.Id].FirstOrDefault();
                                             PubMethod.ReplaceDraweeBankC2(det, obj);
                                         }
                                         if (!string.IsNullOrEmpty(det.Drawee) && DraweeSumListDic.ContainsKey(det.Billid))
@@ -699,7 +696,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                             {
                                                 if (det.OriginalQty >= DraweeSumListDic[det.Billid].OriginalQty)
                                                 {
-                                                    det.Bankname = det.DraweeName;
+                                                    det.Bankname = det.Drawee;
                                                     det.Rating = string.Empty;
                                                     det.Drawee = string.Empty;
                                                 }
@@ -734,7 +731,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                     #region 数据显示
                                         foreach (var OfferValueS in Tz.ToList())
                                     {
-                                            OldDefaultOfferDic.Add(OfferValueS.Id, OfferValueS);
+                                            OldDefaultOfferDic[OfferValueS.Id] = OfferValueS;
                                             int ctt = 0;
                                             foreach (RalmetecBrokerBillOfferdetail odt in OfferValueS.OfferDetails)
                                             {
@@ -754,7 +751,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                 #endregion
                             }
                             #region 删除
-                            else if (rbDelete.IsChecked.Value)
+                            else if (deleteView)
                             {
                                 #region 交易传统
 
@@ -766,7 +763,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                     {
                                         RalmetecBrokerBillOffer las = new RalmetecBrokerBillOffer();
                                         las = toOffer(d.Value.FirstOrDefault());
-                                        las.Qty = 0;
+                                        las.Qty = "0";
                                         DeleteOfferDic.Add(d.Key, las);
                                     }
                                     var offerDetails = d.Value.FirstOrDefault().OfferDetails.Cast<RalmetecBrokerBillOfferdetail>().ToList();
@@ -800,7 +797,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                             det.Maturitydate = null;
                                             det.Maturitydate2 = null;
                                         }
-                                        det.Maturitydate = DateTime.TryParse(det.Maturitydate.ToString(), out date) ? date : (DateTime?)null;
+                                        det.Maturitydate = DateTime.TryParse(det.Maturitydate, out date) ? date.ToString("yyyy-MM-dd") : null;
                                         tempOfferDetails.Add(det);
                                     }
                                     DeleteOfferDic.TryGetValue(d.Key, out RalmetecBrokerBillOffer OfferValueS);
@@ -857,7 +854,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                     }
                                         foreach (var OfferValueS in Tz.ToList())
                                         {
-                                        OldDeleteOfferDic.Add(OfferValueS.Id, OfferValueS);
+                                        OldDeleteOfferDic[OfferValueS.Id] = OfferValueS;
                                         int ctt = 0;
                                         foreach (RalmetecBrokerBillOfferdetail odt in OfferValueS.OfferDetails)
                                         {
@@ -881,6 +878,8 @@ namespace RALMETEC.Bill.Plugin.Bill
                         {
                             LogHelper.Error("{0}", ex);
                         }
+                        // The grids are filled from the same condition once the pass above is done.
+                        InitData(sqlCondition);
                     });
                 }
             }

@@ -13,7 +13,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using RALMETEC.Bill.Plugin.Model;
 using System.Text.RegularExpressions;
-using RALMETEC.Bill.Plugin.Sql;
 using RALMETEC.Common.P.ProtoBuffer.Collections;
 using Ats.Foundation.Mo;
 using NPOI.HSSF.Util;
@@ -389,7 +388,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                             detailsmodel.IsToExport = false;
                             // Unlike Profit, QtyCal uses decimal.Parse, so an empty or non-numeric
                             // QtyCal throws and stops the whole build.
-                            detailsmodel.QtyCal = decimal.Parse(item["QtyCal"].ToString());
+                            detailsmodel.QtyNum = decimal.Parse(item["QtyCal"].ToString());
                             // The accepting-bank filter is applied only on the open-offer tab. The
                             // matched and deleted tabs always keep every detail row.
                             if (rbBillOffer.IsChecked.Value)
@@ -745,7 +744,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                             detailsmodel.Acceptbanktype = item["Acceptbanktype"].ToString();
                             detailsmodel.Directbanktype = item["Directbanktype"].ToString();
                             detailsmodel.IsToExport = false;
-                            detailsmodel.QtyCal = decimal.Parse(item["QtyCal"].ToString());
+                            detailsmodel.QtyNum = decimal.Parse(item["QtyCal"].ToString());
 
                             details.Add(detailsmodel);
                         }

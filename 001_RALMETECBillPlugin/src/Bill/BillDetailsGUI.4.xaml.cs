@@ -1,3 +1,4 @@
+using RALMETEC.Bill.Plugin.Model;
 using RALMETEC.Bill.Plugin.Bill;
 using RALMETEC.Bill.Plugin.Utils;
 using Ats.CommonControls;
@@ -860,6 +861,68 @@ namespace RALMETEC.Bill.Plugin.Bill
                     e.Handled = true;
                     return;
                 }
+            }
+        }
+        #endregion
+
+        /// <summary>
+        /// 出票人省份：回车时按它筛选（见 tbDrawerName_KeyDown）
+        /// </summary>
+        private void tbDraweeProvince_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            Defaultpo.DraweeProvince = Transpo.DraweeProvince = Deletepo.DraweeProvince = tbDraweeProvince.Text.Trim();
+        }
+
+        #region 单个出票人上限
+        private void setDraweeSumQtyDic()
+        {
+            SumDraweeQty(DraweeSumListDic, draweeSumQty, Consts.draweeMoreThanSumDic);
+        }
+
+        private void setTransDraweeSumQtyDic()
+        {
+            SumDraweeQty(TransDraweeSumListDic, TransdraweeSumQty, Consts.TransdraweeMoreThanSumDic);
+        }
+
+        private void setDeleteDraweeSumQtyDic()
+        {
+            SumDraweeQty(DeleteDraweeSumListDic, DeletedraweeSumQty, Consts.DeletedraweeMoreThanSumDic);
+        }
+
+        /// <summary>
+        /// Sums the ticked bills (万) per drawer into sums, and keeps in moreThanSum the drawers over
+        /// the limit in tbDrawerQty; a ticked bill of such a drawer is marked when its IsToExport is
+        /// set next.
+        /// </summary>
+        private void SumDraweeQty(Dictionary<string, RalmetecBrokerBillOfferdetail> ticked, Dictionary<string, decimal> sums, Dictionary<string, decimal> moreThanSum)
+        {
+            sums.Clear();
+            foreach (var drawee in ticked.Values.GroupBy(d => d.Drawee))
+            {
+                sums[drawee.Key] = drawee.Sum(d => d.QtyNum);
+            }
+            moreThanSum.Clear();
+            decimal limit;
+            if (decimal.TryParse(tbDrawerQty.Text.Trim(), out limit))
+            {
+                foreach (var sum in sums.Where(s => s.Value > limit))
+                {
+                    moreThanSum.Add(sum.Key, sum.Value);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Applies the limit in tbDrawerQty: the sums are taken again and every bill shown sets its mark.
+        /// </summary>
+        private void setDrawerQtyBack()
+        {
+            setDraweeSumQtyDic();
+            setTransDraweeSumQtyDic();
+            setDeleteDraweeSumQtyDic();
+            foreach (RalmetecBrokerBillOfferdetail detail in DefaultOfferList.Concat(TransOfferList).Concat(DeleteOfferList).SelectMany(o => o.OfferDetails))
+            {
+                detail.IsToExport = detail.IsToExport;
             }
         }
         #endregion

@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Data;
 using RALMETEC.Frame.CustomControl;
 using RALMETEC.Frame.Utils;
-using term = RALMETEC.Bill.Plugin.Utils.Terms;
 using Microsoft.Win32;
 using RALMETEC.Bill.Plugin.BillQuote;
 using RALMETEC.Bill.Plugin.Utils;
@@ -89,10 +88,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                     {
                                         Offerids.Add(offer.Id);
                                     }
-                                    // The guard tests item.Id, but the list stores item.Billid, so
-                                    // it never filters duplicates by bill id. Billids can contain
-                                    // one entry per selected detail, including repeats.
-                                    if (!Billids.Contains(item.Id))
+                                    if (!Billids.Contains(item.Billid))
                                     {
                                         Billids.Add(item.Billid);
                                     }
@@ -118,7 +114,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                     {
                                         Offerids.Add(offer.Id);
                                     }
-                                    if (!Billids.Contains(item.Id))
+                                    if (!Billids.Contains(item.Billid))
                                     {
                                         Billids.Add(item.Billid);
                                     }
@@ -341,7 +337,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                 }
                                 else
                                 {
-                                    excel.exportToExcel(saveFileDialog.FileName, dt);
+                                    excel.ExportToExcel(saveFileDialog.FileName, dt);
                                 }
                             });
                         }
@@ -451,10 +447,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                     }
                                     if (dt.Columns.Contains("Profit"))
                                     {
-                                        // The Profit column is written into Drawee. When a Drawee
-                                        // column also exists, it overwrites this value a few lines
-                                        // later.
-                                        bill.Drawee = dr["Profit"].ToString();
+                                        bill.Profit = decimal.TryParse(dr["Profit"].ToString(), out decimal profit) ? profit : 0;
                                     }
                                     if (dt.Columns.Contains("Qty"))
                                     {
@@ -893,6 +886,76 @@ namespace RALMETEC.Bill.Plugin.Bill
                     }
                 }
                 refreshData(tads);
+            }
+        }
+
+        /// <summary>
+        /// Writes a ticked bill into the export table, column by column as ExcelHelper.dtDetails
+        /// names them: a column takes the bill's value of the same name (Traders its trader), Qty
+        /// in 元. A row with the same Id is overwritten; returns whether it was there.
+        /// </summary>
+        private bool AddRow(RalmetecBrokerBillOfferdetail detail, DataTable dt)
+        {
+            lock (dt.Rows.SyncRoot)
+            {
+                DataRow row = dt.Rows.Find(detail.Id);
+                bool isExist = row != null;
+                row = row ?? dt.NewRow();
+                foreach (DataColumn column in dt.Columns)
+                {
+                    var property = typeof(RalmetecBrokerBillOfferdetail).GetProperty(column.ColumnName == "Traders" ? "Trader" : column.ColumnName);
+                    if (property != null)
+                    {
+                        row[column] = Convert.ToString(property.GetValue(detail));
+                    }
+                }
+                row["Qty"] = (detail.QtyNum * 10000).ToString("0.00");
+                if (!isExist)
+                {
+                    dt.Rows.Add(row);
+                }
+                return isExist;
+            }
+        }
+
+        /// <summary>
+        /// 导出勾选的票据到选定的文件，并提示结果
+        /// </summary>
+        private void ExportSingle(ExcelHelper excel, DataTable dt, SaveFileDialog dialog)
+        {
+            string msg = excel.ExportToExcel(dialog.FileName, dt) ? "文件导出成功" : "导出失败";
+            Dispatcher.Invoke(() =>
+            {
+                SysWarnGUI warn = new SysWarnGUI { Owner = Window.GetWindow(this) };
+                warn.tbTitle.Text = "提示";
+                warn.tbMsg.Text = msg;
+                warn.ShowDialog();
+            });
+        }
+
+        /// <summary>
+        /// A copy of the offer that carries only its ticked bills.
+        /// </summary>
+        private RalmetecBrokerBillOffer toEditOffer(RalmetecBrokerBillOffer po)
+        {
+            RalmetecBrokerBillOffer offer = toOffer(po);
+            offer.OfferDetails = new ObservableCollection<RalmetecBrokerBillOfferdetail>(po.OfferDetails.Where(d => d.IsToExport));
+            return offer;
+        }
+
+        /// <summary>
+        /// 编辑：成交视图中选中的成交
+        /// </summary>
+        private void btnEdit_Click(object sender, RoutedEventArgs e)
+        {
+            if (dgTransView.SelectedItem is RalmetecBrokerBillOffer offer)
+            {
+                bool isNew;
+                var view = EditBillWindow.CreateInstrance(offer, out isNew);
+                if (isNew)
+                    view.Show();
+                else
+                    view.Activate();
             }
         }
     }

@@ -1,7 +1,6 @@
 using Ats.Foundation.Domain;
 using Ats.Foundation.Utilities;
 using RALMETEC.Bill.Plugin.Model;
-using RALMETEC.Bill.Plugin.Services;
 using RALMETEC.Bill.Plugin.Utils;
 using RALMETEC.Bill.Plugin.View;
 using RALMETEC.Common;
@@ -599,10 +598,9 @@ namespace RALMETEC.Bill.Plugin.Bill
         /// <param name="e"></param>
         private void DetailConfiguration_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            var r = sender as RalmetecBrokerBillOfferdetail; //单击的是这个
+            var r = (sender as FrameworkElement).DataContext as RalmetecBrokerBillOfferdetail; //单击的是这个
 
-            // Flips the clicked detail's tick; sender must be a detail, otherwise r is null and
-            // this throws.
+            // Flips the tick of the detail whose row was clicked.
             if (r.IsToExport)
             {
                 r.IsToExport = false;
@@ -614,5 +612,53 @@ namespace RALMETEC.Bill.Plugin.Bill
 
         }
         #endregion
+
+        /// <summary>
+        /// After a bill is ticked: the offer's all-check follows whether all its bills are ticked,
+        /// and the amounts of the selected group's organisations follow the ticks.
+        /// </summary>
+        private void HeaderCheckBoxCheck(Xceed.Wpf.DataGrid.DataRow datarow)
+        {
+            RalmetecBrokerBillOfferdetail detail = datarow?.DataContext as RalmetecBrokerBillOfferdetail;
+            if (detail == null)
+            {
+                return;
+            }
+            foreach (RalmetecBrokerBillOffer offer in DefaultOfferList.Concat(TransOfferList).Concat(DeleteOfferList).Where(o => o.Id == detail.Offerid))
+            {
+                offer.IsAllCheck = offer.OfferDetails.All(d => d.IsToExport);
+            }
+            ReflashOrganizationMoney(DefaultOfferList);
+        }
+
+        /// <summary>
+        /// 按 offers 中勾选的票据重算所选授信分组各机构的金额（亿）
+        /// </summary>
+        private void ReflashOrganizationMoney(ObservableCollection<RalmetecBrokerBillOffer> offers)
+        {
+            var group = (lbCreditGrouping.SelectedItem as ListBoxItem)?.DataContext as CreDitGroupingModel;
+            if (group == null || group.OrganizationInfoList == null)
+            {
+                return;
+            }
+            GetRalmetecBrokerBillOfferdetails(new List<RalmetecBrokerBillOffer>(offers), group.OrganizationInfoList);
+            organizationInfoModel = new ObservableCollection<OrganizationInfoModel>(group.OrganizationInfoList);
+            bdOrganList.DataContext = organizationInfoModel;
+        }
+
+        /// <summary>
+        /// 最近的 T 类型的可视父元素
+        /// </summary>
+        private T FindVisualParent<T>(DependencyObject element) where T : DependencyObject
+        {
+            for (DependencyObject parent = element == null ? null : System.Windows.Media.VisualTreeHelper.GetParent(element); parent != null; parent = System.Windows.Media.VisualTreeHelper.GetParent(parent))
+            {
+                if (parent is T found)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
     }
 }

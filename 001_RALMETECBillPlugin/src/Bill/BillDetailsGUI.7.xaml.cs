@@ -1,5 +1,4 @@
 using RALMETEC.Bill.Plugin.Model;
-using RALMETEC.Bill.Plugin.Util;
 using RALMETEC.Common;
 using System;
 using System.Collections.Generic;
@@ -8,14 +7,8 @@ using System.Data;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Utils;
-using RALMETEC.Bill.Plugin.Bill.BasicData;
 using System.Data.SQLite;
-using RALMETEC.Bill.Plugin.Sqlite.BillOffer;
-using RALMETEC.Bill.Plugin.Sqlite.BillTransaction;
 using System.Windows.Controls.Primitives;
-using RALMETEC.Bill.Plugin.ReportTable;
-using RALMETEC.Bill.Plugin.Sqlite.OfferBasicDataSqlite;
 using Xceed.Wpf.DataGrid;
 
 namespace RALMETEC.Bill.Plugin.Bill

@@ -463,7 +463,7 @@ namespace RALMETEC.Bill.Plugin.Bill
 						{
 							// The index is one-based and follows the current count. For example,
 							// with 3 groups the new group gets 4.
-							creDit.GroupIndex = (double)(this.sourceCreDitGroupingModelList.Count + 1);
+							creDit.GroupIndex = this.sourceCreDitGroupingModelList.Count + 1;
 							this.sourceCreDitGroupingModelList.Add(creDit);
 						}
 					});

@@ -231,9 +231,11 @@ namespace RALMETEC.Bill.Plugin.Bill
                     offer.BrokerB = this.tbBroker.Text;
                 }
 
-                // Detail quantities are scaled by 10000 before sending. For example, "1.5" becomes
-                // "15000.0" and a blank becomes "0". Non-numeric text throws and ends in the catch
-                // below, so nothing is sent.
+                // Detail quantities are scaled by 10000 on the copy that is sent, so a retried OK
+                // starts again from the edited values. For example, "1.5" becomes "15000.0" and a
+                // blank becomes "0". Non-numeric text throws and ends in the catch below, so
+                // nothing is sent.
+                offer = offer.Clone() as RalmetecBrokerBillOffer;
                 if (offer.OfferDetails != null && offer.OfferDetails.Count > 0)
                 {
                     foreach (RalmetecBrokerBillOfferdetail item in offer.OfferDetails)

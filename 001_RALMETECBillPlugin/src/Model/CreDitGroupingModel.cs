@@ -31,6 +31,10 @@ namespace RALMETEC.Bill.Plugin.Model
 
         public List<OrganizationInfoModel> OrganizationInfoList { get; set; }
 
+        public string BillRating { get; set; }
+        public string BillType { get; set; }
+        public string Grouptype { get; set; }
+
         public override string ToString()
         {
             return this.GroupName;

@@ -1,5 +1,7 @@
 using System.Collections.ObjectModel;
+using System;
 using System.ComponentModel;
+using Newtonsoft.Json;
 
 namespace RALMETEC.Bill.Plugin.Model
 {
@@ -8,7 +10,7 @@ namespace RALMETEC.Bill.Plugin.Model
     /// offer's texts, the deal fields and the view state (IsExpanded, IsAllCheck, SelectedAmount),
     /// which notify so the grids follow them.
     /// </summary>
-    public class RalmetecBrokerBillOffer : RalmetecBrokerBillOfferMvt, INotifyPropertyChanged
+    public class RalmetecBrokerBillOffer : RalmetecBrokerBillOfferMvt, INotifyPropertyChanged, ICloneable
     {
         private bool isExpanded;
         private bool isAllCheck;
@@ -32,6 +34,14 @@ namespace RALMETEC.Bill.Plugin.Model
         public string Action { get; set; }
         public string QtyUnit { get; set; }
         public string PriceNum { get; set; }
+        public string Limitratingvarieties { get; set; }
+        /// <summary>
+        /// 成交双方："bank.trader" 与经纪人
+        /// </summary>
+        public string CpOfr { get; set; }
+        public string BrokerO { get; set; }
+        public string CpBid { get; set; }
+        public string BrokerB { get; set; }
 
         public ObservableCollection<RalmetecBrokerBillOfferdetail> OfferDetails { get; set; }
 
@@ -66,6 +76,14 @@ namespace RALMETEC.Bill.Plugin.Model
                 selectedAmount = value;
                 OnPropertyChanged("SelectedAmount");
             }
+        }
+
+        /// <summary>
+        /// A copy of the offer and of each of its bills, so edits to the copy leave this offer as it is.
+        /// </summary>
+        public object Clone()
+        {
+            return JsonConvert.DeserializeObject<RalmetecBrokerBillOffer>(JsonConvert.SerializeObject(this));
         }
 
         private void OnPropertyChanged(string propertyName)

@@ -1,15 +1,20 @@
+using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using Newtonsoft.Json;
+using RALMETEC.Bill.Plugin.Utils;
 
 namespace RALMETEC.Bill.Plugin.Model
 {
     /// <summary>
     /// 报价明细：一张票据。IsToExport (ticked for export or a deal) notifies, because the grids bind
-    /// it one way while the code flips it.
+    /// it one way while the code flips it. Setting it also marks the bill (Backcolor) when it is
+    /// ticked and its drawer is over the per-drawer limit of the bill's view (Consts).
     /// </summary>
     public class RalmetecBrokerBillOfferdetail : INotifyPropertyChanged
     {
         private bool isToExport;
+        private bool backcolor;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -64,6 +69,36 @@ namespace RALMETEC.Bill.Plugin.Model
         /// 金额（万）
         /// </summary>
         public decimal QtyNum { get; set; }
+        /// <summary>
+        /// 订阅标记的 Visibility（票仓设置；object 使模型不依赖 WPF）
+        /// </summary>
+        public object IsSubscribe { get; set; }
+        public string GroupId { get; set; }
+        public string Billrating { get; set; }
+        public string Billtype { get; set; }
+        public string Limitratingvarieties { get; set; }
+        public string Acceptbankname { get; set; }
+        public string Directbankname { get; set; }
+        public string Por { get; set; }
+        public string Pod { get; set; }
+        public string Bankname { get; set; }
+        public string Rating { get; set; }
+        public string Stime { get; set; }
+        public DateTime? Maturitydate2 { get; set; }
+        public decimal OriginalQty { get; set; }
+
+        /// <summary>
+        /// 单个出票人超上限
+        /// </summary>
+        public bool Backcolor
+        {
+            get { return backcolor; }
+            private set
+            {
+                backcolor = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Backcolor"));
+            }
+        }
 
         public bool IsToExport
         {
@@ -71,6 +106,8 @@ namespace RALMETEC.Bill.Plugin.Model
             set
             {
                 isToExport = value;
+                Dictionary<string, decimal> overLimit = Status == "1" ? Consts.TransdraweeMoreThanSumDic : Status == "2" ? Consts.DeletedraweeMoreThanSumDic : Consts.draweeMoreThanSumDic;
+                Backcolor = value && Drawee != null && overLimit.ContainsKey(Drawee);
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsToExport"));
             }
         }

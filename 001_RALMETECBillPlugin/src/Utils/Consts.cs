@@ -10,6 +10,11 @@ namespace RALMETEC.Bill.Plugin.Utils
         //单位换算因子
         public static int unit = 0;
 
+        /// <summary>
+        /// 做市员的用户名：做市员在票仓看到全市场的票据；为空时没有做市员
+        /// </summary>
+        public static string M_USER = "";
+
         //储存图片的路径
         public static string path = "";
 

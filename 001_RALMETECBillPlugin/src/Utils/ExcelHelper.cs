@@ -37,6 +37,11 @@ namespace RALMETEC.Bill.Plugin.Utils
         public readonly DataTable dtDetails = new DataTable();
 
         /// <summary>
+        /// 导出的票据类型，由导出方设置；票仓按它选择导出方式
+        /// </summary>
+        public string BillType { get; set; }
+
+        /// <summary>
         /// Matches any character in the CJK range. An import row whose Billid holds one is dropped,
         /// which keeps repeated header rows and text notes out of the results.
         /// </summary>
