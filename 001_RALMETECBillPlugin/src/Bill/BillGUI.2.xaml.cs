@@ -210,7 +210,7 @@ namespace RALMETEC.Bill.Plugin.Bill
 
                         // decimal.Parse throws when QtyCal is empty or not numeric, and that stops
                         // the whole conversion.
-                        dtl.QtyCal = decimal.Parse(dr["QtyCal"].ToString());
+                        dtl.QtyNum = decimal.Parse(dr["QtyCal"].ToString());
                         dtls.Add(dtl);
                         if (dtl.IsToExport)
                         {

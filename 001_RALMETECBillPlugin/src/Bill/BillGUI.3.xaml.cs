@@ -6,14 +6,10 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using RALMETEC.Bill.Plugin.Common;
 using RALMETEC.Bill.Plugin.Model;
-using RALMETEC.Bill.Plugin.BLL;
-using RALMETEC.Bill.Plugin.Ext;
 using RALMETEC.Frame.Util;
 using RALMETEC.Frame.Entity;
 using RALMETEC.Bill.Plugin.Bill;
-using RALMETEC.Bill.Plugin.Util;
 using Newtonsoft.Json;
 using System.Data.SQLite;
 using Xceed.Wpf.DataGrid;
@@ -634,7 +630,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                           select new
                           {
                               Drawee = g.Key.Drawee,
-                              QtyCal = g.Sum(d => d.QtyCal)
+                              QtyCal = g.Sum(d => d.QtyNum)
                           };
             // The dictionary is cleared first so that a drawer whose bills were all unticked
             // disappears from it. Otherwise a stale total would keep it highlighted.
@@ -660,7 +656,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                           select new
                           {
                               Drawee = g.Key.Drawee,
-                              QtyCal = g.Sum(d => d.QtyCal)
+                              QtyCal = g.Sum(d => d.QtyNum)
                           };
             TransdraweeSumQty.Clear();
             SumList.ToList().ForEach(q =>
@@ -683,7 +679,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                           select new
                           {
                               Drawee = g.Key.Drawee,
-                              QtyCal = g.Sum(d => d.QtyCal)
+                              QtyCal = g.Sum(d => d.QtyNum)
                           };
             DeletedraweeSumQty.Clear();
             SumList.ToList().ForEach(q =>

@@ -11,7 +11,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Ats.Foundation;
 using RALMETEC.Bill.Plugin.Model;
-using RALMETEC.Bill.Plugin.SQLite;
 using RALMETEC.Common;
 using RALMETEC.Frame;
 using Newtonsoft.Json;

@@ -1,6 +1,4 @@
 using Ats.Foundation;
-using RALMETEC.Bill.Plugin.BLL;
-using RALMETEC.Bill.Plugin.Cache;
 using RALMETEC.Bill.Plugin.Model;
 using RALMETEC.Bill.Plugin.Utils;
 using RALMETEC.Frame.SDK.Controls;
@@ -403,5 +401,50 @@ namespace RALMETEC.Bill.Plugin.Bill
             int iLenth = sNew.Insert(index, e.Text).Length;
         }
         #endregion
+
+        /// <summary>
+        /// 清空搜索条件
+        /// </summary>
+        private void clearControl()
+        {
+            tbQty.Text = tbQty2.Text = tbAcceptBank.Text = tbDirectBank.Text = tbDrawerName.Text = tbDrawerQty.Text = "";
+            dpMaturityDate.SelectedDate = dpMaturityDateEnd.SelectedDate = null;
+            dpMatNotIncludeDate.SelectedDate = dpMatNotIncludeDateEnd.SelectedDate = null;
+            lbAcceptingBank.SelectedIndex = lbDirectBank.SelectedIndex = lbRelative.SelectedIndex = 0;
+        }
+
+        /// <summary>
+        /// 名为 name 的第一个 T 类型的可视子元素
+        /// </summary>
+        private T FindVisualChildByName<T>(DependencyObject parent, string name) where T : FrameworkElement
+        {
+            for (int i = 0; parent != null && i < VisualTreeHelper.GetChildrenCount(parent); i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+                T found = child is T named && named.Name == name ? named : FindVisualChildByName<T>(child, name);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// 第一个 T 类型的可视子元素
+        /// </summary>
+        private T GetVisualChild<T>(Visual parent) where T : Visual
+        {
+            for (int i = 0; parent != null && i < VisualTreeHelper.GetChildrenCount(parent); i++)
+            {
+                Visual child = VisualTreeHelper.GetChild(parent, i) as Visual;
+                T found = child as T ?? GetVisualChild<T>(child);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
     }
 }

@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using RALMETEC.Bill.Plugin.Dao;
 using RALMETEC.Bill.Plugin.Model;
 using RALMETEC.Bill.Plugin.Utils;
 using RALMETEC.Frame.Utils;
