@@ -114,11 +114,10 @@ namespace RALMETEC.Bill.Plugin.Bill
                             }
                         }
                     }
-                    if (DefaultList.Count > 0)
+                    // Only a bill of an offer in the offer view (not one ticked in the deal or
+                    // deleted view) changes that offer's selected amount.
+                    if (DefaultList.Count > 0 && DefaultOfferList.Any(o => o.Id.Equals(po.Offerid)))
                     {
-                        // Assumes the detail's Offerid matches an offer in DefaultOfferList;
-                        // indexing [0] throws if none does, even though only DefaultList.Count was
-                        // checked.
                         var item = DefaultOfferList.Where(o => o.Id.Equals(po.Offerid)).ToList()[0];
                         // The total is recomputed from every ticked detail of the offer, not
                         // adjusted by this one detail, so repeated clicks cannot drift the figure.
@@ -151,7 +150,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                         }
                     }
 
-                    if (DefaultList.Count > 0)
+                    if (DefaultList.Count > 0 && DefaultOfferList.Any(o => o.Id.Equals(po.Offerid)))
                     {
                         var item = DefaultOfferList.Where(o => o.Id.Equals(po.Offerid)).ToList()[0];
                         var _amount = item.OfferDetails.Where(x => x.IsToExport).Select(x => x.QtyNum).Sum();

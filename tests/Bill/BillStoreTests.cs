@@ -1,0 +1,86 @@
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using RALMETEC.Bill.Plugin.Bill;
+using RALMETEC.Bill.Plugin.Model;
+using RALMETEC.Bill.Plugin.Utils;
+using Xunit;
+
+namespace RALMETEC.Tests.Bill
+{
+    /// <summary>
+    /// The 票仓 tab's parts outside WPF: its data access over the live offer book, the per-drawer
+    /// limit mark and the offer copy the edit window sends.
+    /// </summary>
+    [Collection("bus")]
+    public class BillStoreTests
+    {
+        public BillStoreTests()
+        {
+            BillTestEnv.Join();
+        }
+
+        private static RalmetecBrokerBillOffer Offer(string id, string broker, params RalmetecBrokerBillOfferdetail[] bills)
+        {
+            return new RalmetecBrokerBillOffer
+            {
+                Id = id, Side = "2", Status = "0", Detailsflag = "1", Qty = "1", Unit = "亿", Brokername = broker,
+                OfferDetails = new ObservableCollection<RalmetecBrokerBillOfferdetail>(bills)
+            };
+        }
+
+        private static RalmetecBrokerBillOfferdetail Bill(string offerId, string billId, string status)
+        {
+            return new RalmetecBrokerBillOfferdetail { Id = offerId + billId, Offerid = offerId, Billid = billId, Qty = "3000000", Status = status, Maturitydate = "2025-05-20" };
+        }
+
+        [Fact]
+        public void DaoReadsEachViewsOffersAndBillsFromTheLiveBook()
+        {
+            Consts.Xmlpath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+            BillOfferHandler.Instance.ClearOffer();
+            BillTestEnv.Push(BillCEDASvr.Instance.Topic_Offer, Offer("S1", "张三", Bill("S1", "B1", "0"), Bill("S1", "B2", "1")));
+            BillTestEnv.Push(BillCEDASvr.Instance.Topic_Offer, Offer("S2", "李四", Bill("S2", "B3", "0")));
+
+            Assert.Equal(new[] { "S1", "S2" }, RalmetecDao.GetRalmetecBrokerBillOffer("And ").Select(o => o.Id).OrderBy(x => x));
+            RalmetecBrokerBillOffer deal = Assert.Single(RalmetecDao.GetRalmetecBrokerBillOffer2("And Brokername='张三'", "张三"));
+            RalmetecBrokerBillOfferdetail bill = Assert.Single(deal.OfferDetails);
+            Assert.Equal(("B2", "2025-05-20", new DateTime(2025, 5, 20), 300m), (bill.Billid, bill.Maturitydate, bill.Maturitydate2.Value, bill.QtyNum));
+            Assert.Equal("B3", Assert.Single(RalmetecDao.GetRalmetecBrokerBillOfferdetailFromMQ("", "李四")).Billid);
+            Assert.Empty(RalmetecDao.GetRalmetecBrokerBillOffer3(""));
+        }
+
+        [Fact]
+        public void TickedBillOfADrawerOverTheLimitOfItsViewIsMarked()
+        {
+            Consts.draweeMoreThanSumDic["甲公司"] = 600;
+            try
+            {
+                var quote = new RalmetecBrokerBillOfferdetail { Drawee = "甲公司", Status = "0", IsToExport = true };
+                var deal = new RalmetecBrokerBillOfferdetail { Drawee = "甲公司", Status = "1", IsToExport = true };
+                Assert.True(quote.Backcolor);
+                Assert.False(deal.Backcolor);
+                quote.IsToExport = false;
+                Assert.False(quote.Backcolor);
+            }
+            finally
+            {
+                Consts.draweeMoreThanSumDic.Clear();
+            }
+        }
+
+        [Fact]
+        public void OfferCloneCopiesTheBillsSoScalingTheCopyLeavesTheOffer()
+        {
+            var offer = Offer("E1", "张三", Bill("E1", "B1", "1"));
+            offer.CpOfr = "B1.T1";
+
+            var copy = (RalmetecBrokerBillOffer)offer.Clone();
+            copy.OfferDetails[0].Qty = "30000000000";
+
+            Assert.Equal("3000000", offer.OfferDetails[0].Qty);
+            Assert.Equal(("E1", "B1.T1", "E1B1"), (copy.Id, copy.CpOfr, copy.OfferDetails[0].Id));
+        }
+    }
+}
