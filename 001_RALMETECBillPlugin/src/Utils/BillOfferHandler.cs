@@ -1554,8 +1554,8 @@ namespace RALMETEC.Bill.Plugin.Utils
                 DelReservation(offerP);
             }
 
-            OnBillOffer(offerP);
-            OnOffer(dtOffer);
+            OnBillOffer?.Invoke(offerP);
+            OnOffer?.Invoke(dtOffer);
         }
 
 
