@@ -165,7 +165,10 @@ namespace RALMETEC.Bill.Plugin
 
                         // The deal-slip refresh is called only when a handler is set, since that
                         // tab exists only when IsLoadDcs is "true".
-                        DCSDealSlip.UpdateStartMaturityDate?.Invoke();
+                        item4.Dispatcher.Invoke(new Action(() =>
+                        {
+                            DCSDealSlip.UpdateStartMaturityDate?.Invoke();
+                        }));
                     }
                     catch (Exception e1)
                     {

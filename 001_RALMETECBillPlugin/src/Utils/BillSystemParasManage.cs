@@ -91,6 +91,27 @@ namespace RALMETEC.Bill.Plugin.Utils
             }
         }
 
+        /// <summary>Whether a DCS permission list holds the session user (by UserId).</summary>
+        public bool IsPermitted(List<AccountInfo> list)
+        {
+            return list.Exists(a => a.UserId == LocalEnv.UserInfo.UserId);
+        }
+
+        /// <summary>
+        /// The session user's id, then the ids of the people a DCS permission list designates for
+        /// that user.
+        /// </summary>
+        public List<string> PermittedUserIds(List<AccountInfo> list)
+        {
+            List<string> ids = new List<string> { LocalEnv.UserInfo.UserId };
+            AccountInfo account = list.Find(a => a.UserId == LocalEnv.UserInfo.UserId);
+            if (account != null && account.Users != null)
+            {
+                ids.AddRange(account.Users.Select(u => u.UserId).Where(id => !string.IsNullOrWhiteSpace(id) && !ids.Contains(id)));
+            }
+            return ids;
+        }
+
         /// <summary>
         /// Lists are refreshed one by one, and a parameter that is null or empty leaves its list as
         /// it was. The Excel import setting is not handled here and needs its own call to

@@ -480,7 +480,7 @@ namespace RALMETEC.Bill.Plugin.Model.DcsModel
                 string showVolume = volume;
                 if (string.IsNullOrWhiteSpace(showVolume))
                 {
-                    showVolume = BaseConsts.BlockEmptyContent;
+                    return BaseConsts.BlockEmptyContent;
                 }
                 return showVolume = Convert.ToDouble(showVolume).ToString("0.00") + "亿";
             }
@@ -495,7 +495,7 @@ namespace RALMETEC.Bill.Plugin.Model.DcsModel
                 string showprice = price;
                 if (string.IsNullOrWhiteSpace(showprice))
                 {
-                    showprice = BaseConsts.BlockEmptyContent;
+                    return BaseConsts.BlockEmptyContent;
                 }
                 return Convert.ToDouble(showprice).ToString("0.000");
             }
@@ -511,7 +511,7 @@ namespace RALMETEC.Bill.Plugin.Model.DcsModel
                 string showdays = days;
                 if (string.IsNullOrWhiteSpace(showdays))
                 {
-                    showdays = BaseConsts.BlockEmptyContent;
+                    return BaseConsts.BlockEmptyContent;
                 }
                 return Convert.ToDouble(showdays).ToString("0.000");
             }
