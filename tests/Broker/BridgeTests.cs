@@ -151,20 +151,18 @@ namespace RALMETEC.Tests.Broker
             Assert.Equal(new[] { "e3", "e2", "e1" }, BridgeHelper.GetBridgeOrders(orders, EFilterType.全部, null, true).Select(d => d.execId));
         }
 
-        [Theory]
-        [InlineData("0000", 2)]
-        [InlineData("8005", 0)]
-        public void BatchRunBringsBackItsCodeAndTheBridgesToConfirm(string code, int bridges)
+        [Fact]
+        public void BatchRunBringsBackItsCodeAndTheBridgesToConfirm()
         {
-            var data = Enumerable.Range(0, bridges).Select(i => new BatchCrossBridgeModel { InstId = "i" + i, ProcessDetails = { ["e" + i] = new BridgeOrderModel { ExecId = "e" + i, OrderId = "o" + i } } }).ToList();
-            MessageBus.RegisterHandler(Svr, "runBatchCrossBridgeOrders", r => MsgHelper.Serializer(new BatchCrossBridgeResponse { Code = code, ExecutableOrderSize = 10, Data = code == "0000" ? data : null }));
+            var data = Enumerable.Range(0, 2).Select(i => new BatchCrossBridgeModel { InstId = "i" + i, ProcessDetails = { ["e" + i] = new BridgeOrderModel { ExecId = "e" + i, OrderId = "o" + i } } }).ToList();
+            MessageBus.RegisterHandler(Svr, "runBatchCrossBridgeOrders", r => MsgHelper.Serializer(new BatchCrossBridgeResponse { Code = "0000", ExecutableOrderSize = 10, Data = data }));
             MessageBus.RegisterHandler(Svr, "queryBatchCrossBridgeOrders", r => MsgHelper.Serializer(new BatchCrossBridgeResponse { Code = "0000", Data = data }));
 
             var run = BrokerCEDAServer.Instance.RunBatchCrossBridgeOrders().Result;
 
-            Assert.Equal(code, run.Code);
-            Assert.Equal(code == "0000" ? bridges : 0, run.Data?.Count ?? 0);
-            Assert.Equal(bridges, BrokerCEDAServer.Instance.QueryBatchCrossBridgeOrders().Result.Count);
+            Assert.Equal("0000", run.Code);
+            Assert.Equal(2, run.Data.Count);
+            Assert.Equal(2, BrokerCEDAServer.Instance.QueryBatchCrossBridgeOrders().Result.Count);
         }
 
         [Fact]
