@@ -20,6 +20,7 @@ namespace RALMETEC.Broker.Plugin.UI.BridgeDesign
     {
         private readonly BridgeEditMemory editMemory = new BridgeEditMemoryImpl();
         private List<BridgeOrderDetail> rows = new List<BridgeOrderDetail>();
+        private readonly Dictionary<string, string> editedTexts = new Dictionary<string, string>();
 
         public BridgeWinNew()
         {
@@ -51,18 +52,25 @@ namespace RALMETEC.Broker.Plugin.UI.BridgeDesign
         /// </summary>
         public void ReFlash()
         {
-            var shown = rows.GroupBy(r => r.execId).ToDictionary(g => g.Key, g => g.First());
-            var list = BridgeHelper.GetBridgeOrders(OrderHandler.Instance.GetAllOrder(true), (EFilterType)(cbFilter.SelectedItem ?? EFilterType.全部), tbFilter.Text, cbGroup.IsChecked == true);
+            foreach (var r in rows.Where(r => editMemory.CheckEditStatus(r.execId)))
+            {
+                editedTexts[r.execId] = r.OrderTxt;
+            }
+            var orders = OrderHandler.Instance.GetAllOrder(true);
+            var list = BridgeHelper.GetBridgeOrders(orders, (EFilterType)(cbFilter.SelectedItem ?? EFilterType.全部), tbFilter.Text, cbGroup.IsChecked == true);
             foreach (var d in list)
             {
                 var bridge = UserBridgeHandler.Instance.GetBridgeById(d.bridgeOrder.instId, d.bridgeOrder.instTradeId)
                     ?? new UserBridge { bankName = d.bridgeOrder.instName, bankAgentName = d.bridgeOrder.instTradeName };
                 d.OldOrderTxt = $"{d.ShowSeq}  {BridgeHelper.CreateBridgeTxt(d, "B,O", bridge)}";
-                d.OrderTxt = editMemory.CheckEditStatus(d.execId) && shown.TryGetValue(d.execId, out var old) ? old.OrderTxt : BridgeHelper.GetBridgeTxt(d, bridge, d.OldOrderTxt);
+                d.OrderTxt = editMemory.CheckEditStatus(d.execId) && editedTexts.TryGetValue(d.execId, out var text) ? text : BridgeHelper.GetBridgeTxt(d, bridge, d.OldOrderTxt);
             }
-            foreach (var key in shown.Keys.Except(list.Select(d => d.execId)))
+            // An edited text is forgotten once its deal leaves the bridge list, not when a filter hides it.
+            var live = BridgeHelper.GetBridgeOrders(orders, EFilterType.全部, null, false).Select(d => d.execId);
+            foreach (var key in editedTexts.Keys.Except(live).ToList())
             {
                 editMemory.DeleteByKey(key);
+                editedTexts.Remove(key);
             }
             rows = list;
             dgBridge.ItemsSource = rows;
@@ -74,6 +82,7 @@ namespace RALMETEC.Broker.Plugin.UI.BridgeDesign
         public void OnClear()
         {
             editMemory.Clear();
+            editedTexts.Clear();
             rows = new List<BridgeOrderDetail>();
             UserBridgeHandler.Instance.Load();
             LoadReviews();
