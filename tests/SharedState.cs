@@ -12,7 +12,7 @@ namespace RALMETEC.Tests
 {
     /// <summary>
     /// The settings the plug-ins share and tests change: the CRM file, the bill reservation file,
-    /// the session user, the server host and the broker's system parameter. Made before a test
+    /// the session user, the server host, the broker's system parameter and order flow. Made before a test
     /// changes them and disposed after it, it puts them back and deletes the temp files it handed out.
     /// </summary>
     internal sealed class SharedState : IDisposable
@@ -22,6 +22,7 @@ namespace RALMETEC.Tests
         private readonly UserInfo user = LocalEnv.UserInfo;
         private readonly string host = LocalEnv.ServerInfo.Host;
         private readonly SystemParameter systemParameter = SystemParamHandler.GlobSystemParameter;
+        private readonly RalmetecBrokerOrderFlow orderFlow = OrderHelper.OrderFlow;
         private readonly List<string> files = new List<string>();
 
         /// <summary>A new path in the temp folder, deleted on dispose.</summary>
@@ -39,6 +40,7 @@ namespace RALMETEC.Tests
             LocalEnv.UserInfo = user;
             LocalEnv.ServerInfo.Host = host;
             SystemParamHandler.GlobSystemParameter = systemParameter;
+            OrderHelper.OrderFlow = orderFlow;
             files.ForEach(File.Delete);
         }
     }

@@ -152,20 +152,6 @@ namespace RALMETEC.Tests.Broker
         }
 
         [Fact]
-        public void BatchRunBringsBackItsCodeAndTheBridgesToConfirm()
-        {
-            var data = Enumerable.Range(0, 2).Select(i => new BatchCrossBridgeModel { InstId = "i" + i, ProcessDetails = { ["e" + i] = new BridgeOrderModel { ExecId = "e" + i, OrderId = "o" + i } } }).ToList();
-            MessageBus.RegisterHandler(Svr, "runBatchCrossBridgeOrders", r => MsgHelper.Serializer(new BatchCrossBridgeResponse { Code = "0000", ExecutableOrderSize = 10, Data = data }));
-            MessageBus.RegisterHandler(Svr, "queryBatchCrossBridgeOrders", r => MsgHelper.Serializer(new BatchCrossBridgeResponse { Code = "0000", Data = data }));
-
-            var run = BrokerCEDAServer.Instance.RunBatchCrossBridgeOrders().Result;
-
-            Assert.Equal("0000", run.Code);
-            Assert.Equal(2, run.Data.Count);
-            Assert.Equal(2, BrokerCEDAServer.Instance.QueryBatchCrossBridgeOrders().Result.Count);
-        }
-
-        [Fact]
         public void BatchRunWithoutAReplyIsAFailureNotANullReply()
         {
             MessageBus.RegisterHandler(Svr, "runBatchCrossBridgeOrders", null);

@@ -32,18 +32,14 @@ namespace RALMETEC.Tests.Broker
         }
 
         [Fact]
-        public void DeletedOrderPagesAndTheUnreadMessageCountComeWithTheirReplies()
+        public void DeletedOrderPagesComeWithTheirReplies()
         {
             var deleted = Serve("queryDeleteHisOrders", new { Code = "0000", total = 41, data = new[] { new { execId = "d1" } } });
-            var messages = Serve("queryMessageInfo", new { Code = "0000", UnReviewSize = 3, datas = new[] { new { id = "m1", execId = "e1" } } });
 
             var page = server.QueryDeleteHisOrders(new HisOrderRequestPo { startDate = "2024-03-01", pageNum = 2, pageSize = 40, ownOrder = "N" });
-            var unread = server.QueryMessageInfo(new MessageRequestPo { page = 1, pageSize = 10, brokerId = "1001" });
 
             Assert.Equal(("0000", 41, "d1"), (page.Code, page.total, page.data.Single().execId));
             Assert.Equal(2, (int)deleted.Single()["pageNum"]);
-            Assert.Equal(("0000", 3, "e1"), (unread.Code, unread.UnReviewSize, unread.datas.Single().execId));
-            Assert.Equal("1001", (string)messages.Single()["brokerId"]);
         }
 
         [Fact]

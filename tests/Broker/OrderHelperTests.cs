@@ -12,8 +12,15 @@ using Xunit;
 namespace RALMETEC.Tests.Broker
 {
     [Collection("bus")]
-    public class OrderHelperTests
+    public class OrderHelperTests : IDisposable
     {
+        private readonly SharedState state = new SharedState();
+
+        public void Dispose()
+        {
+            state.Dispose();
+        }
+
         [Theory]
         [InlineData(3000, true)]  // filled in full
         [InlineData(1000, false)] // partly filled
