@@ -26,7 +26,7 @@ namespace RALMETEC.Common.Model.CRM
 
     public class CrmInstPo
     {
-        public string PinYin { get; set; }
-        public string PinYinFull { get; set; }
+        public string PinYin { get; set; } = string.Empty;
+        public string PinYinFull { get; set; } = string.Empty;
     }
 }
