@@ -439,7 +439,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                             Dictionary<string, List<RalmetecBrokerBillOffer>> DbeillDict2 = new Dictionary<string, List<RalmetecBrokerBillOffer>>();
                             if (transView)
                             {
-                                List<RalmetecBrokerBillOfferdetail> billdetailList2 = RalmetecDao.GetRalmetecBrokerBillOfferdetail2("And " + sqlCondition, LocalEnv.UserInfo.UserName);
+                                List<RalmetecBrokerBillOfferdetail> billdetailList2 = RalmetecDao.GetRalmetecBrokerBillOfferdetail2("And " + sqlCondition, LocalEnv.UserInfo.FullName);
                                 if (billdetailList2 != null && billdetailList2.Count > 0)
                                 {
                                     foreach (var item in billdetailList2)
@@ -454,7 +454,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                         }
                                     }
                                 }
-                                var Browofffferlist2 = RalmetecDao.GetRalmetecBrokerBillOffer2("And " + sqlCondition, LocalEnv.UserInfo.UserName);
+                                var Browofffferlist2 = RalmetecDao.GetRalmetecBrokerBillOffer2("And " + sqlCondition, LocalEnv.UserInfo.FullName);
                                 if (Browofffferlist2 != null && Browofffferlist2.Count > 0)
                                 {
                                     foreach (var item in Browofffferlist2)

@@ -944,6 +944,14 @@ namespace RALMETEC.Bill.Plugin.Bill
         }
 
         /// <summary>
+        /// 新增：询价中勾选的票据预约给该询价(BidId)
+        /// </summary>
+        private void btnAdd_Click(object sender, RoutedEventArgs e)
+        {
+            BillOfferHandler.Instance.AddReservation(bidid, DefaultOfferList);
+        }
+
+        /// <summary>
         /// 编辑：成交视图中选中的成交
         /// </summary>
         private void btnEdit_Click(object sender, RoutedEventArgs e)

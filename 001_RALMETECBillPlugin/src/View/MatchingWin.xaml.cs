@@ -1,8 +1,6 @@
-using RALMETEC.Bill.Plugin.Bill;
 using RALMETEC.Bill.Plugin.Model;
 using RALMETEC.Bill.Plugin.Utils;
 using System;
-using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
 
@@ -81,9 +79,6 @@ namespace RALMETEC.Bill.Plugin.View
         /// <param name="e"></param>
         private void btReservation_Click(object sender, RoutedEventArgs e)
         {
-            // The bills ticked in the hosted bill store are reserved for this offer before the
-            // reservations show.
-            BillOfferHandler.Instance.AddReservation(this.brokerBillOffer.Id, (Billcontent.Content as BillDetailsGUI)?.DefaultOffersList ?? new ObservableCollection<RalmetecBrokerBillOffer>());
             MyReservationWin myReservationWin = new MyReservationWin(this.brokerBillOffer);
             // ShowDialog blocks this window until the reservation dialog closes.
             myReservationWin.ShowDialog();
