@@ -97,7 +97,7 @@ namespace RALMETEC.Bill.Plugin.Bill
         /// <summary>
         /// 同名（不分大小写）的字符串属性取该列的值
         /// </summary>
-        private static T Fill<T>(T model, DataRow row)
+        internal static T Fill<T>(T model, DataRow row)
         {
             foreach (DataColumn column in row.Table.Columns)
             {

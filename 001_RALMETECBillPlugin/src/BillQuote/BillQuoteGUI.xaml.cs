@@ -107,22 +107,11 @@ namespace RALMETEC.Bill.Plugin.BillQuote
             {
                 return null;
             }
-            RalmetecBrokerBillOffer offer = FromRow<RalmetecBrokerBillOffer>(row.Row);
+            RalmetecBrokerBillOffer offer = RalmetecDao.Fill(new RalmetecBrokerBillOffer(), row.Row);
             offer.PriceNum = offer.Price;
             offer.OfferDetails = new ObservableCollection<RalmetecBrokerBillOfferdetail>(BillOfferHandler.Instance.QueryDetails(offer.Id, "0")
-                .Rows.Cast<DataRow>().Select(FromRow<RalmetecBrokerBillOfferdetail>));
+                .Rows.Cast<DataRow>().Select(r => RalmetecDao.Fill(new RalmetecBrokerBillOfferdetail(), r)));
             return offer;
-        }
-
-        /// <summary>The row's text into the item's string properties of the same names.</summary>
-        private static T FromRow<T>(DataRow row) where T : new()
-        {
-            T item = new T();
-            foreach (var property in typeof(T).GetProperties().Where(p => p.PropertyType == typeof(string) && p.CanWrite && row.Table.Columns.Contains(p.Name)))
-            {
-                property.SetValue(item, row[property.Name].ToString());
-            }
-            return item;
         }
 
         /// <summary>The host's warning box over the window of owner.</summary>

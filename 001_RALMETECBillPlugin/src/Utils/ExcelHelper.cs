@@ -37,7 +37,7 @@ namespace RALMETEC.Bill.Plugin.Utils
         public readonly DataTable dtDetails = new DataTable();
 
         /// <summary>
-        /// 导出的票据类型，由导出方设置；票仓按它选择导出方式
+        /// 导出的票据类型：为 "2" 时票仓经 ExportSingle 导出，否则直接写成 Excel 文件
         /// </summary>
         public string BillType { get; set; }
 
