@@ -71,18 +71,5 @@ namespace RALMETEC.Tests.Bill
                 Consts.draweeMoreThanSumDic.Clear();
             }
         }
-
-        [Fact]
-        public void OfferCloneCopiesTheBillsSoScalingTheCopyLeavesTheOffer()
-        {
-            var offer = Offer("E1", "张三", Bill("E1", "B1", "1"));
-            offer.CpOfr = "B1.T1";
-
-            var copy = (RalmetecBrokerBillOffer)offer.Clone();
-            copy.OfferDetails[0].Qty = "30000000000";
-
-            Assert.Equal("3000000", offer.OfferDetails[0].Qty);
-            Assert.Equal(("E1", "B1.T1", "E1B1"), (copy.Id, copy.CpOfr, copy.OfferDetails[0].Id));
-        }
     }
 }

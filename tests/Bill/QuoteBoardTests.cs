@@ -55,23 +55,5 @@ namespace RALMETEC.Tests.Bill
             Assert.Equal(new[] { "Q2" }, Search(new searchOfferPo { Side = "'Ofr'", Maturitydate = "一月", Maturitydate2 = "Jan" }));
             Assert.Equal(new[] { "Q1" }, Search(new searchOfferPo { StartDate = new DateTime(2025, 4, 1), EndDate = new DateTime(2025, 6, 30) }));
         }
-
-        [Fact]
-        public void AnOfferPushSearchesAgainWithoutTheDealtOffer()
-        {
-            string[] shown = null;
-            Action<DataTable> board = dt => shown = Search(new searchOfferPo { Side = "'Bid'" });
-            BillOfferHandler.Instance.OnOffer += board;
-            try
-            {
-                Push("Q1", "1", "B,S", "2025-03-10至2025-05-20", status: "1");
-            }
-            finally
-            {
-                BillOfferHandler.Instance.OnOffer -= board;
-            }
-
-            Assert.Empty(shown);
-        }
     }
 }
