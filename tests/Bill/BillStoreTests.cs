@@ -54,6 +54,29 @@ namespace RALMETEC.Tests.Bill
         }
 
         [Fact]
+        public void CancelledDealOrRollbackSendsTheTickedBillsBackAsAnEditAndThePushMovesThem()
+        {
+            Consts.Xmlpath = state.TempFile(".config");
+            BillOfferHandler.Instance.ClearOffer();
+            BillTestEnv.Push(BillCEDASvr.Instance.Topic_Offer, Offer("S1", "张三", Bill("S1", "B1", "1"), Bill("S1", "B2", "1")));
+            RalmetecBrokerBillOffer sent = null;
+            BillTestEnv.Reply<RalmetecBrokerBillOffer>("addOrUpdateOffer", req =>
+            {
+                sent = req;
+                BillTestEnv.Push(BillCEDASvr.Instance.Topic_Offer, req);
+                return new BillOfferReply { Code = "0000" };
+            });
+            RalmetecBrokerBillOfferdetail ticked = Bill("S1", "B1", "1");
+
+            PubMethod.RestoreDetails(Offer("S1", "张三", ticked));
+
+            Assert.Equal(("1", "B1", "0"), (sent.Action, Assert.Single(sent.OfferDetails).Billid, sent.OfferDetails[0].Status));
+            Assert.Equal("1", ticked.Status);
+            Assert.Equal("B1", Assert.Single(Assert.Single(RalmetecDao.GetRalmetecBrokerBillOffer("And ")).OfferDetails).Billid);
+            Assert.Equal("B2", Assert.Single(Assert.Single(RalmetecDao.GetRalmetecBrokerBillOffer2("", "张三")).OfferDetails).Billid);
+        }
+
+        [Fact]
         public void TickedBillOfADrawerOverTheLimitOfItsViewIsMarked()
         {
             Consts.draweeMoreThanSumDic["甲公司"] = 600;

@@ -13,6 +13,7 @@ using RALMETEC.Bill.Plugin.BillQuote;
 using RALMETEC.Bill.Plugin.Utils;
 using RALMETEC.Frame.UI;
 using RALMETEC.Bill.Plugin.Model;
+using RALMETEC.Bill.Plugin.View;
 using System.Collections.ObjectModel;
 using System.IO;
 using Newtonsoft.Json.Linq;
@@ -805,6 +806,91 @@ namespace RALMETEC.Bill.Plugin.Bill
 
         private void MessageBoxGUI_MClosed()
         {
+        }
+
+        /// <summary>
+        /// 成交（报价视图：录入勾选票据的成交）/ 取消成交（成交视图）
+        /// </summary>
+        private void btnDeal_Click(object sender, RoutedEventArgs e)
+        {
+            btnDeallist.Clear();
+            bool isOffer = rbBillOffer.IsChecked == true;
+            foreach (var item in isOffer ? DefaultOfferList : TransOfferList)
+            {
+                RalmetecBrokerBillOffer dealProp = toEditOffer(item);
+                if (dealProp.OfferDetails.Count > 0)
+                {
+                    btnDeallist.Add(dealProp);
+                }
+            }
+            if (btnDeallist.Count == 0)
+            {
+                return;
+            }
+            if (isOffer)
+            {
+                // The deal entry takes one offer: the first one with ticked bills.
+                bool isNew;
+                var view = ClinchADealTheEntryWin.CreateInstrance(btnDeallist[0], btnDeallist[0].OfferDetails, out isNew);
+                if (isNew)
+                    view.Show();
+                else
+                    view.Activate();
+            }
+            else
+            {
+                ConfirmRestore("确认取消成交?", "取消成交失败:", btnDeallist);
+            }
+        }
+
+        /// <summary>
+        /// 撤回：已删除视图中勾选的票据回到报价
+        /// </summary>
+        private void btnRollback_Click(object sender, RoutedEventArgs e)
+        {
+            RollbackList.Clear();
+            foreach (var item in DeleteOfferList)
+            {
+                RalmetecBrokerBillOffer rollbackProp = toEditOffer(item);
+                if (rollbackProp.OfferDetails.Count > 0)
+                {
+                    RollbackList.Add(rollbackProp);
+                }
+            }
+            if (RollbackList.Count > 0)
+            {
+                ConfirmRestore("确认撤回票据?", "票据撤回失败:", RollbackList);
+            }
+        }
+
+        /// <summary>
+        /// 确认后把 offers 中勾选的票据放回报价；回复不是 0000 时提示错误
+        /// </summary>
+        private void ConfirmRestore(string question, string failure, List<RalmetecBrokerBillOffer> offers)
+        {
+            MessageBoxGUI messageBoxGUI = new MessageBoxGUI();
+            messageBoxGUI.setWarnMsg(question);
+            messageBoxGUI.MOK += () =>
+            {
+                foreach (var item in offers)
+                {
+                    BillOfferReply reply = PubMethod.RestoreDetails(item);
+                    if (reply == null || !"0000".Equals(reply.Code))
+                    {
+                        Dispatcher.Invoke(new Action(() =>
+                        {
+                            SysWarnGUI ss = new SysWarnGUI();
+                            ss.Owner = Window.GetWindow(this);
+                            ss.tbTitle.Text = "错误提示";
+                            ss.tbMsg.Text = failure + reply?.Msg;
+                            ss.ShowDialog();
+                        }));
+                    }
+                }
+                offers.Clear();
+            };
+            messageBoxGUI.Owner = Window.GetWindow(this) ?? Application.Current.MainWindow;
+            messageBoxGUI.Show();
         }
 
         /// <summary>

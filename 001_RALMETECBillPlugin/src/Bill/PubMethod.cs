@@ -1,5 +1,7 @@
 using RALMETEC.Bill.Plugin.Model;
+using RALMETEC.Bill.Plugin.Utils;
 using RALMETEC.Frame.Utils;
+using System.Collections.ObjectModel;
 using System.Linq;
 
 namespace RALMETEC.Bill.Plugin.Bill
@@ -54,6 +56,17 @@ namespace RALMETEC.Bill.Plugin.Bill
         public static void OutStringBuilder(RalmetecBrokerBillOfferdetail detail, string offerId)
         {
             LogHelper.Info("offer {0}: bill {1} has no valid maturity date", offerId, detail.Billid);
+        }
+
+        /// <summary>
+        /// 取消成交、撤回：只带勾选票据的报价以修改（Action "1"）发出，票据状态回到报价（"0"）；
+        /// 票据在视图间的移动由服务端的推送完成
+        /// </summary>
+        public static BillOfferReply RestoreDetails(RalmetecBrokerBillOffer offer)
+        {
+            offer.Action = "1";
+            offer.OfferDetails = new ObservableCollection<RalmetecBrokerBillOfferdetail>(offer.OfferDetails.Select(d => new RalmetecBrokerBillOfferdetail(d) { Status = "0" }));
+            return BillCEDASvr.Instance.addOrUpdateOffer(offer);
         }
     }
 }
