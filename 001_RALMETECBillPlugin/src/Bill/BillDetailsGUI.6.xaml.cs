@@ -62,6 +62,14 @@ namespace RALMETEC.Bill.Plugin.Bill
                 {
                     po.IsToExport = true;
                 }
+                // A tick in the deal or deleted view goes into that view's own sums, and the
+                // marks follow them.
+                if (rbBillOffer.IsChecked != true)
+                {
+                    MultiLineSelect(datarow);
+                    setDrawerQtyBack();
+                    return;
+                }
 
                 #region 得到明细化的数据
                 if (checkBox.IsChecked.Value)
