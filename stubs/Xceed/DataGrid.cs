@@ -1,6 +1,7 @@
 // Stand-in for Xceed.Wpf.DataGrid: the members the plug-ins call, built on WPF's own DataGrid and
 // CollectionViewSource. A detail template is the DataGrid's row details. It checks no licence.
 using System.Collections;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -37,12 +38,24 @@ namespace Xceed.Wpf.DataGrid
 
         public void ExpandDetails(object item)
         {
-            SetDetailsVisibilityForItem(item, Visibility.Visible);
+            ShowDetails(item, Visibility.Visible);
         }
 
         public void CollapseDetails(object item)
         {
-            SetDetailsVisibilityForItem(item, Visibility.Collapsed);
+            ShowDetails(item, Visibility.Collapsed);
+        }
+
+        /// <summary>
+        /// Where the row style binds the details' visibility (to the item's own flag), that binding
+        /// stays in force and decides; elsewhere the item's details take the given visibility.
+        /// </summary>
+        private void ShowDetails(object item, Visibility visibility)
+        {
+            if (RowStyle != null && RowStyle.Setters.OfType<Setter>().Any(s => s.Property == DataGridRow.DetailsVisibilityProperty))
+                ClearDetailsVisibilityForItem(item);
+            else
+                SetDetailsVisibilityForItem(item, visibility);
         }
 
         /// <summary>Reads the named property of the item the detail template shows; false where it has none.</summary>
