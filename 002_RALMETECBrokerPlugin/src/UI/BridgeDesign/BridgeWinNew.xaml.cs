@@ -52,6 +52,8 @@ namespace RALMETEC.Broker.Plugin.UI.BridgeDesign
         /// </summary>
         public void ReFlash()
         {
+            // A text being edited is committed first: the grid's source can't be replaced during an edit.
+            dgBridge.CommitEdit(DataGridEditingUnit.Row, true);
             foreach (var r in rows.Where(r => editMemory.CheckEditStatus(r.execId)))
             {
                 editedTexts[r.execId] = r.OrderTxt;
