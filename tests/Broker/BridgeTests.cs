@@ -41,35 +41,19 @@ namespace RALMETEC.Tests.Broker
         }
 
         [Fact]
-        public void UserBridgesLoadAndReloadAfterAChange()
+        public void UserBridgesLoadAndStayWithoutAReply()
         {
             var served = new List<UserBridge> { Bridge("b1", "i1", "t1"), Bridge("b2", "i2", "t2") };
             MessageBus.RegisterHandler(Svr, "queryUserBridge", r => MsgHelper.Serializer(new QueryUserBridgeReplyPo { Code = "0000", Data = served }));
-            var changes = new List<JToken>();
-            string changeCode = "0000";
-            MessageBus.RegisterHandler(Svr, "userBridgeChange", r =>
-            {
-                changes.Add(JToken.Parse(r));
-                served = served.Skip(1).ToList();
-                return MsgHelper.Serializer(new UserBridgeChangeReplyPo { Code = changeCode });
-            });
             var handler = UserBridgeHandler.Instance;
 
             handler.Load();
             Assert.Equal("银行i2(交易员t2)", handler.GetBridgeById("i2", "t2").InstTraderShow);
             Assert.Null(handler.GetBridgeById("i1", "t2"));
 
-            Assert.True(handler.Change("F", handler.Bridges[0]));
-            Assert.Equal("F", (string)changes[0]["bridgeChangeType"]);
-            Assert.Equal("b1", (string)changes[0]["bridgeId"]);
-            Assert.Equal("1001", (string)changes[0]["brokerId"]);
-            Assert.Equal(new[] { "b2" }, handler.Bridges.Select(b => b.bridgeId));
-
-            changeCode = "9001";
-            Assert.False(handler.Change("C", handler.Bridges[0]));
             MessageBus.RegisterHandler(Svr, "queryUserBridge", null);
             handler.Load();
-            Assert.Equal(new[] { "b2" }, handler.Bridges.Select(b => b.bridgeId));
+            Assert.Equal(new[] { "b1", "b2" }, handler.Bridges.Select(b => b.bridgeId));
         }
 
         [Theory]

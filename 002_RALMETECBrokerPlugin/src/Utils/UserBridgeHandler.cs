@@ -2,13 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RALMETEC.Broker.Plugin.Model;
-using RALMETEC.Broker.Plugin.Model.CrossBridge;
 using RALMETEC.Frame.Utils;
 
 namespace RALMETEC.Broker.Plugin.Utils
 {
     /// <summary>
-    /// 本人的桥(过桥通道)：经 queryUserBridge 加载，经 userBridgeChange 开通、变更或关闭后重新加载
+    /// 本人的桥(过桥通道)：经 queryUserBridge 加载
     /// </summary>
     public class UserBridgeHandler
     {
@@ -58,37 +57,6 @@ namespace RALMETEC.Broker.Plugin.Utils
         public UserBridge GetBridgeById(string instId, string traderId)
         {
             return Bridges.FirstOrDefault(b => b.bankId == instId && b.bankAgentId == traderId);
-        }
-
-        /// <summary>
-        /// changeType：R 申请开通，C 变更，OpenFirst 开通，F 关闭。成功后重新加载桥，返回是否成功
-        /// </summary>
-        public bool Change(string changeType, UserBridge bridge)
-        {
-            var request = new UserBridgeChangeRequestPo
-            {
-                bridgeChangeType = changeType,
-                bridgeId = bridge.bridgeId,
-                brokerId = LocalEnv.UserInfo.UserId,
-                brokerName = LocalEnv.UserInfo.FullName,
-                bankId = bridge.bankId,
-                bankName = bridge.bankName,
-                bankAgentId = bridge.bankAgentId,
-                bankAgentName = bridge.bankAgentName,
-                contactType = bridge.contactType,
-                feeBankAgentName = bridge.feeBankAgentName,
-                channel = bridge.channel,
-                sendto = bridge.sendto,
-                remark = bridge.remark,
-            };
-            var reply = BrokerCEDAServer.Instance.userBridgeChange(request);
-            if (reply == null || !reply.IsSuccess())
-            {
-                LogHelper.Warn("userBridgeChange failed: " + (reply == null ? "no reply" : reply.Msg));
-                return false;
-            }
-            Load();
-            return true;
         }
     }
 }

@@ -120,15 +120,6 @@ namespace RALMETEC.Broker.Plugin.UI.BridgeDesign
                 ui.Init(bridge);
                 ui.OnAddBridge += seq => SendBridge(bridge, seq, ECommandType.添加桥);
                 ui.OnReserveBridge += seq => SendBridge(bridge, seq, ECommandType.预约桥);
-                var close = new MenuItem { Header = "关闭通道" };
-                close.Click += (s, e) =>
-                {
-                    if (!UserBridgeHandler.Instance.Change("F", bridge))
-                    {
-                        Warn("关闭通道失败: " + bridge.InstTraderShow);
-                    }
-                };
-                ui.ContextMenu = new ContextMenu { Items = { close } };
                 spBridges.Children.Add(ui);
             }
         }
