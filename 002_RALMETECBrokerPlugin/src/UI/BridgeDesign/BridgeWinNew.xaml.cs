@@ -148,14 +148,6 @@ namespace RALMETEC.Broker.Plugin.UI.BridgeDesign
             }
         }
 
-        private void btnCopy_Click(object sender, RoutedEventArgs e)
-        {
-            if ((sender as FrameworkElement)?.DataContext is BridgeOrderDetail d)
-            {
-                Clipboard.SetText(d.OrderTxt ?? string.Empty);
-            }
-        }
-
         private void btnBatch_Click(object sender, RoutedEventArgs e)
         {
             new BatchCrossBridgeWin { Owner = this }.Show();
