@@ -21,7 +21,7 @@ namespace RALMETEC.Broker.Plugin.Utils.wpf
             list.PreviewMouseLeftButtonDown += (s, e) =>
             {
                 var item = ItemAt(list, e.OriginalSource as DependencyObject);
-                pressed = item == null ? null : new DragInfo { SourceItem = item, SourceIndex = list.Items.IndexOf(item), StartPoint = e.GetPosition(list) };
+                pressed = item == null ? null : new DragInfo { SourceItem = item, StartPoint = e.GetPosition(list) };
             };
             list.PreviewMouseMove += (s, e) =>
             {
@@ -80,12 +80,11 @@ namespace RALMETEC.Broker.Plugin.Utils.wpf
     }
 
     /// <summary>
-    /// 拖动的行及其位置
+    /// 拖动的行及按下时的位置
     /// </summary>
     public class DragInfo
     {
         public object SourceItem { get; set; }
-        public int SourceIndex { get; set; }
         public Point StartPoint { get; set; }
     }
 
