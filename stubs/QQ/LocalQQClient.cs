@@ -1,9 +1,7 @@
-// Stand-in for the local QQ client, a host program on the broker's machine that is not rebuilt: it
-// takes each message the broker plug-in queues for it (ConfInfo.UISendQQ), in order, and logs it
-// instead of sending it.
-using RALMETEC.Frame.Utils;
-
-namespace RALMETEC.Stubs.QQ
+// Stand-in for the local QQ client, a host program on the broker's machine that is not rebuilt, reached
+// through the host framework (RALMETEC.Frame.Utils): the broker plug-in's own queue (QQMsgHandler, with
+// ConfInfo.UISendQQ) hands it each message, in order; it logs the message instead of sending it.
+namespace RALMETEC.Frame.Utils
 {
     public static class LocalQQClient
     {

@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Threading.Tasks;
 using RALMETEC.Broker.Plugin.Model;
 using RALMETEC.Frame.Utils;
-using RALMETEC.Stubs.QQ;
 
 namespace RALMETEC.Broker.Plugin.Utils
 {
