@@ -52,6 +52,8 @@ namespace RALMETEC.Broker.Plugin.UI.BridgeDesign
         /// </summary>
         public void ReFlash()
         {
+            // A text being edited is committed first: the grid's source can't be replaced during an edit.
+            dgBridge.CommitEdit(DataGridEditingUnit.Row, true);
             foreach (var r in rows.Where(r => editMemory.CheckEditStatus(r.execId)))
             {
                 editedTexts[r.execId] = r.OrderTxt;
@@ -118,15 +120,6 @@ namespace RALMETEC.Broker.Plugin.UI.BridgeDesign
                 ui.Init(bridge);
                 ui.OnAddBridge += seq => SendBridge(bridge, seq, ECommandType.添加桥);
                 ui.OnReserveBridge += seq => SendBridge(bridge, seq, ECommandType.预约桥);
-                var close = new MenuItem { Header = "关闭通道" };
-                close.Click += (s, e) =>
-                {
-                    if (!UserBridgeHandler.Instance.Change("F", bridge))
-                    {
-                        Warn("关闭通道失败: " + bridge.InstTraderShow);
-                    }
-                };
-                ui.ContextMenu = new ContextMenu { Items = { close } };
                 spBridges.Children.Add(ui);
             }
         }
@@ -152,14 +145,6 @@ namespace RALMETEC.Broker.Plugin.UI.BridgeDesign
             if (e.Column == colOrderTxt && e.EditAction == DataGridEditAction.Commit && e.Row.Item is BridgeOrderDetail d)
             {
                 editMemory.Add(d.execId, true);
-            }
-        }
-
-        private void btnCopy_Click(object sender, RoutedEventArgs e)
-        {
-            if ((sender as FrameworkElement)?.DataContext is BridgeOrderDetail d)
-            {
-                Clipboard.SetText(d.OrderTxt ?? string.Empty);
             }
         }
 
