@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using RALMETEC.Broker.Plugin.Model;
 using RALMETEC.Broker.Plugin.Utils;
@@ -10,6 +12,16 @@ using BillConsts = RALMETEC.Bill.Plugin.Utils.Consts;
 
 namespace RALMETEC.Tests
 {
+    /// <summary>The tests run in the client's culture (zh-CN), whatever the machine's.</summary>
+    internal static class ClientCulture
+    {
+        [ModuleInitializer]
+        internal static void Set()
+        {
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("zh-CN");
+        }
+    }
+
     /// <summary>
     /// The settings the plug-ins share and tests change: the CRM file, the bill reservation file,
     /// the session user, the server host, the broker's system parameter and order flow. Made before a test
