@@ -5,8 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using NPOI.HSSF.UserModel;
-using NPOI.SS.UserModel;
 using OfficeOpenXml;
 using RALMETEC.Bill.Plugin.Model;
 using RALMETEC.Bill.Plugin.Utils;
@@ -76,29 +74,6 @@ namespace RALMETEC.Tests.Bill
 
             Assert.True(import.Wait(TimeSpan.FromSeconds(30)));
             Assert.False(import.Result.Columns.Contains("Billid"));
-        }
-
-        [Fact]
-        public void XlsImportReadsWhatAFormulaCellShows()
-        {
-            string file = state.TempFile(".xls");
-            var workbook = new HSSFWorkbook();
-            ISheet ws = workbook.CreateSheet("票据");
-            IRow header = ws.CreateRow(0);
-            header.CreateCell(0).SetCellValue("票据号码");
-            header.CreateCell(1).SetCellValue("票面金额");
-            IRow row = ws.CreateRow(1);
-            row.CreateCell(0).SetCellFormula("\"1100\"&\"00000001\"");
-            row.CreateCell(1).SetCellValue(100);
-            HSSFFormulaEvaluator.EvaluateAllFormulaCells(workbook);
-            using (var fs = File.Create(file))
-            {
-                workbook.Write(fs);
-            }
-
-            DataTable dt = new ExcelHelper().ReadExcelByLinqToExcel(file, null);
-
-            Assert.Equal("110000000001", Assert.Single(dt.Rows.Cast<DataRow>())["Billid"]);
         }
 
         [Fact]

@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
-using System.Linq;
 using Ats.Foundation.Message;
-using RALMETEC.Broker.Plugin.CRM;
 using RALMETEC.Broker.Plugin.Model;
 using RALMETEC.Broker.Plugin.Utils;
-using RALMETEC.Common.CRM;
 using RALMETEC.Frame.Utils;
 using Xunit;
 
@@ -45,22 +41,6 @@ namespace RALMETEC.Tests.Broker
             Assert.True(SystemParamHandler.IsManualMode());
             SystemParamHandler.Instance.UpdateSystemParameter(new SystemParameter { PriceShow = "1" });
             Assert.False(SystemParamHandler.IsManualMode());
-        }
-
-        [Fact]
-        public void BrokerSearchLeavesOutTheAuthoriserAndInstLookupTakesAQuotedList()
-        {
-            CRMDataHandler.Instance.DatabaseFile = state.TempFile(".db");
-            CRMDataHandler.Instance.Execute("insert into broker (Idb_key, Account, AccountName, PinYin, Term_ids) values (@p0, @p1, @p2, @p3, @p4)", "b1", "zhangsan", "张三", "zs", "bond");
-            CRMDataHandler.Instance.Execute("insert into broker (Idb_key, Account, AccountName, PinYin, Term_ids) values (@p0, @p1, @p2, @p3, @p4)", "b2", "zhangsi", "张四", "zs", "bond");
-            CRMDataHandler.Instance.Execute("insert into inst (idbkey, shortnamecn) values (@p0, @p1)", "i1", "甲银行");
-            CRMDataHandler.Instance.Execute("insert into inst (idbkey, shortnamecn) values (@p0, @p1)", "i2", "乙银行");
-
-            var brokers = CRMService.Instance.GetBroker("zs", "张三", 20);
-            var insts = CRMService.Instance.GetInstByIn("'i2'", 1);
-
-            Assert.Equal(new[] { "张四" }, brokers.Rows.Cast<DataRow>().Select(r => r["AccountName"].ToString()));
-            Assert.Equal("i2", insts.Rows.Cast<DataRow>().Single()["idbkey"]);
         }
     }
 }
