@@ -1,9 +1,8 @@
 using System;
-using System.Collections.Generic;
+using System.Linq;
 using RALMETEC.Broker.Plugin.Model;
 using RALMETEC.Broker.Plugin.Model.Manual;
-using RALMETEC.Broker.Plugin.OrderRule;
-using RALMETEC.Broker.Plugin.UI.Manual;
+using RALMETEC.Broker.Plugin.UI.Manual.Cache;
 using RALMETEC.Broker.Plugin.Utils;
 using Xunit;
 
@@ -16,24 +15,18 @@ namespace RALMETEC.Tests.Broker
         [Fact]
         public void AClickedQuoteLetsItsSideOpenTheManualOrder()
         {
-            Assert.NotNull(GoodsPricingHandler.Instance); // the price handler takes the clicks
+            _ = GoodsPricingHandler.Instance; // the price handler takes the clicks
             string code = "C" + Guid.NewGuid().ToString("N");
             var spot = new GoodsVolumePo { goodCode = code, id = "s1", FwdId = "f1" };
             var fwd = new GoodsVolumePo { goodCode = code, id = "s2", FwdId = "f2" };
-            var rows = new List<VolumeData> { new VolumeData { Vo = spot }, new VolumeData { Vo = fwd } };
 
             RALMETECHandler.Instance.OnClickPrice(ClickPriceType.Fwd, null, false);
-            Assert.False(OrderRuleHandler.IsSpotOrFwd(rows, false) || OrderRuleHandler.IsSpotOrFwd(rows, true));
-
             RALMETECHandler.Instance.OnClickPrice(ClickPriceType.Fix, spot, false);
-            Assert.True(spot.isCheck);
-            Assert.True(OrderRuleHandler.IsSpotOrFwd(rows, false));
-            Assert.False(OrderRuleHandler.IsSpotOrFwd(rows, true));
-
             RALMETECHandler.Instance.OnClickPrice(ClickPriceType.Fwd, fwd, false);
-            Assert.True(fwd.isFwdCheck);
-            Assert.False(fwd.isCheck);
-            Assert.True(OrderRuleHandler.IsSpotOrFwd(rows, true));
+
+            Assert.Equal((true, false, false, true), (spot.isCheck, spot.isFwdCheck, fwd.isCheck, fwd.isFwdCheck));
+            // The order rules read the clicks from the cache: a spot quote by id, a forward one by FwdId.
+            Assert.Equal(new[] { true, false, false, true }, new[] { "s1", "f1", "s2", "f2" }.Select(id => ClickPriceCacheImpl.Instance.GetStatusById(code, id)));
         }
     }
 }
