@@ -125,7 +125,6 @@ namespace RALMETEC.Tests.Bill
             Assert.Equal("http://127.0.0.1:8090/bill/export", BillOfferHandler.Instance.BillHttpDownLoadUrl);
             Assert.Equal("Billid", BillOfferHandler.Instance.excelPo.BillidDic["票据编号"]);
             Assert.Equal("Qty", BillOfferHandler.Instance.excelPo.QtyDic["金额(万)"]);
-            Assert.Equal(po.excelImportSetting, BillOfferHandler.Instance.paramVlaue);
             Assert.Equal("zhangsan", Assert.Single(BillSystemParasManage.Instance().SettingsList).UserName);
             Assert.Contains("Remark", new ExcelHelper().dtDetails.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
         }

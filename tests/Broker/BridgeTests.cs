@@ -162,11 +162,11 @@ namespace RALMETEC.Tests.Broker
         }
 
         [Fact]
-        public void BridgeConfigIsSavedAndReadBackRowByRow()
+        public void BridgeConfigIsSavedRowByRowAndReadFromTheServer()
         {
             var saved = new List<JToken>();
             MessageBus.RegisterHandler(Svr, "updateBridgeConfig", r => { saved.Add(JToken.Parse(r)); return "{\"Code\":\"0000\"}"; });
-            MessageBus.RegisterHandler(Svr, "queryBridgeConfig", r => MsgHelper.Serializer(new BridgeConfigInfoResponse { Code = "0000", datas = saved[0].ToObject<List<BridgeConfigInfo>>() }));
+            MessageBus.RegisterHandler(Svr, "queryBridgeConfig", r => MsgHelper.Serializer(new BridgeConfigInfoResponse { Code = "0000", datas = new List<BridgeConfigInfo> { new BridgeConfigInfo { Priority = 2, BridgeOrderQuota = 7 } } }));
             var rows = new List<BridgeConfigInfo>
             {
                 new BridgeConfigInfo { Priority = 1, InstId = "i1", InstTraderId = "t1", BridgeOrderQuota = 20, InstBlackListSettingList = new List<BlackListInstitution> { new BlackListInstitution { BlackListInstId = "x1" } } },
@@ -176,9 +176,11 @@ namespace RALMETEC.Tests.Broker
             BrokerCEDAServer.Instance.UpdateBridgeConfig(rows).Wait();
             var read = BrokerCEDAServer.Instance.QueryBridgeConfig().Result;
 
-            Assert.Equal(new[] { 1, 3 }, read.Select(c => c.Priority));
-            Assert.Equal(20, read[0].BridgeOrderQuota);
-            Assert.Equal("x1", read[0].InstBlackListSettingList.Single().BlackListInstId);
+            JToken sent = saved.Single();
+            Assert.Equal(new[] { 1, 3 }, sent.Select(c => (int)c["Priority"]));
+            Assert.Equal((20, "t1"), ((int)sent[0]["BridgeOrderQuota"], (string)sent[0]["InstTraderId"]));
+            Assert.Equal("x1", (string)sent[0]["InstBlackListSettingList"].Single()["BlackListInstId"]);
+            Assert.Equal((2, 7), (read.Single().Priority, read.Single().BridgeOrderQuota));
             MessageBus.RegisterHandler(Svr, "queryBridgeConfig", null);
             Assert.Null(BrokerCEDAServer.Instance.QueryBridgeConfig().Result);
         }

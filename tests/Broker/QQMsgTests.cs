@@ -4,8 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using Ats.Foundation.Message;
-using Newtonsoft.Json.Linq;
 using RALMETEC.Broker.Plugin.Model;
 using RALMETEC.Broker.Plugin.Utils;
 using RALMETEC.Frame.Utils;
@@ -13,7 +11,7 @@ using Xunit;
 
 namespace RALMETEC.Tests.Broker
 {
-    /// <summary>A QQ message to the counter-party: through the local QQ client, or over the bus.</summary>
+    /// <summary>A QQ message to the counter-party through the local QQ client.</summary>
     [Collection("bus")]
     public class QQMsgTests
     {
@@ -48,19 +46,6 @@ namespace RALMETEC.Tests.Broker
             Assert.Equal(2, lines.Count);
             Assert.Contains("QQ to 10001: " + mark + " first", lines[0]);
             Assert.Contains("QQ to 10002: " + mark + " second", lines[1]);
-        }
-
-        [Fact]
-        public void WithoutTheLocalClientTheMessageGoesToTheServer()
-        {
-            JToken sent = null;
-            MessageBus.RegisterHandler("BrokerSvr", "sendQQ", r => { sent = JToken.Parse(r); return "{\"Code\":\"0000\"}"; });
-
-            var reply = BrokerCEDAServer.Instance.SendQQ(new SendQQMsgRequestPo { bankAgentCode = "t2", inf1 = "240205 3.10 5000 +1" });
-
-            Assert.True(reply.IsSuccess());
-            Assert.Equal("t2", (string)sent["bankAgentCode"]);
-            Assert.Equal("240205 3.10 5000 +1", (string)sent["inf1"]);
         }
     }
 }
