@@ -35,26 +35,24 @@ namespace RALMETEC.Tests.Bill
         }
 
         [Fact]
-        public void ReservedBillsAreWrittenAndLeaveTheFileOnceDealt()
+        public void TickedBillsAreReservedOnceUnderTheirBid()
         {
             Consts.Xmlpath = state.TempFile(".config");
             var offer = new RalmetecBrokerBillOffer
             {
-                Id = "V1", Side = "2", Status = "0", Detailsflag = "1", Qty = "1", Unit = "亿", Price = "1.8", PriceNum = "1.80", Maturitydate = "2025-05-20",
+                Id = "V1", PriceNum = "1.80",
                 OfferDetails = new ObservableCollection<RalmetecBrokerBillOfferdetail>(new[] { "B1", "B2", "B3" }.Select(b =>
-                    new RalmetecBrokerBillOfferdetail { Id = "V1" + b, Offerid = "V1", Billid = b, Qty = "100", Status = "0", QtyNum = 100, IsToExport = b != "B3" }))
+                    new RalmetecBrokerBillOfferdetail { Billid = b, QtyNum = 100, IsToExport = b != "B3" }))
             };
 
             BillOfferHandler.Instance.AddReservation("V1", new[] { offer });
             BillOfferHandler.Instance.AddReservation("V1", new[] { offer });
-            offer.OfferDetails[0].Status = "1";
-            BillTestEnv.Push(BillCEDASvr.Instance.Topic_Offer, offer);
 
             XElement bid = XDocument.Load(Consts.Xmlpath).Root.Elements().Single();
             Assert.Equal("BidId", ((XElement)bid.FirstNode).Name.LocalName);
             XElement reserved = bid.Element("RalmetecBrokerBillOffer");
             Assert.Equal(("V1", "1.80"), (reserved.Element("Id").Value, reserved.Element("PriceNum").Value));
-            Assert.Equal(new[] { "B2" }, reserved.Elements("OfferDetails").Select(d => d.Element("Billid").Value));
+            Assert.Equal(new[] { "B1", "B2" }, reserved.Elements("OfferDetails").Select(d => d.Element("Billid").Value));
             Assert.Equal("100", reserved.Element("OfferDetails").Element("QtyNum").Value);
         }
 

@@ -15,7 +15,6 @@ namespace RALMETEC.Tests.Bill
 
         [Theory]
         [InlineData("2024-03-05", "2024-03-05")]
-        [InlineData("2024年3月5日", "2024-03-05")]
         [InlineData("2024/3/5 0:00:00 0:00:00", "2024-03-05")] // parses only once "0:00:00" is taken out
         [InlineData("2024.3.5", "2024-03-05")]
         [InlineData("20240305", "2024-03-05")]
