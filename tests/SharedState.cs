@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using Ats.Foundation.Message;
 using RALMETEC.Broker.Plugin.Model;
 using RALMETEC.Broker.Plugin.Utils;
 using RALMETEC.Common.CRM;
@@ -25,7 +26,8 @@ namespace RALMETEC.Tests
     /// <summary>
     /// The settings the plug-ins share and tests change: the CRM file, the bill reservation file,
     /// the session user, the server host, the broker's system parameter and order flow. Made before a test
-    /// changes them and disposed after it, it puts them back and deletes the temp files it handed out.
+    /// changes them and disposed after it, it puts them back, removes the bus handlers it registered and
+    /// deletes the temp files it handed out.
     /// </summary>
     internal sealed class SharedState : IDisposable
     {
@@ -36,6 +38,14 @@ namespace RALMETEC.Tests
         private readonly SystemParameter systemParameter = SystemParamHandler.GlobSystemParameter;
         private readonly RalmetecBrokerOrderFlow orderFlow = OrderHelper.OrderFlow;
         private readonly List<string> files = new List<string>();
+        private readonly List<(string, string)> handlers = new List<(string, string)>();
+
+        /// <summary>Plays a server on one service id and topic until dispose.</summary>
+        public void Serve(string svrId, string topic, Func<string, string> handler)
+        {
+            MessageBus.RegisterHandler(svrId, topic, handler);
+            handlers.Add((svrId, topic));
+        }
 
         /// <summary>A new path in the temp folder, deleted on dispose.</summary>
         public string TempFile(string extension)
@@ -53,6 +63,7 @@ namespace RALMETEC.Tests
             LocalEnv.ServerInfo.Host = host;
             SystemParamHandler.GlobSystemParameter = systemParameter;
             OrderHelper.OrderFlow = orderFlow;
+            handlers.ForEach(h => MessageBus.RegisterHandler(h.Item1, h.Item2, null));
             files.ForEach(File.Delete);
         }
     }

@@ -119,16 +119,5 @@ namespace Ats.Foundation.Message
             }
             return handler?.Invoke(content);
         }
-
-        /// <summary>Forgets every subscriber, image and handler.</summary>
-        public static void Reset()
-        {
-            lock (sync)
-            {
-                subscribers.Clear();
-                images.Clear();
-                handlers.Clear();
-            }
-        }
     }
 }

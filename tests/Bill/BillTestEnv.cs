@@ -10,8 +10,8 @@ namespace RALMETEC.Tests.Bill
 {
     /// <summary>
     /// Joins the bill plug-in's singletons to the bus for a test: the local cache in a temp file,
-    /// an empty CRM file and the server host, and the push topics subscribed again (another test
-    /// may have reset the bus). The test disposes the state it returns when it ends.
+    /// an empty CRM file and the server host, and the push topics subscribed, as the plug-in's start
+    /// does. The test disposes the state it returns when it ends.
     /// </summary>
     internal static class BillTestEnv
     {
@@ -41,10 +41,10 @@ namespace RALMETEC.Tests.Bill
             return state;
         }
 
-        /// <summary>Plays the bill server for one request topic.</summary>
-        public static void Reply<TReq>(string topic, Func<TReq, object> answer)
+        /// <summary>Plays the bill server for one request topic until the state is disposed.</summary>
+        public static void Reply<TReq>(this SharedState state, string topic, Func<TReq, object> answer)
         {
-            MessageBus.RegisterHandler(BillCEDASvr.Instance.SvrId, "ralmetec.bill." + topic,
+            state.Serve(BillCEDASvr.Instance.SvrId, "ralmetec.bill." + topic,
                 req => JsonConvert.SerializeObject(answer(JsonConvert.DeserializeObject<TReq>(req))));
         }
 

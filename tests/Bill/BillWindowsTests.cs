@@ -77,9 +77,9 @@ namespace RALMETEC.Tests.Bill
         [Fact]
         public void WechatIdsAreReadApartAndSavedTogether()
         {
-            BillTestEnv.Reply<object>("queryWechatnum", req => new WechatnumReply { Code = "0000", Data = new WechatnumBase { wechatnum = "wx1,,wx2" } });
+            state.Reply<object>("queryWechatnum", req => new WechatnumReply { Code = "0000", Data = new WechatnumBase { wechatnum = "wx1,,wx2" } });
             string saved = null;
-            BillTestEnv.Reply<WechatnumReplyPo>("updateWechatnum", req =>
+            state.Reply<WechatnumReplyPo>("updateWechatnum", req =>
             {
                 saved = req.wechatnum;
                 return new WechatnumReply { Code = "0000" };

@@ -29,7 +29,7 @@ namespace RALMETEC.Tests.Bill
             };
             int me = Environment.CurrentManagedThreadId;
             var cursors = new List<string>();
-            BillTestEnv.Reply<SearchOfferReq>("queryInst", req =>
+            state.Reply<SearchOfferReq>("queryInst", req =>
             {
                 if (Environment.CurrentManagedThreadId == me)
                 {

@@ -48,7 +48,7 @@ namespace RALMETEC.Tests.Bill
                 Offer("L3", "2")
             };
             var asked = new List<SearchOfferReq>();
-            BillTestEnv.Reply<SearchOfferReq>("searchOffer", req =>
+            state.Reply<SearchOfferReq>("searchOffer", req =>
             {
                 asked.Add(req);
                 return new SearchOfferReply { Code = "0000", totalSize = book.Count, Data = book.Skip((req.pageNum - 1) * req.pageSize).Take(req.pageSize).ToList() };
@@ -133,7 +133,7 @@ namespace RALMETEC.Tests.Bill
         public void CreditGroupUpdateSendsTheGroupAndItsInstitutions()
         {
             var sent = new List<CreDitGroupingReq>();
-            BillTestEnv.Reply<CreDitGroupingReq>("updateCreditGroup", req =>
+            state.Reply<CreDitGroupingReq>("updateCreditGroup", req =>
             {
                 sent.Add(req);
                 return new CreDitGroupingReply { Code = req.groupname == "坏" ? "0001" : "0000" };
@@ -160,13 +160,13 @@ namespace RALMETEC.Tests.Bill
         [Fact]
         public void QuoteReviewListAndOperations()
         {
-            BillTestEnv.Reply<object>("queryOfferReview", req => new QuotationAuditReply
+            state.Reply<object>("queryOfferReview", req => new QuotationAuditReply
             {
                 Code = "0000",
                 Data = new List<QuotationAuditInfo> { new QuotationAuditInfo { reviewid = "r1", qty = " 5 ", texttopic = "出5亿国股" } }
             });
             var sent = new List<QuotationAuditReq>();
-            BillTestEnv.Reply<QuotationAuditReq>("offerReviewOperation", req =>
+            state.Reply<QuotationAuditReq>("offerReviewOperation", req =>
             {
                 sent.Add(req);
                 return new QuotationAuditReply { Code = req.Action == "3" ? "0000" : "0009", Msg = "已处理" };

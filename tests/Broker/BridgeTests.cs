@@ -34,9 +34,9 @@ namespace RALMETEC.Tests.Broker
             return new UserBridge { bridgeId = id, bankId = inst, bankName = "银行" + inst, bankAgentId = trader, bankAgentName = "交易员" + trader };
         }
 
-        private static void LoadOrders(params OrderPo[] orders)
+        private void LoadOrders(params OrderPo[] orders)
         {
-            MessageBus.RegisterHandler(Svr, "queryOrders", r => MsgHelper.Serializer(new OrderReplyPo { Code = "0000", datas = orders.ToList() }));
+            state.Serve(Svr, "queryOrders", r => MsgHelper.Serializer(new OrderReplyPo { Code = "0000", datas = orders.ToList() }));
             OrderHandler.Instance.Load();
         }
 
@@ -44,10 +44,10 @@ namespace RALMETEC.Tests.Broker
         public void UserBridgesLoadAndReloadAfterAChange()
         {
             var served = new List<UserBridge> { Bridge("b1", "i1", "t1"), Bridge("b2", "i2", "t2") };
-            MessageBus.RegisterHandler(Svr, "queryUserBridge", r => MsgHelper.Serializer(new QueryUserBridgeReplyPo { Code = "0000", Data = served }));
+            state.Serve(Svr, "queryUserBridge", r => MsgHelper.Serializer(new QueryUserBridgeReplyPo { Code = "0000", Data = served }));
             var changes = new List<JToken>();
             string changeCode = "0000";
-            MessageBus.RegisterHandler(Svr, "userBridgeChange", r =>
+            state.Serve(Svr, "userBridgeChange", r =>
             {
                 changes.Add(JToken.Parse(r));
                 served = served.Skip(1).ToList();
@@ -98,7 +98,7 @@ namespace RALMETEC.Tests.Broker
             LoadOrders(new OrderPo { id = "o1", execOrders = { new OrderDetailPo { execId = "e1", seq = 7 }, new OrderDetailPo { execId = "e2", seq = 8, delflag = "1" } } });
             var sent = new List<JToken>();
             var one = new CountdownEvent(1);
-            MessageBus.RegisterHandler(Svr, "updateExecOrder", r => { sent.Add(JToken.Parse(r)); one.Signal(); return "{\"Code\":\"0000\"}"; });
+            state.Serve(Svr, "updateExecOrder", r => { sent.Add(JToken.Parse(r)); one.Signal(); return "{\"Code\":\"0000\"}"; });
             using (new OrderLoop())
             {
                 Assert.Null(BridgeHelper.SendBridge("8", Bridge("b1", "i1", "t1"), ECommandType.添加桥));
@@ -154,9 +154,6 @@ namespace RALMETEC.Tests.Broker
         [Fact]
         public void BatchRunWithoutAReplyIsAFailureNotANullReply()
         {
-            MessageBus.RegisterHandler(Svr, "runBatchCrossBridgeOrders", null);
-            MessageBus.RegisterHandler(Svr, "queryBatchCrossBridgeOrders", null);
-
             Assert.False(BrokerCEDAServer.Instance.RunBatchCrossBridgeOrders().Result.IsSuccess());
             Assert.Empty(BrokerCEDAServer.Instance.QueryBatchCrossBridgeOrders().Result);
         }
@@ -165,8 +162,8 @@ namespace RALMETEC.Tests.Broker
         public void BridgeConfigIsSavedRowByRowAndReadFromTheServer()
         {
             var saved = new List<JToken>();
-            MessageBus.RegisterHandler(Svr, "updateBridgeConfig", r => { saved.Add(JToken.Parse(r)); return "{\"Code\":\"0000\"}"; });
-            MessageBus.RegisterHandler(Svr, "queryBridgeConfig", r => MsgHelper.Serializer(new BridgeConfigInfoResponse { Code = "0000", datas = new List<BridgeConfigInfo> { new BridgeConfigInfo { Priority = 2, BridgeOrderQuota = 7 } } }));
+            state.Serve(Svr, "updateBridgeConfig", r => { saved.Add(JToken.Parse(r)); return "{\"Code\":\"0000\"}"; });
+            state.Serve(Svr, "queryBridgeConfig", r => MsgHelper.Serializer(new BridgeConfigInfoResponse { Code = "0000", datas = new List<BridgeConfigInfo> { new BridgeConfigInfo { Priority = 2, BridgeOrderQuota = 7 } } }));
             var rows = new List<BridgeConfigInfo>
             {
                 new BridgeConfigInfo { Priority = 1, InstId = "i1", InstTraderId = "t1", BridgeOrderQuota = 20, InstBlackListSettingList = new List<BlackListInstitution> { new BlackListInstitution { BlackListInstId = "x1" } } },

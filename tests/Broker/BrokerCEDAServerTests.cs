@@ -14,16 +14,22 @@ using Xunit;
 namespace RALMETEC.Tests.Broker
 {
     [Collection("bus")]
-    public class BrokerCEDAServerTests
+    public class BrokerCEDAServerTests : IDisposable
     {
         private const string Svr = "BrokerSvr";
         private readonly IBrokerCEDAServer server = BrokerCEDAServer.Instance;
+        private readonly SharedState state = new SharedState();
+
+        public void Dispose()
+        {
+            state.Dispose();
+        }
 
         /// <summary>Plays the server on one topic: keeps the request, answers with reply.</summary>
-        private static List<JToken> Serve(string topic, object reply)
+        private List<JToken> Serve(string topic, object reply)
         {
             var requests = new List<JToken>();
-            MessageBus.RegisterHandler(Svr, topic, request =>
+            state.Serve(Svr, topic, request =>
             {
                 requests.Add(JToken.Parse(request));
                 return MsgHelper.Serializer(reply);

@@ -36,7 +36,7 @@ namespace RALMETEC.Tests.Broker
         /// <summary>Loads these orders as the server's answer to today's query.</summary>
         private void Load(params OrderPo[] orders)
         {
-            MessageBus.RegisterHandler("BrokerSvr", "queryOrders", r => MsgHelper.Serializer(new OrderReplyPo { Code = "0000", datas = orders.ToList() }));
+            state.Serve("BrokerSvr", "queryOrders", r => MsgHelper.Serializer(new OrderReplyPo { Code = "0000", datas = orders.ToList() }));
             handler.Load();
         }
 
@@ -44,7 +44,7 @@ namespace RALMETEC.Tests.Broker
         public void LoadTakesTodaysOrdersAndHandsOutCopies()
         {
             string requested = null;
-            MessageBus.RegisterHandler("BrokerSvr", "queryOrders", r =>
+            state.Serve("BrokerSvr", "queryOrders", r =>
             {
                 requested = r;
                 return MsgHelper.Serializer(new OrderReplyPo { Code = "0000", datas = new List<OrderPo> { Order("o1", 1, new OrderDetailPo { execId = "e1" }), Order("o2", 2) } });
@@ -113,7 +113,7 @@ namespace RALMETEC.Tests.Broker
         [Fact]
         public void OtherBrokersBridgeOrdersComeAfterTheLoadForTheBridgeWindowOnly()
         {
-            MessageBus.RegisterHandler("BrokerSvr", "queryOtherBridgeOrders", r => MsgHelper.Serializer(new OrderReplyPo { Code = "0000", datas = new List<OrderPo> { Order("x1", 5) } }));
+            state.Serve("BrokerSvr", "queryOtherBridgeOrders", r => MsgHelper.Serializer(new OrderReplyPo { Code = "0000", datas = new List<OrderPo> { Order("x1", 5) } }));
             var loaded = new ManualResetEventSlim();
             Action onLoaded = () =>
             {
@@ -131,7 +131,6 @@ namespace RALMETEC.Tests.Broker
             finally
             {
                 handler.LoadedOtherBridgeOrdersEvent -= onLoaded;
-                MessageBus.RegisterHandler("BrokerSvr", "queryOtherBridgeOrders", null);
             }
 
             Assert.True(handler.LoadedOtherBridgeOrders);

@@ -42,7 +42,6 @@ namespace RALMETEC.Tests.Broker
                 param = new List<ConfigModel> { new ConfigModel { paramkey = ConfigType.IDCBROKER_ORDER_FLOW, paramvalue = MsgHelper.Serializer(flow) } }
             });
             OrderHelper.OrderFlow = null;
-            MessageBus.RegisterHandler("BrokerSvr", "queryOrders", r => null);
 
             OrderHandler.Instance.Load();
 
@@ -63,7 +62,7 @@ namespace RALMETEC.Tests.Broker
         {
             DateTime now = DateTimeEx.ServerTime;
             string today = now.ToString("yyyyMMdd"), tomorrow = now.AddDays(1).ToString("yyyyMMdd"), later = now.AddDays(10).ToString("yyyyMMdd");
-            MessageBus.RegisterHandler("BrokerSvr", "calSettleDate", r => MsgHelper.Serializer(new CalSettleDateReplyPo { Code = "0000", Data = new CalSettleDatePo { dealDate = tomorrow } }));
+            state.Serve("BrokerSvr", "calSettleDate", r => MsgHelper.Serializer(new CalSettleDateReplyPo { Code = "0000", Data = new CalSettleDatePo { dealDate = tomorrow } }));
             ConvertTextHelper.GetNextDate();
 
             var sameDay = new OrderDetailPo { dealdate2 = today, settlementdate2 = today, dealdate = today, settlementdate = today };
@@ -82,8 +81,8 @@ namespace RALMETEC.Tests.Broker
         {
             var sent = new List<JToken>();
             var twoSent = new CountdownEvent(2);
-            MessageBus.RegisterHandler("BrokerSvr", "updateExecOrder", r => { sent.Add(JToken.Parse(r)); twoSent.Signal(); return "{\"Code\":\"0000\"}"; });
-            MessageBus.RegisterHandler("BrokerSvr", "updateExecOrders", r => { sent.Add(JToken.Parse(r)); twoSent.Signal(); return "{\"Code\":\"0000\"}"; });
+            state.Serve("BrokerSvr", "updateExecOrder", r => { sent.Add(JToken.Parse(r)); twoSent.Signal(); return "{\"Code\":\"0000\"}"; });
+            state.Serve("BrokerSvr", "updateExecOrders", r => { sent.Add(JToken.Parse(r)); twoSent.Signal(); return "{\"Code\":\"0000\"}"; });
             using (new OrderLoop())
             {
                 RecordDetailDomain.sendOrder(new OrderDetailPo { orderId = "o1", execId = "e1" }, "G");

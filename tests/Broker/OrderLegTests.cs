@@ -28,10 +28,10 @@ namespace RALMETEC.Tests.Broker
         }
 
         /// <summary>Plays the server's updateExecOrder: returns the one request that send makes.</summary>
-        private static JToken Sent(System.Action send)
+        private JToken Sent(System.Action send)
         {
             var sent = new BlockingCollection<JToken>();
-            MessageBus.RegisterHandler("BrokerSvr", "updateExecOrder", r => { sent.Add(JToken.Parse(r)); return "{\"Code\":\"0000\"}"; });
+            state.Serve("BrokerSvr", "updateExecOrder", r => { sent.Add(JToken.Parse(r)); return "{\"Code\":\"0000\"}"; });
             using (new OrderLoop())
             {
                 send();
@@ -69,7 +69,7 @@ namespace RALMETEC.Tests.Broker
         [Fact]
         public void ConfirmOfALoadedLegCarriesItsOrdersId()
         {
-            MessageBus.RegisterHandler("BrokerSvr", "queryOrders", r => MsgHelper.Serializer(new OrderReplyPo
+            state.Serve("BrokerSvr", "queryOrders", r => MsgHelper.Serializer(new OrderReplyPo
             {
                 Code = "0000",
                 datas = new List<OrderPo> { new OrderPo { id = "o7", execOrders = new List<OrderDetailPo> { new OrderDetailPo { execId = "e7", orderStatus = "0" } } } }

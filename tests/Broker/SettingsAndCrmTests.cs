@@ -26,7 +26,7 @@ namespace RALMETEC.Tests.Broker
             var sp = new SystemParameter { PriceShow = "3", ClientAppSettings = new Dictionary<string, string> { { Constant.WithResidualQuantity, "true" }, { Constant.WithShortNameLGB, "false" } } };
             MessageBus.Publish(topic, sp);
             // The server merges the change into the user's parameter and pushes it.
-            MessageBus.RegisterHandler("BrokerSvr", "updateSystemParam", r =>
+            state.Serve("BrokerSvr", "updateSystemParam", r =>
             {
                 sp.PriceShow = MsgHelper.Deserialize<SystemParameter>(r).PriceShow;
                 MessageBus.Publish(topic, sp);

@@ -22,8 +22,8 @@ namespace RALMETEC.Tests.Broker
             LocalEnv.UserInfo = new UserInfo { UserId = "1001", SessionID = "s1" };
             int unread = 3;
             var marked = new List<JToken>();
-            MessageBus.RegisterHandler("BrokerSvr", "queryMessageInfo", r => MsgHelper.Serializer(new MessageReplyPo { Code = "0000", UnReviewSize = unread }));
-            MessageBus.RegisterHandler("BrokerSvr", "updateMessageInfo", r => { marked.Add(JToken.Parse(r)); unread--; return "{\"Code\":\"0000\"}"; });
+            state.Serve("BrokerSvr", "queryMessageInfo", r => MsgHelper.Serializer(new MessageReplyPo { Code = "0000", UnReviewSize = unread }));
+            state.Serve("BrokerSvr", "updateMessageInfo", r => { marked.Add(JToken.Parse(r)); unread--; return "{\"Code\":\"0000\"}"; });
             var count = new UnreadCount();
             SysEventManage.Subscribe(ETopic.MessageNotice, count);
             try

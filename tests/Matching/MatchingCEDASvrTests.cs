@@ -1,6 +1,6 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
-using Ats.Foundation.Message;
 using Newtonsoft.Json.Linq;
 using RALMETEC.Matching.Plugin.Model;
 using RALMETEC.Matching.Plugin.Utils;
@@ -10,18 +10,24 @@ using static RALMETEC.Matching.Plugin.Utils.MatchingCEDASvr;
 namespace RALMETEC.Tests.Matching
 {
     [Collection("bus")]
-    public class MatchingCEDASvrTests
+    public class MatchingCEDASvrTests : IDisposable
     {
         private const string Ok = "{\"Code\":\"0000\"}";
         private readonly MatchingCEDASvr svr = MatchingCEDASvr.Instance;
+        private readonly SharedState state = new SharedState();
+
+        public void Dispose()
+        {
+            state.Dispose();
+        }
 
         /// <summary>Plays the matching server on these topics: keeps each request by topic and answers with reply.</summary>
-        private static Dictionary<string, JToken> Serve(string reply, params string[] topics)
+        private Dictionary<string, JToken> Serve(string reply, params string[] topics)
         {
             var requests = new Dictionary<string, JToken>();
             foreach (string topic in topics)
             {
-                MessageBus.RegisterHandler(SvrId, topic, content =>
+                state.Serve(SvrId, topic, content =>
                 {
                     requests[topic] = JToken.Parse(content);
                     return reply;

@@ -13,16 +13,18 @@ namespace RALMETEC.Tests.Matching
         private readonly MatchingHandler handler = MatchingHandler.Instance;
         private readonly List<string> heard = new List<string>();
         private readonly List<Action> unhook = new List<Action>();
+        private readonly (List<MatchingModel>, List<GroupTotalModel>, List<ParameterModel>, List<SessionExeOrderModel>, string) data;
 
         public MatchingHandlerTests()
         {
-            MessageBus.Reset();
+            data = (handler.MatchingData, handler.GroupTotalData, handler.ParameterData, handler.SessionExeOrderData, handler.NextSessionID);
         }
 
+        /// <summary>Unhooks the test's listeners and puts back the handler's data.</summary>
         public void Dispose()
         {
             unhook.ForEach(u => u());
-            MessageBus.Reset();
+            (handler.MatchingData, handler.GroupTotalData, handler.ParameterData, handler.SessionExeOrderData, handler.NextSessionID) = data;
         }
 
         /// <summary>Listens to every event of the handler, noting its name and what it carried.</summary>
