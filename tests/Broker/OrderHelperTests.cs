@@ -60,20 +60,24 @@ namespace RALMETEC.Tests.Broker
         [Fact]
         public void HistorySettlementIsCountedFromTheDatesAgainstToday()
         {
-            DateTime now = DateTimeEx.ServerTime;
-            string today = now.ToString("yyyyMMdd"), tomorrow = now.AddDays(1).ToString("yyyyMMdd"), later = now.AddDays(10).ToString("yyyyMMdd");
+            string nextDate = ConvertTextHelper.NextDate, today, tomorrow = null, later;
             state.Serve("BrokerSvr", "calSettleDate", r => MsgHelper.Serializer(new CalSettleDateReplyPo { Code = "0000", Data = new CalSettleDatePo { dealDate = tomorrow } }));
-            ConvertTextHelper.GetNextDate();
+            (string, string, string, bool, bool) shown;
+            do // again if the day turned while the code read the clock
+            {
+                DateTime now = DateTimeEx.ServerTime;
+                (today, tomorrow, later) = (now.ToString("yyyyMMdd"), now.AddDays(1).ToString("yyyyMMdd"), now.AddDays(10).ToString("yyyyMMdd"));
+                ConvertTextHelper.GetNextDate();
+                var sameDay = new OrderDetailPo { dealdate2 = today, settlementdate2 = today, dealdate = today, settlementdate = today };
+                var mixed = new OrderDetailPo { dealdate2 = today, settlementdate2 = tomorrow, dealdate = tomorrow, settlementdate = tomorrow };
+                var laterDay = new OrderDetailPo { dealdate2 = later, settlementdate2 = later, dealdate = later, settlementdate = later };
+                shown = (OrderHelper.GetHistoryDisplaySettle(sameDay), OrderHelper.GetHistoryDisplaySettle(mixed), OrderHelper.GetHistoryDisplaySettle(laterDay), OrderHelper.TodayReceipt(mixed), OrderHelper.TodayReceipt(laterDay));
+            }
+            while (today != DateTimeEx.ServerTime.ToString("yyyyMMdd"));
+            tomorrow = nextDate;
+            ConvertTextHelper.GetNextDate(); // puts NextDate back
 
-            var sameDay = new OrderDetailPo { dealdate2 = today, settlementdate2 = today, dealdate = today, settlementdate = today };
-            var mixed = new OrderDetailPo { dealdate2 = today, settlementdate2 = tomorrow, dealdate = tomorrow, settlementdate = tomorrow };
-            var laterDay = new OrderDetailPo { dealdate2 = later, settlementdate2 = later, dealdate = later, settlementdate = later };
-
-            Assert.Equal("+0", OrderHelper.GetHistoryDisplaySettle(sameDay));
-            Assert.Equal("+1/明天+0", OrderHelper.GetHistoryDisplaySettle(mixed));
-            Assert.Equal(later.Substring(4, 2) + "." + later.Substring(6, 2) + "+0", OrderHelper.GetHistoryDisplaySettle(laterDay));
-            Assert.True(OrderHelper.TodayReceipt(mixed));
-            Assert.False(OrderHelper.TodayReceipt(laterDay));
+            Assert.Equal(("+0", "+1/明天+0", later.Substring(4, 2) + "." + later.Substring(6, 2) + "+0", true, false), shown);
         }
 
         [Fact]
