@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
@@ -10,8 +11,8 @@ using Xunit;
 namespace RALMETEC.Tests.Bill
 {
     /// <summary>
-    /// The 票仓 tab's parts outside WPF: its data access over the live offer book, the per-drawer
-    /// limit mark and the offer copy the edit window sends.
+    /// The 票仓 tab's parts outside WPF: its data access over the live offer book and the per-drawer
+    /// limit mark.
     /// </summary>
     [Collection("bus")]
     public class BillStoreTests : IDisposable
@@ -56,7 +57,8 @@ namespace RALMETEC.Tests.Bill
         [Fact]
         public void TickedBillOfADrawerOverTheLimitOfItsViewIsMarked()
         {
-            Consts.draweeMoreThanSumDic["甲公司"] = 600;
+            var overLimit = Consts.draweeMoreThanSumDic;
+            Consts.draweeMoreThanSumDic = new Dictionary<string, decimal> { ["甲公司"] = 600 };
             try
             {
                 var quote = new RalmetecBrokerBillOfferdetail { Drawee = "甲公司", Status = "0", IsToExport = true };
@@ -68,7 +70,7 @@ namespace RALMETEC.Tests.Bill
             }
             finally
             {
-                Consts.draweeMoreThanSumDic.Clear();
+                Consts.draweeMoreThanSumDic = overLimit;
             }
         }
     }

@@ -28,6 +28,7 @@ namespace RALMETEC.Tests.Bill
         private readonly SharedState state = BillTestEnv.Join();
         private readonly HttpListener server = new HttpListener();
         private readonly List<(string Path, string Body)> asked = new List<(string, string)>();
+        private readonly string dcsHttpUrl = BillSystemParasManage.Instance().DcsHttpUrl;
         private Func<string, string, string> answer = (path, body) => "{}";
         private int status = 200;
 
@@ -77,7 +78,7 @@ namespace RALMETEC.Tests.Bill
         public void Dispose()
         {
             server.Close();
-            BillTestEnv.Push(BillCEDASvr.Instance.Topic_SystemParas, new BillSystemParameter { queryDcsDeal = "[]" });
+            BillTestEnv.Push(BillCEDASvr.Instance.Topic_SystemParas, new BillSystemParameter { dcsHttpUrl = dcsHttpUrl, queryDcsDeal = "[]" });
             state.Dispose();
         }
 
