@@ -1,5 +1,5 @@
 // Stand-in for the bus connection manager (Atf.MQIII): the in-process bus is always connected, so it
-// raises its event only when the host or a test calls Raise.
+// never raises its event.
 namespace Atf.MQIII
 {
     public enum MQIIIEventStatus
@@ -19,10 +19,5 @@ namespace Atf.MQIII
         public static MQIIIManager Instance { get; } = new MQIIIManager();
 
         public event OnMQConnectionEventDelegate MQConnectionEvent;
-
-        public void Raise(string appName, MQIIIEventStatus status)
-        {
-            MQConnectionEvent?.Invoke(appName, status);
-        }
     }
 }

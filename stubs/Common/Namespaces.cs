@@ -1,22 +1,6 @@
 // Stand-in for the host's common libraries (RALMETEC.Common.*, RALMETEC.Data.*, RALMETEC.Foundation.*, RALMETEC.FutureCommission.*): namespaces that the plug-ins' using lines name and whose
 // types they don't call yet. A namespace exists only with a type in it, hence the marker.
 
-namespace RALMETEC.Common
-{
-    /// <summary>Marks the namespace as present.</summary>
-    public static class NamespaceMarker
-    {
-    }
-}
-
-namespace RALMETEC.Common.CRM
-{
-    /// <summary>Marks the namespace as present.</summary>
-    public static class NamespaceMarker
-    {
-    }
-}
-
 namespace RALMETEC.Common.Config.ModuleConfig
 {
     /// <summary>Marks the namespace as present.</summary>
@@ -81,23 +65,7 @@ namespace RALMETEC.Common.Intf.CRM
     }
 }
 
-namespace RALMETEC.Common.Model.Base
-{
-    /// <summary>Marks the namespace as present.</summary>
-    public static class NamespaceMarker
-    {
-    }
-}
-
 namespace RALMETEC.Common.Model.CEDA
-{
-    /// <summary>Marks the namespace as present.</summary>
-    public static class NamespaceMarker
-    {
-    }
-}
-
-namespace RALMETEC.Common.Model.CRM
 {
     /// <summary>Marks the namespace as present.</summary>
     public static class NamespaceMarker
@@ -138,14 +106,6 @@ namespace RALMETEC.Common.Util
 }
 
 namespace RALMETEC.Common.Utility
-{
-    /// <summary>Marks the namespace as present.</summary>
-    public static class NamespaceMarker
-    {
-    }
-}
-
-namespace RALMETEC.Common.Utils
 {
     /// <summary>Marks the namespace as present.</summary>
     public static class NamespaceMarker

@@ -49,22 +49,6 @@ namespace RALMETEC.Frame.Entity
     }
 }
 
-namespace RALMETEC.Frame.Handler
-{
-    /// <summary>Marks the namespace as present.</summary>
-    public static class NamespaceMarker
-    {
-    }
-}
-
-namespace RALMETEC.Frame.Model
-{
-    /// <summary>Marks the namespace as present.</summary>
-    public static class NamespaceMarker
-    {
-    }
-}
-
 namespace RALMETEC.Frame.SDK.Controls
 {
     /// <summary>Marks the namespace as present.</summary>
@@ -113,14 +97,6 @@ namespace RALMETEC.Frame.SystemCommon.Extension
     }
 }
 
-namespace RALMETEC.Frame.UI
-{
-    /// <summary>Marks the namespace as present.</summary>
-    public static class NamespaceMarker
-    {
-    }
-}
-
 namespace RALMETEC.Frame.UI.Design
 {
     /// <summary>Marks the namespace as present.</summary>
@@ -146,22 +122,6 @@ namespace RALMETEC.Frame.Util
 }
 
 namespace RALMETEC.Frame.Util.Extension
-{
-    /// <summary>Marks the namespace as present.</summary>
-    public static class NamespaceMarker
-    {
-    }
-}
-
-namespace RALMETEC.Frame.Utils.Cfg
-{
-    /// <summary>Marks the namespace as present.</summary>
-    public static class NamespaceMarker
-    {
-    }
-}
-
-namespace RALMETEC.Frame.Utils.MultiUI
 {
     /// <summary>Marks the namespace as present.</summary>
     public static class NamespaceMarker
