@@ -1,7 +1,7 @@
 // Stand-in for the host's CRM cache (RALMETEC.Common.CRM.CRMDataHandler): an SQLite database with a
 // broker, an institution and a contact table, holding the columns the plug-ins' SQL and readers
-// name. It starts empty; the host or a test fills it. Each Search…BySql runs the caller's where
-// clause as it is given.
+// name. It starts empty (crm.db beside the program); only tests fill it. Each Search…BySql runs the
+// caller's where clause as it is given.
 using System;
 using System.Data;
 using System.Data.SQLite;
@@ -32,7 +32,7 @@ namespace RALMETEC.Common.CRM
         /// <summary>The host application of the plug-in that loaded last.</summary>
         public PluginApplication Application { get; set; }
 
-        /// <summary>The database file; the host or a test may point it elsewhere.</summary>
+        /// <summary>The database file; a test may point it elsewhere.</summary>
         public string DatabaseFile { get; set; } = Path.Combine(AppContext.BaseDirectory, "crm.db");
 
         /// <summary>Runs a statement whose values are @p0, @p1, … in order.</summary>
