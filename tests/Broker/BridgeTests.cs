@@ -34,9 +34,9 @@ namespace RALMETEC.Tests.Broker
             return new UserBridge { bridgeId = id, bankId = inst, bankName = "银行" + inst, bankAgentId = trader, bankAgentName = "交易员" + trader };
         }
 
-        private static void LoadOrders(params OrderPo[] orders)
+        private void LoadOrders(params OrderPo[] orders)
         {
-            MessageBus.RegisterHandler(Svr, "queryOrders", r => MsgHelper.Serializer(new OrderReplyPo { Code = "0000", datas = orders.ToList() }));
+            state.Serve(Svr, "queryOrders", r => MsgHelper.Serializer(new OrderReplyPo { Code = "0000", datas = orders.ToList() }));
             OrderHandler.Instance.Load();
         }
 
@@ -44,7 +44,7 @@ namespace RALMETEC.Tests.Broker
         public void UserBridgesLoadAndStayWithoutAReply()
         {
             var served = new List<UserBridge> { Bridge("b1", "i1", "t1"), Bridge("b2", "i2", "t2") };
-            MessageBus.RegisterHandler(Svr, "queryUserBridge", r => MsgHelper.Serializer(new QueryUserBridgeReplyPo { Code = "0000", Data = served }));
+            state.Serve(Svr, "queryUserBridge", r => MsgHelper.Serializer(new QueryUserBridgeReplyPo { Code = "0000", Data = served }));
             var handler = UserBridgeHandler.Instance;
 
             handler.Load();
@@ -82,7 +82,7 @@ namespace RALMETEC.Tests.Broker
             LoadOrders(new OrderPo { id = "o1", execOrders = { new OrderDetailPo { execId = "e1", seq = 7 }, new OrderDetailPo { execId = "e2", seq = 8, delflag = "1" } } });
             var sent = new List<JToken>();
             var one = new CountdownEvent(1);
-            MessageBus.RegisterHandler(Svr, "updateExecOrder", r => { sent.Add(JToken.Parse(r)); one.Signal(); return "{\"Code\":\"0000\"}"; });
+            state.Serve(Svr, "updateExecOrder", r => { sent.Add(JToken.Parse(r)); one.Signal(); return "{\"Code\":\"0000\"}"; });
             using (new OrderLoop())
             {
                 Assert.Null(BridgeHelper.SendBridge("8", Bridge("b1", "i1", "t1"), ECommandType.添加桥));
@@ -138,19 +138,16 @@ namespace RALMETEC.Tests.Broker
         [Fact]
         public void BatchRunWithoutAReplyIsAFailureNotANullReply()
         {
-            MessageBus.RegisterHandler(Svr, "runBatchCrossBridgeOrders", null);
-            MessageBus.RegisterHandler(Svr, "queryBatchCrossBridgeOrders", null);
-
             Assert.False(BrokerCEDAServer.Instance.RunBatchCrossBridgeOrders().Result.IsSuccess());
             Assert.Empty(BrokerCEDAServer.Instance.QueryBatchCrossBridgeOrders().Result);
         }
 
         [Fact]
-        public void BridgeConfigIsSavedAndReadBackRowByRow()
+        public void BridgeConfigIsSavedRowByRowAndReadFromTheServer()
         {
             var saved = new List<JToken>();
-            MessageBus.RegisterHandler(Svr, "updateBridgeConfig", r => { saved.Add(JToken.Parse(r)); return "{\"Code\":\"0000\"}"; });
-            MessageBus.RegisterHandler(Svr, "queryBridgeConfig", r => MsgHelper.Serializer(new BridgeConfigInfoResponse { Code = "0000", datas = saved[0].ToObject<List<BridgeConfigInfo>>() }));
+            state.Serve(Svr, "updateBridgeConfig", r => { saved.Add(JToken.Parse(r)); return "{\"Code\":\"0000\"}"; });
+            state.Serve(Svr, "queryBridgeConfig", r => MsgHelper.Serializer(new BridgeConfigInfoResponse { Code = "0000", datas = new List<BridgeConfigInfo> { new BridgeConfigInfo { Priority = 2, BridgeOrderQuota = 7 } } }));
             var rows = new List<BridgeConfigInfo>
             {
                 new BridgeConfigInfo { Priority = 1, InstId = "i1", InstTraderId = "t1", BridgeOrderQuota = 20, InstBlackListSettingList = new List<BlackListInstitution> { new BlackListInstitution { BlackListInstId = "x1" } } },
@@ -160,9 +157,11 @@ namespace RALMETEC.Tests.Broker
             BrokerCEDAServer.Instance.UpdateBridgeConfig(rows).Wait();
             var read = BrokerCEDAServer.Instance.QueryBridgeConfig().Result;
 
-            Assert.Equal(new[] { 1, 3 }, read.Select(c => c.Priority));
-            Assert.Equal(20, read[0].BridgeOrderQuota);
-            Assert.Equal("x1", read[0].InstBlackListSettingList.Single().BlackListInstId);
+            JToken sent = saved.Single();
+            Assert.Equal(new[] { 1, 3 }, sent.Select(c => (int)c["Priority"]));
+            Assert.Equal((20, "t1"), ((int)sent[0]["BridgeOrderQuota"], (string)sent[0]["InstTraderId"]));
+            Assert.Equal("x1", (string)sent[0]["InstBlackListSettingList"].Single()["BlackListInstId"]);
+            Assert.Equal((2, 7), (read.Single().Priority, read.Single().BridgeOrderQuota));
             MessageBus.RegisterHandler(Svr, "queryBridgeConfig", null);
             Assert.Null(BrokerCEDAServer.Instance.QueryBridgeConfig().Result);
         }
