@@ -813,16 +813,8 @@ namespace RALMETEC.Bill.Plugin.Bill
         /// </summary>
         private void btnDeal_Click(object sender, RoutedEventArgs e)
         {
-            btnDeallist.Clear();
             bool isOffer = rbBillOffer.IsChecked == true;
-            foreach (var item in isOffer ? DefaultOfferList : TransOfferList)
-            {
-                RalmetecBrokerBillOffer dealProp = toEditOffer(item);
-                if (dealProp.OfferDetails.Count > 0)
-                {
-                    btnDeallist.Add(dealProp);
-                }
-            }
+            CollectTicked(isOffer ? DefaultOfferList : TransOfferList, btnDeallist);
             if (btnDeallist.Count == 0)
             {
                 return;
@@ -848,19 +840,20 @@ namespace RALMETEC.Bill.Plugin.Bill
         /// </summary>
         private void btnRollback_Click(object sender, RoutedEventArgs e)
         {
-            RollbackList.Clear();
-            foreach (var item in DeleteOfferList)
-            {
-                RalmetecBrokerBillOffer rollbackProp = toEditOffer(item);
-                if (rollbackProp.OfferDetails.Count > 0)
-                {
-                    RollbackList.Add(rollbackProp);
-                }
-            }
+            CollectTicked(DeleteOfferList, RollbackList);
             if (RollbackList.Count > 0)
             {
                 ConfirmRestore("确认撤回票据?", "票据撤回失败:", RollbackList);
             }
+        }
+
+        /// <summary>
+        /// into 换成 offers 中有勾选票据的报价，各只带其勾选的票据
+        /// </summary>
+        private void CollectTicked(IEnumerable<RalmetecBrokerBillOffer> offers, List<RalmetecBrokerBillOffer> into)
+        {
+            into.Clear();
+            into.AddRange(offers.Select(toEditOffer).Where(o => o.OfferDetails.Count > 0));
         }
 
         /// <summary>
