@@ -360,14 +360,24 @@ namespace RALMETEC.Bill.Plugin.Bill
                                         if (list.Count > 1)
                                         {
                                             list.Sort();
-                                            int mon = list[list.Count - 1];
+                                            // When both January and December are chosen, the run of
+                                            // months wraps over year end and starts after the gap.
+                                            int startIdx = 0;
+                                            if (list[0] == 1 && list[list.Count - 1] == 12)
+                                            {
+                                                for (int k = 1; k < list.Count; k++)
+                                                {
+                                                    if (list[k] - list[k - 1] > 1) { startIdx = k; }
+                                                }
+                                            }
+                                            int mon = list[(startIdx + list.Count - 1) % list.Count];
                                             if (mon < DateTime.Now.Month + 1)
 
                                             {
                                                 year++;
                                             }
-                                            dateTime = new DateTime(year, list[0], 1);
-                                            dateTimeEnd = new DateTime(year, list[list.Count - 1], 1).AddMonths(1).AddDays(-1);
+                                            dateTime = new DateTime(startIdx > 0 ? year - 1 : year, list[startIdx], 1);
+                                            dateTimeEnd = new DateTime(year, mon, 1).AddMonths(1).AddDays(-1);
                                         }
                                         else
                                         {
