@@ -31,9 +31,9 @@ namespace RALMETEC.Bill.Plugin.Bill
             for (int j = 0; j < dgViewBack.Items.Count; j++)
             {
                 // ContainerFromIndex returns null for rows that have not been realised, for
-                // example rows virtualised off screen. Every later lookup in the loop depends on
-                // this row being present.
+                // example rows virtualised off screen; such rows are skipped.
                 DataGridRow row = (DataGridRow)dgViewBack.ItemContainerGenerator.ContainerFromIndex(j);
+                if (row == null) { continue; }
                 RalmetecBrokerBillOfferdetail sel = dgViewBack.Items[j] as RalmetecBrokerBillOfferdetail;
                 DataGridCellsPresenter presenter = GetVisualChild<DataGridCellsPresenter>(row);
                 // Cells are looked up by position, not by header: column 5 is compared with the
@@ -164,6 +164,7 @@ namespace RALMETEC.Bill.Plugin.Bill
             for (int j = 0; j < dgViewBack.Items.Count; j++)
             {
                 DataGridRow row = (DataGridRow)dgViewBack.ItemContainerGenerator.ContainerFromIndex(j);
+                if (row == null) { continue; }
                 RalmetecBrokerBillOfferdetail sel = dgViewBack.Items[j] as RalmetecBrokerBillOfferdetail;
                 DataGridCellsPresenter presenter = GetVisualChild<DataGridCellsPresenter>(row);
                 // The same fixed column positions as in setCellBackClear apply here: column 5 is
