@@ -348,7 +348,7 @@ namespace RALMETEC.Bill.Plugin.Bill
             string text = tbDrawerQty.Text.Trim();
             // The new characters are inserted at the caret, so the check runs on the text as it
             // would read after the key press.
-            int index = tbDrawerQty.SelectionStart;
+            int index = Math.Min(tbDrawerQty.SelectionStart, text.Length);
             if (decimal.TryParse(text.Insert(index, e.Text), out iNum))
             {
                 // For example, "99999" plus "9" gives 999999 and is accepted, while one more digit
@@ -372,7 +372,7 @@ namespace RALMETEC.Bill.Plugin.Bill
         private void tbAcceptBank_PreviewTextInput_1(object sender, TextCompositionEventArgs e)
         {
             string sNew = tbAcceptBank.Text.Trim();
-            int index = tbAcceptBank.SelectionStart;
+            int index = Math.Min(tbAcceptBank.SelectionStart, sNew.Length);
             if (sNew.Insert(index, e.Text).Length > 20)
             {
                 e.Handled = true;
@@ -387,7 +387,7 @@ namespace RALMETEC.Bill.Plugin.Bill
         private void tbDirectBank_PreviewTextInput_1(object sender, TextCompositionEventArgs e)
         {
             string sNew = tbDirectBank.Text.Trim();
-            int index = tbDirectBank.SelectionStart;
+            int index = Math.Min(tbDirectBank.SelectionStart, sNew.Length);
             if (sNew.Insert(index, e.Text).Length > 20)
             {
                 e.Handled = true;
@@ -397,7 +397,7 @@ namespace RALMETEC.Bill.Plugin.Bill
         private void tbDrawerName_PreviewTextInput_1(object sender, TextCompositionEventArgs e)
         {
             string sNew = tbDrawerName.Text.Trim();
-            int index = tbDrawerName.SelectionStart;
+            int index = Math.Min(tbDrawerName.SelectionStart, sNew.Length);
             int iLenth = sNew.Insert(index, e.Text).Length;
         }
         #endregion
