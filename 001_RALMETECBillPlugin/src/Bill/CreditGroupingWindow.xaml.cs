@@ -132,12 +132,11 @@ namespace RALMETEC.Bill.Plugin.Bill
                         OrganizationInfoList = selectGroup.OrganizationInfoList
                     };
 
-                    // In this branch OrganizationInfoList is used without a null check, unlike the
-                    // branch above.
-                    this.orgModel = new ObservableCollection<OrganizationInfoModel>(selectGroup.OrganizationInfoList);
+                    // In this branch a null OrganizationInfoList is treated as an empty list.
+                    this.orgModel = new ObservableCollection<OrganizationInfoModel>(selectGroup.OrganizationInfoList ?? new List<OrganizationInfoModel>());
 
-                    this.organizations = new KeyValuePair<string, List<OrganizationInfoModel>>(selectGroup.GroupId, new List<OrganizationInfoModel>(selectGroup.OrganizationInfoList));
-                    this.saveOrganizations = new KeyValuePair<string, List<OrganizationInfoModel>>(selectGroup.GroupId, new List<OrganizationInfoModel>(selectGroup.OrganizationInfoList));
+                    this.organizations = new KeyValuePair<string, List<OrganizationInfoModel>>(selectGroup.GroupId, new List<OrganizationInfoModel>(selectGroup.OrganizationInfoList ?? new List<OrganizationInfoModel>()));
+                    this.saveOrganizations = new KeyValuePair<string, List<OrganizationInfoModel>>(selectGroup.GroupId, new List<OrganizationInfoModel>(selectGroup.OrganizationInfoList ?? new List<OrganizationInfoModel>()));
                 }
                 else
                 {
@@ -566,7 +565,7 @@ namespace RALMETEC.Bill.Plugin.Bill
         /// <summary>
         /// Apply saves the currently displayed banks. Only if the save returns true do the working
         /// copy and the snapshot become equal, which clears the unsaved state. The two fields then
-        /// point to the same list.
+        /// hold separate copies of the same banks.
         /// </summary>
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
@@ -582,8 +581,8 @@ namespace RALMETEC.Bill.Plugin.Bill
 
                 if (BillOfferHandler.Instance.AddOrUpdate(creDitGroupingModel, GreDitGroupEnum.AddIns))
                 {
-                    this.organizations = new KeyValuePair<string, List<OrganizationInfoModel>>(item.GroupId, creDitGroupingModel.OrganizationInfoList);
-                    this.saveOrganizations = new KeyValuePair<string, List<OrganizationInfoModel>>(item.GroupId, creDitGroupingModel.OrganizationInfoList);
+                    this.organizations = new KeyValuePair<string, List<OrganizationInfoModel>>(item.GroupId, new List<OrganizationInfoModel>(creDitGroupingModel.OrganizationInfoList));
+                    this.saveOrganizations = new KeyValuePair<string, List<OrganizationInfoModel>>(item.GroupId, new List<OrganizationInfoModel>(creDitGroupingModel.OrganizationInfoList));
                 }
             }
         }
@@ -926,6 +925,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                 if (creditGroup != null && creditGroup.OrganizationInfoList != null && creditGroup.OrganizationInfoList.Count > 0 && creditGroup.GroupId == this.organizations.Key)
                 {
                     this.orgModel = new ObservableCollection<OrganizationInfoModel>(this.organizations.Value);
+                    this.lborganList.ItemsSource = this.orgModel;
                 }
 
                 if (this.orgModel.Any(o => o.OrganizationName == organizationInfoModel.OrganizationName))
