@@ -24,7 +24,7 @@ namespace RALMETEC.Bill.Plugin.Bill
         public ObservableCollection<RalmetecBrokerBillOffer> DefaultOfferList
         {
             get { return _defaultOfferList; }
-            set { _defaultOfferList = value; }
+            set { _defaultOfferList = value; OnPropertyChanged(new PropertyChangedEventArgs(nameof(DefaultOfferList))); }
         }
     }
 }
