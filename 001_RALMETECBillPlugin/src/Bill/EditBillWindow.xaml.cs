@@ -227,8 +227,8 @@ namespace RALMETEC.Bill.Plugin.Bill
                     _ralmetecBrokerBillOffer.Bankcode = this.tbQuotingbanks.Text;
                     _ralmetecBrokerBillOffer.Trader = this.tbjyy.Text;
                     _ralmetecBrokerBillOffer.Brokername = this.tbBroker.Text;
-                    offer.CpBid = this.tbQuotingbanks.Text + "." + this.tbjyy.Text;
-                    offer.BrokerB = this.tbBroker.Text;
+                    offer.CpBid = this.tbcollectbanks.Text + "." + this.tbjyyB.Text;
+                    offer.BrokerB = this.tbBrokerB.Text;
                 }
 
                 // Detail quantities are scaled by 10000 on the copy that is sent, so a retried OK
