@@ -169,6 +169,16 @@ namespace RALMETEC.Bill.Plugin.BillDCS.BillUserControl
 
         private void Tb_Reason_TextChanged(object sender, TextChangedEventArgs e)
         {
+            if (cb_brokerageCutNoteBid.SelectedIndex == 6 && string.IsNullOrWhiteSpace(this.tb_Reason.Text))
+            {
+                this.tb_Reason.ValidationResult = false;
+                this.tb_Reason.ErrorMessage = "免佣原因不能为空";
+            }
+            else
+            {
+                this.tb_Reason.ValidationResult = true;
+                this.tb_Reason.ErrorMessage = string.Empty;
+            }
             ProportionChanged?.Invoke();
         }
 
@@ -225,6 +235,8 @@ namespace RALMETEC.Bill.Plugin.BillDCS.BillUserControl
                 this.tb_Reason.Visibility = Visibility.Hidden;
                 this.tb_Reason.IsEnabled = false;
                 this.tb_Reason.Text = string.Empty;
+                this.tb_Reason.ValidationResult = true;
+                this.tb_Reason.ErrorMessage = string.Empty;
             }
             ProportionChanged?.Invoke();
         }
