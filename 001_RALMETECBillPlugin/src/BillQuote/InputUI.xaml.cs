@@ -969,7 +969,7 @@ namespace RALMETEC.Bill.Plugin.BillQuote
             ListBoxItem currentItem = (ListBoxItem)((ListBox)sender).SelectedItem;
             // A press on an already selected item deselects it and marks the event handled, so the
             // ListBox doesn't select it again.
-            if (currentItem.IsSelected && !"None".Equals(currentItem.Tag))
+            if (currentItem != null && currentItem.IsSelected && !"None".Equals(currentItem.Tag))
             {
                 //处理无
                 currentItem.IsSelected = false;
@@ -1222,7 +1222,7 @@ namespace RALMETEC.Bill.Plugin.BillQuote
                     excelName = System.IO.Path.GetFileName(excelFileName);
                     string lyfilesource = System.IO.Path.GetExtension(excelFileName);
                     DataTable dt = null;
-                    if (lyfilesource.Equals(".bmp") || lyfilesource.Equals(".jpeg") || lyfilesource.Equals(".jpg") || lyfilesource.Equals(".png"))
+                    if (lyfilesource.ToLowerInvariant().Equals(".bmp") || lyfilesource.ToLowerInvariant().Equals(".jpeg") || lyfilesource.ToLowerInvariant().Equals(".jpg") || lyfilesource.ToLowerInvariant().Equals(".png"))
                     {
                         //图片
                         string fileres = ImageToBase64(excelFileName);
@@ -1479,6 +1479,22 @@ namespace RALMETEC.Bill.Plugin.BillQuote
                 catch (Exception ex)
                 {
                     LogHelper.Error(ex);
+                    this.Dispatcher.Invoke(() =>
+                    {
+                        btnImport.Visibility = Visibility.Visible;
+                        pbExport.Visibility = Visibility.Collapsed;
+                        btnGiveUp.Visibility = Visibility.Collapsed;
+                        tbInfo.Visibility = Visibility.Collapsed;
+                        SysWarnGUI syswarn = new SysWarnGUI();
+                        Window window = Window.GetWindow(this);//父窗口句柄
+                        if (window != null)
+                        {
+                            syswarn.Owner = window;
+                        }
+                        syswarn.tbTitle.Text = "提示";
+                        syswarn.tbMsg.Text = "未识别到有效数据";
+                        syswarn.ShowDialog();
+                    });
                 }
             });
 
