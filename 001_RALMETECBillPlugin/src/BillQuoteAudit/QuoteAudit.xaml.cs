@@ -53,8 +53,8 @@ namespace RALMETEC.Bill.Plugin.BillQuoteAudit
 
             lb_QuoteStatus.SelectionChanged += lb_QuoteStatus_SelectionChanged;
 
-            // Feed updates arrive on the publisher's thread and touch the lists off the UI thread;
-            // only the grid rebinding is marshalled through the Dispatcher.
+            // Feed updates arrive on the publisher's thread and are marshalled through the
+            // Dispatcher, so the lists are changed and the grid rebound on the UI thread.
             BillOfferHandler.Instance.OnQuotationAudit += Instance_OnQuotationAudit;
             //更新断线重连
             ThreadPool.QueueUserWorkItem(o =>
@@ -111,6 +111,11 @@ namespace RALMETEC.Bill.Plugin.BillQuoteAudit
         /// </summary>
         private void Instance_OnQuotationAudit(QuotationAuditModel item)
         {
+            if (!this.Dispatcher.CheckAccess())
+            {
+                this.Dispatcher.Invoke(new Action(() => Instance_OnQuotationAudit(item)));
+                return;
+            }
             switch (item.Status)
             {
                 case 0:
