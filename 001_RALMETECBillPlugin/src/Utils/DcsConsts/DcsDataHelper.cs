@@ -1295,6 +1295,10 @@ namespace RALMETEC.Bill.Plugin.Utils.DcsConsts
                                     dt.Columns.Add((j + 1).ToString(), typeof(string));
                                 }
                             }
+                            else
+                            {
+                                dt.Columns.Add((j + 1).ToString(), typeof(string));
+                            }
                         }
                         for (int i = 1; i <= (sheet.LastRowNum); i++)
                         {
@@ -1310,8 +1314,8 @@ namespace RALMETEC.Bill.Plugin.Utils.DcsConsts
                                 // i is the zero-based NPOI index, so the second Excel row is
                                 // stored as 1. ReadExcelFile stores one-based rows instead.
                                 datarow[0] = i;
-                                // Cell j goes to column j + 1. This lines up only while every
-                                // header position up to j added a column.
+                                // Cell j goes to column j + 1, as every header position adds a
+                                // column.
                                 for (int j = 0; j < row.LastCellNum; j++)
                                 {
                                     ICell cell = row.GetCell(j);
@@ -1379,6 +1383,11 @@ namespace RALMETEC.Bill.Plugin.Utils.DcsConsts
                 for (int i = row; i < sheet.LastRowNum; i++)
                 {
                     IRow firstrow = sheet.GetRow(row);
+                    if (firstrow == null)
+                    {
+                        row++;
+                        continue;
+                    }
                     for (int j = 0; j < firstrow.LastCellNum; j++)
                     {
                         ICell cell = firstrow.GetCell(j);
