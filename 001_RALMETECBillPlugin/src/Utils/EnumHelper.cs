@@ -21,6 +21,8 @@ namespace RALMETEC.Bill.Plugin.Utils
                 //枚举ID
                 string enum_key = enum_id.ToString();
                 comboxModel m = new comboxModel();
+                m.KeyValue = enum_key;
+                m.DisplayValue = enum_value;
                 datalist.Add(m);
             }
             return datalist;
