@@ -61,6 +61,17 @@ namespace RALMETEC.Tests.Bill
         }
 
         [Fact]
+        public void InstitutionSyncEndsOnAnErrorCodeWithoutData()
+        {
+            int asked = 0;
+            state.Reply<SearchOfferReq>("queryInst", req => ++asked == 1 ? new InstinfoReply { Code = "0001" } : new InstinfoReply { Code = "0000", Data = new List<RalmetecBrokerBillInstinfo>() });
+
+            InstBankHandler.Instance.SyncInst();
+
+            Assert.Equal(1, asked);
+        }
+
+        [Fact]
         public void BankPushReachesTheTableAndTheCache()
         {
             BillTestEnv.Push(BillCEDASvr.Instance.Topic_BankInfo, new RalmetecBrokerBillBankinfo

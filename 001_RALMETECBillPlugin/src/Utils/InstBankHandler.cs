@@ -235,9 +235,8 @@ namespace RALMETEC.Bill.Plugin.Utils
                 req.updatetime = SqliteHelper.Instance.GetInstMaxDate().Updatetime;
                 int pageNum = 1;
                 bool breakFlag = true;
-                // The loop ends only on a short page. A null result or code "0007" waits 3 s and
-                // retries the same page. Any other non-null result with null Data retries at once
-                // with no wait.
+                // The loop ends on a short page. A null result or code "0007" waits 3 s and
+                // retries the same page. Any other non-null result with null Data ends the loop.
                 while (breakFlag)
                 {
 
@@ -275,6 +274,11 @@ namespace RALMETEC.Bill.Plugin.Utils
                             LogHelper.Info("Load Inst failed，will reload after 3s");
                             Thread.Sleep(3000);
                         }
+                        else
+                        {
+                            LogHelper.Info("Load Inst failed, code " + result.Code);
+                            breakFlag = false;
+                        }
                     }
                     else
                     {
@@ -303,6 +307,11 @@ namespace RALMETEC.Bill.Plugin.Utils
                         {
                             LogHelper.Info("Load Inst failed，will reload after 3s");
                             Thread.Sleep(3000);
+                        }
+                        else
+                        {
+                            LogHelper.Info("Load Inst failed, code " + result.Code);
+                            breakFlag = false;
                         }
                     }
                 }
@@ -436,6 +445,11 @@ namespace RALMETEC.Bill.Plugin.Utils
                             LogHelper.Info("Load bank failed，will reload after 3s");
                             Thread.Sleep(3000);
                         }
+                        else
+                        {
+                            LogHelper.Info("Load bank failed, code " + result.Code);
+                            breakFlag = false;
+                        }
                     }
                     else
                     {
@@ -465,6 +479,11 @@ namespace RALMETEC.Bill.Plugin.Utils
                         {
                             LogHelper.Info("Load bank failed，will reload after 3s");
                             Thread.Sleep(3000);
+                        }
+                        else
+                        {
+                            LogHelper.Info("Load bank failed, code " + result.Code);
+                            breakFlag = false;
                         }
                     }
                 }
@@ -532,7 +551,10 @@ namespace RALMETEC.Bill.Plugin.Utils
         {
             try
             {
-                dt.Rows.Clear();
+                lock (dt.Rows.SyncRoot)
+                {
+                    dt.Rows.Clear();
+                }
             }
             catch (Exception ex)
             {
