@@ -400,6 +400,7 @@ namespace RALMETEC.Bill.Plugin.View
                         dr.tbMsg.Text = $"删除预定失败:{reply?.Msg}";
                         dr.ShowDialog();
                     });
+                    return;
                 }
 
 
