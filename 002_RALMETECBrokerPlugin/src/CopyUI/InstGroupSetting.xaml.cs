@@ -71,6 +71,7 @@ namespace RALMETEC.Broker.Plugin.CopyUI
                 creDitGroupingModelList = new ObservableCollection<InstGroupInfo>();
                 GroupList.DataContext = creDitGroupingModelList;
                 GroupList.SelectedIndex = -1;
+                _instGroupInfoSelect = null;
             }
         }
         /// <summary>
@@ -130,13 +131,17 @@ namespace RALMETEC.Broker.Plugin.CopyUI
             {
                 var selectValue = GroupList.SelectedItem as InstGroupInfo;
                 _instGroupInfoSelect = selectValue;
-                // An institution with no groups returns before the strip is cleared, so the
-                // previous institution's groups stay shown.
+                // The strip is cleared first, so an institution with no groups also empties the
+                // trader grid, then returns.
+                wp_GroupInfo.Children.Clear();
                 if (selectValue == null || selectValue.groupInfos == null || selectValue.groupInfos.Count == 0)
                 {
+                    selectGroup = null;
+                    SetTradeInfo();
+                    selectIndex = GroupList.SelectedIndex;
+                    btn_addGroup.Visibility = Visibility.Visible;
                     return;
                 }
-                wp_GroupInfo.Children.Clear();
 
                 foreach (var group in selectValue.groupInfos)
                 {
@@ -266,6 +271,10 @@ namespace RALMETEC.Broker.Plugin.CopyUI
         /// </summary>
         private void btn_addGroup_Click(object sender, RoutedEventArgs e)
         {
+            if (_instGroupInfoSelect == null)
+            {
+                return;
+            }
             var groupInfo = new GroupInfo();
             // The new group inherits the selected institution's id, so an institution must be
             // selected first.
