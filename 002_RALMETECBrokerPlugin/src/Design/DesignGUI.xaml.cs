@@ -1142,9 +1142,12 @@ namespace RALMETEC.Broker.Plugin.Design
         {
 
             SystemParameter para = new SystemParameter();
-            // Writes the "user,GVN:x TKN:y" form. This form has one comma-separated part and no
-            // '|', so GetSysHotKey(tag) finds neither OffLineTag nor PricingTabTag in it.
-            para.HotKey = string.Format("{0},GVN:{1} TKN:{2}", LocalEnv.UserInfo.UserName, tbGvnKey.Text, tbTknKey.Text);
+            // Writes the same '|' form as SetHotKey, keeping the offline and pricing keys and
+            // adding GVN and TKN entries that GetSysHotKey(tag) can read by tag.
+            para.HotKey = string.Format("{0},{1}:{2}|{3}:{4}|GVN:{5}|TKN:{6}", LocalEnv.UserInfo.UserName,
+                SystemParamHandler.OffLineTag, tbOffLineTransaction.Text.Trim(),
+                SystemParamHandler.PricingTabTag, tbPricingTabTransaction.Text.Trim(),
+                tbGvnKey.Text, tbTknKey.Text);
             CurrentSystemParamter.HotKey = para.HotKey;
             ThreadPool.QueueUserWorkItem(o =>
             {
