@@ -136,6 +136,16 @@ namespace RALMETEC.Tests.Broker
         }
 
         [Fact]
+        public void GroupSortPutsADealWithoutPriceAfterTheOthers()
+        {
+            var unpriced = Deal("e1", 1, "A", 0m, "10:00");
+            unpriced.price = null;
+            var orders = new List<OrderPo> { new OrderPo { id = "o1", execOrders = { Deal("e2", 2, "A", 1m, "10:00"), unpriced } } };
+
+            Assert.Equal(new[] { "e2", "e1" }, BridgeHelper.GetBridgeOrders(orders, EFilterType.全部, null, true).Select(d => d.execId));
+        }
+
+        [Fact]
         public void BatchRunWithoutAReplyIsAFailureNotANullReply()
         {
             Assert.False(BrokerCEDAServer.Instance.RunBatchCrossBridgeOrders().Result.IsSuccess());

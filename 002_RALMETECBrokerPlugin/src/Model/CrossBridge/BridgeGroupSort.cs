@@ -10,63 +10,62 @@ namespace RALMETEC.Broker.Plugin.Model.CrossBridge
     public class BridgeGroupSort : IComparer<BridgeOrderDetail>
     {
         /// <summary>
-        /// Only x is checked for missing keys; a missing key pushes x after y, and a missing value
-        /// on y's side is not guarded, so y.price without a value throws.
+        /// An order missing a key (goods code, price, institution name or deal date) goes after one
+        /// that has it; when both miss it, the next key decides.
         /// </summary>
         public int Compare(BridgeOrderDetail x, BridgeOrderDetail y)
         {
             // 先按品种排序
-            if (string.IsNullOrEmpty(x.goodsCode))
+            if (string.IsNullOrEmpty(x.goodsCode) != string.IsNullOrEmpty(y.goodsCode))
             {
-                return 1;
+                return string.IsNullOrEmpty(x.goodsCode) ? 1 : -1;
             }
 
-            if (x.goodsCode.CompareTo(y.goodsCode) != 0)
+            if (!string.IsNullOrEmpty(x.goodsCode) && x.goodsCode.CompareTo(y.goodsCode) != 0)
             {
                 return x.goodsCode.CompareTo(y.goodsCode);
             }
 
             // 再按收益率排序
-            if (!x.price.HasValue)
+            if (x.price.HasValue != y.price.HasValue)
             {
-                return 1;
+                return x.price.HasValue ? -1 : 1;
             }
 
-            if (x.price.Value.CompareTo(y.price.Value) != 0)
+            if (x.price.HasValue && x.price.Value.CompareTo(y.price.Value) != 0)
             {
                 return x.price.Value.CompareTo(y.price.Value);
             }
 
             // 再按报价方机构名称排序
-            if (string.IsNullOrEmpty(x.OfrInstNamePY))
+            if (string.IsNullOrEmpty(x.OfrInstNamePY) != string.IsNullOrEmpty(y.OfrInstNamePY))
             {
-                return 1;
+                return string.IsNullOrEmpty(x.OfrInstNamePY) ? 1 : -1;
             }
 
-            if (x.OfrInstNamePY.CompareTo(y.OfrInstNamePY) != 0)
+            if (!string.IsNullOrEmpty(x.OfrInstNamePY) && x.OfrInstNamePY.CompareTo(y.OfrInstNamePY) != 0)
             {
                 return x.OfrInstNamePY.CompareTo(y.OfrInstNamePY);
             }
             // 再按应价方机构名称排序
-            if (string.IsNullOrEmpty(x.BidInstNamePY))
+            if (string.IsNullOrEmpty(x.BidInstNamePY) != string.IsNullOrEmpty(y.BidInstNamePY))
             {
-                return 1;
+                return string.IsNullOrEmpty(x.BidInstNamePY) ? 1 : -1;
             }
 
-            if (x.BidInstNamePY.CompareTo(y.BidInstNamePY) != 0)
+            if (!string.IsNullOrEmpty(x.BidInstNamePY) && x.BidInstNamePY.CompareTo(y.BidInstNamePY) != 0)
             {
                 return x.BidInstNamePY.CompareTo(y.BidInstNamePY);
             }
 
             // 在按照成交日排序
-            if (string.IsNullOrEmpty(x.dealdate2) || string.IsNullOrEmpty(y.dealdate2))
+            if (string.IsNullOrEmpty(x.dealdate2) != string.IsNullOrEmpty(y.dealdate2))
             {
-                // Both deal dates are checked; if either is empty x goes after y, so two such
-                // orders each sort after the other.
-                return 1;
+                // Both deal dates are checked; if only one is empty, that order goes after the other.
+                return string.IsNullOrEmpty(x.dealdate2) ? 1 : -1;
             }
 
-            if (x.dealdate2.CompareTo(y.dealdate2) != 0)
+            if (!string.IsNullOrEmpty(x.dealdate2) && x.dealdate2.CompareTo(y.dealdate2) != 0)
             {
                 return x.dealdate2.CompareTo(y.dealdate2);
             }
