@@ -44,9 +44,8 @@ namespace RALMETEC.Broker.Plugin.Model
             {
                 T temp = Collection[i];
                 int j;
-                // Only a Compare result of exactly 1 shifts items, so comparers returning other
-                // positive values leave the order as is.
-                for (j = i; j > 0 && comparer.Compare(Collection[j - 1], temp) == 1; j--)
+                // Any positive Compare result shifts items; equal items are left in place.
+                for (j = i; j > 0 && comparer.Compare(Collection[j - 1], temp) > 0; j--)
                 {
                     Collection[j] = Collection[j - 1];
                 }
