@@ -53,6 +53,7 @@ namespace RALMETEC.Broker.Plugin.UI.OperationRecord
         private ConcurrentDictionary<string, OrderPo> refreshDic = new ConcurrentDictionary<string, OrderPo>();
 
         private CancellationTokenSource cancellationTokenSource = new CancellationTokenSource();
+        private readonly object loadLock = new object();
 
         /// <summary>
         /// 新订单定价表
@@ -212,16 +213,36 @@ namespace RALMETEC.Broker.Plugin.UI.OperationRecord
                 {
                     if (delay > 0) Thread.Sleep(delay);
                     ConvertTextHelper.GetNextDate();
-                    OrderHandler.Instance.UpdateOrder -= Instance_UpdateOrder;
-                    OrderHandler.Instance.UpdateLookOverOrder -= UpdateLookOverOrder;
-                    OrderHandler.Instance.Load();
-                    var list = OrderHandler.Instance.GetAllOrder(false);
-                    InitRecord(list);
-                    // The detail window is cleared and refreshed from the newly loaded orders so
-                    // it matches the main list.
-                    if (copyUI != null) { copyUI.Clear(); copyUI.refresh(); }
-                    OrderHandler.Instance.UpdateOrder += Instance_UpdateOrder;
-                    OrderHandler.Instance.UpdateLookOverOrder += UpdateLookOverOrder;
+                    lock (loadLock)
+                    {
+                        OrderHandler.Instance.UpdateOrder -= Instance_UpdateOrder;
+                        OrderHandler.Instance.UpdateLookOverOrder -= UpdateLookOverOrder;
+                        try
+                        {
+                            OrderHandler.Instance.Load();
+                            var list = OrderHandler.Instance.GetAllOrder(false);
+                            bool filterByDate = false;
+                            string date = null;
+                            Dispatcher.Invoke(new Action(() =>
+                            {
+                                filterByDate = cbDate.IsChecked == true;
+                                date = dpMaturityDate.SelectedDate?.ToShortDateString();
+                            }));
+                            if (filterByDate)
+                            {
+                                list = list.Where(a => DateTimeEx.GetDatetime((long)a.createTime.Value).ToShortDateString() == date).ToList();
+                            }
+                            InitRecord(list);
+                            // The detail window is cleared and refreshed from the newly loaded orders so
+                            // it matches the main list.
+                            if (copyUI != null) { copyUI.Clear(); copyUI.refresh(); }
+                        }
+                        finally
+                        {
+                            OrderHandler.Instance.UpdateOrder += Instance_UpdateOrder;
+                            OrderHandler.Instance.UpdateLookOverOrder += UpdateLookOverOrder;
+                        }
+                    }
                     // Only a clear-type reload (a reconnect, a resume or a daily clear) empties
                     // the order-id search box and resets the bridge window. The first load does
                     // neither.
