@@ -43,8 +43,8 @@ namespace RALMETEC.Broker.Plugin.UI
         public SettlementUI()
         {
             InitializeComponent();
-            // Past days cannot be picked, but setValue can still assign a date earlier in the
-            // current year through SelectedDate.
+            // Past days cannot be picked, and setValue does not assign a saved date that has
+            // already passed.
             dpDate.BlackoutDates.AddDatesInPast();
         }
 
@@ -63,7 +63,7 @@ namespace RALMETEC.Broker.Plugin.UI
                 // Settle may hold several spot choices joined by commas, as built by btnOK_Click,
                 // for example "+1,明天+0".
                 string[] spotKeys = SettlementPo.Settle.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                IsSpotInit = false;
+                IsSpotInit = spotKeys.Length > 1;
                 if (spotKeys.Contains(lbt1.Content?.ToString() ?? ""))
                 {
                     if (spotKeys.Contains(lbtTomorrow0.Content?.ToString() ?? ""))
@@ -88,6 +88,7 @@ namespace RALMETEC.Broker.Plugin.UI
                     lbtTomorrow0.IsSelected = spotKeys.Contains(lbtTomorrow0.Content?.ToString() ?? "");
                 }
                 lbt0.IsSelected = spotKeys.Contains(lbt0.Content?.ToString() ?? "");
+                IsSpotInit = false;
                 lbtAll.IsSelected = lbtTomorrow1.IsSelected = false;
                 // A combined spot choice has no single pair of dates, so any dates carried over
                 // from the saved value are cleared.
@@ -153,7 +154,10 @@ namespace RALMETEC.Broker.Plugin.UI
                     if (strArray2 != null && strArray2.Length > 1 && int.TryParse(strArray2[0], out result) && int.TryParse(strArray2[1], out day))
                     {
                         DateTime date = new DateTime(DateTime.Now.Year, result, day);
-                        dpDate.SelectedDate = date;
+                        if (!dpDate.BlackoutDates.Contains(date))
+                        {
+                            dpDate.SelectedDate = date;
+                        }
                     }
                     if (strArray[1].Equals("0"))
                     {
@@ -423,9 +427,12 @@ namespace RALMETEC.Broker.Plugin.UI
 
         private void Window_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            // The window has no title bar (WindowStyle None), so any mouse press on it drags it.
+            // The window has no title bar (WindowStyle None), so a left-button press on it drags it.
             // DragMove throws if the left button is not the one held down.
-            this.DragMove();
+            if (e.ChangedButton == MouseButton.Left)
+            {
+                this.DragMove();
+            }
         }
 
         private void lbAdd_SelectionChanged(object sender, SelectionChangedEventArgs e)
