@@ -58,6 +58,12 @@ namespace RALMETEC.Tests.Broker
         }
 
         [Fact]
+        public void TypedSettlementTakesASingleDigitMonth()
+        {
+            Assert.Equal("9.11+1", RALMETEC.Broker.Plugin.UI.UnderLineExec.CreditUnderlineExecRule.Instance.AnalysisSettle("9.11+1"));
+        }
+
+        [Fact]
         public void HistorySettlementIsCountedFromTheDatesAgainstToday()
         {
             string nextDate = ConvertTextHelper.NextDate, today, tomorrow = null, later;

@@ -31,7 +31,7 @@ namespace RALMETEC.Broker.Plugin.UI.UnderLineExec
         {
             //当前日期之后的日期
             DefaultSettleArray.Add("+0");
-            // Only these exact tokens are accepted by AnalysisSettle besides the MM.dd+0/1 form;
+            // Only these exact tokens are accepted by AnalysisSettle besides the M.d+0/1 form;
             // the match is exact and case-sensitive, so "明天 +0" with a space is rejected.
             DefaultSettleArray.Add("+1");
             DefaultSettleArray.Add("明天+0");
@@ -273,7 +273,7 @@ namespace RALMETEC.Broker.Plugin.UI.UnderLineExec
                 string[] strArr = str.Split(new string[] { "+" }, StringSplitOptions.RemoveEmptyEntries);
                 // Accepts a month.day prefix with a day offset of 0 or 1, e.g. "9.11+1"; "9.31+0"
                 // fails because the date is invalid.
-                if (strArr != null && strArr.Length > 1 && DateTime.TryParseExact(strArr[0], "MM.dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out _))
+                if (strArr != null && strArr.Length > 1 && DateTime.TryParseExact(strArr[0], "M.d", CultureInfo.InvariantCulture, DateTimeStyles.None, out _))
                 {
                     if (strArr[1].Equals("0") || strArr[1].Equals("1"))
                     {
