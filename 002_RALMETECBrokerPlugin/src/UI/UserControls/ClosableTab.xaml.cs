@@ -17,7 +17,7 @@ namespace RALMETEC.Broker.Plugin.UI.UserControls
         /// <summary>
         /// 存放被隐藏的选项卡item，点击+时从栈中取出并重新显示
         /// </summary>
-        private static readonly Stack<TabItem> CollapsedItems = new Stack<TabItem>();
+        private readonly Stack<TabItem> CollapsedItems = new Stack<TabItem>();
         /// <summary>
         /// Raised after a rename with the tab's index and its new header. It is not raised when the
         /// new name is already in use.
