@@ -22,8 +22,8 @@ namespace RALMETEC.Broker.Plugin.UI.UserControls
 
 
         /// <summary>
-        /// Trims the value and goes back through the Text setter, so values set by a binding also
-        /// update the label and box. Null values are skipped.
+        /// Trims the value and stores it with SetCurrentValue, so a binding stays in place, and
+        /// updates the label and box, so values set by a binding also show. Null values are skipped.
         /// </summary>
         public static void OnTextChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -31,7 +31,21 @@ namespace RALMETEC.Broker.Plugin.UI.UserControls
             {
                 if (e.NewValue is string newValue)
                 {
-                    tb.Text = newValue.Trim();
+                    string value = newValue.Trim();
+                    if (string.IsNullOrWhiteSpace(value))
+                    {
+                        tb.TB_Name.Visibility = Visibility.Collapsed;
+                        tb.TBox_Name.Visibility = Visibility.Visible;
+                    }
+                    else
+                    {
+                        tb.TB_Name.Visibility = Visibility.Visible;
+                        tb.TBox_Name.Visibility = Visibility.Collapsed;
+                        DragDrop.CanDrop = true;
+                    }
+                    tb.SetCurrentValue(TextProperty, value);
+                    tb.TB_Name.Text = tb.Text;
+                    tb.TBox_Name.Text = tb.Text;
                 }
             }
         }
