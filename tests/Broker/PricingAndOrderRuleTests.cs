@@ -79,6 +79,18 @@ namespace RALMETEC.Tests.Broker
         }
 
         [Fact]
+        public void APushWithoutForwardOrSpotListsStillReplacesThePrice()
+        {
+            string code = "P" + Guid.NewGuid().ToString("N");
+            FirstPrice(Price(code, ("q1", 100m)));
+            GoodsPricePo next = Price(code, ("q1", 99.5m));
+            next.bidFwd = next.bidSpot = null;
+            Push(next);
+
+            Assert.Equal(99.5m, handler.GetNewPrice(code).bid.Single().price);
+        }
+
+        [Fact]
         public void ANewPriceOrSettlementMakesAQuoteClickableAgain()
         {
             string code = "P" + Guid.NewGuid().ToString("N");

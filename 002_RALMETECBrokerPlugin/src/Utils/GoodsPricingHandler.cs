@@ -129,6 +129,7 @@ namespace RALMETEC.Broker.Plugin.Utils
         /// </summary>
         private void SetFwdPriceCheckStatus(List<GoodsVolumePo> fwdGoodsVolumePo, GoodsVolumePo oldPrice)
         {
+            if (fwdGoodsVolumePo == null) return;
             foreach (GoodsVolumePo goodsVolume in fwdGoodsVolumePo)
             {
                 goodsVolume.goodCode = oldPrice.goodCode;
