@@ -37,7 +37,30 @@ namespace RALMETEC.Matching.Plugin.ViewModel
         /// <summary>
         /// 当前窗口
         /// </summary>
-        public Window MyWindow { get; set; }
+        public Window MyWindow
+        {
+            get { return myWindow; }
+            set
+            {
+                myWindow = value;
+                if (value != null)
+                {
+                    value.Closed += MyWindow_Closed;
+                }
+            }
+        }
+
+        private Window myWindow;
+
+        /// <summary>
+        /// 窗口关闭时注销事件
+        /// </summary>
+        private void MyWindow_Closed(object sender, EventArgs e)
+        {
+            ((Window)sender).Closed -= MyWindow_Closed;
+            MatchingHandler.Instance.OnGroupEdit -= Instance_OnGroup;
+            MatchingHandler.Instance.OnParameter -= Instance_OnParameter;
+        }
 
         private Visibility visibilityGroup;
 
