@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Ats.Foundation.Message;
 using RALMETEC.Matching.Plugin.Model;
 using RALMETEC.Matching.Plugin.Utils;
+using RALMETEC.Matching.Plugin.ViewModel;
 using Xunit;
 
 namespace RALMETEC.Tests.Matching
@@ -55,6 +57,28 @@ namespace RALMETEC.Tests.Matching
         private static MatchingModel Session(string id, int seq, string status)
         {
             return new MatchingModel { id = id, seq = seq, status = status, sessiondetails = new List<Sessiondetail>() };
+        }
+
+        [Fact]
+        public void RemovingAMemberWhileTheMemberFilterIsOnKeepsTheHiddenMembers()
+        {
+            // The view model drops its group handler only when its window closes, so the test
+            // puts the handler's listeners back itself.
+            var groupEdit = typeof(MatchingHandler).GetField(nameof(MatchingHandler.OnGroupEdit), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            object listeners = groupEdit.GetValue(handler);
+            unhook.Add(() => groupEdit.SetValue(handler, listeners));
+            using var state = new SharedState();
+            RALMETEC.Common.CRM.CRMDataHandler.Instance.DatabaseFile = state.TempFile(".db");
+            RALMETEC.Common.CRM.CRMDataHandler.Instance.Execute("insert into contact (namecn, instname) values (@p0, @p1)", "C1", "Inst");
+            var members = new List<GroupUserModel> { new GroupUserModel { bankagentcode = "A1" }, new GroupUserModel { bankagentcode = "A2" }, new GroupUserModel { bankagentcode = "B1" } };
+            handler.GroupTotalData = new List<GroupTotalModel> { new GroupTotalModel { id = "3", groupname = "群发组1", groupUser = members } };
+            var groups = new GroupManageViewModel();
+
+            groups.SearchText1 = "A";
+            groups.GroupMemberList[0].IsCheck = true;
+            groups.DeleteGroupMemberCommand.Execute(null);
+
+            Assert.Equal(new[] { "A2", "B1" }, groups.SelectGroup.GroupMembers.Select(m => m.MemberNm));
         }
 
         [Fact]

@@ -152,7 +152,12 @@ namespace RALMETEC.Matching.Plugin.ViewModel
         private void OnSaveGroupExecute()
         {
             // Every group is sent on each save, including groups with no members, so the server
-            // receives the complete set.
+            // receives the complete set. With no group loaded or added nothing is sent, as an
+            // empty set would clear the server's groups.
+            if (GroupList == null)
+            {
+                return;
+            }
             List<GroupTotalModel> groupSaveList = new List<GroupTotalModel>();
             foreach (var item in GroupList)
             {
@@ -260,6 +265,7 @@ namespace RALMETEC.Matching.Plugin.ViewModel
                 if (item.IsCheck && !GroupMemberList.Contains(item))
                 {
                     GroupMemberList.Add(item);
+                    TempMemberList.Add(item);
                     GroupDataPoList.Remove(item);
                 }
             }
@@ -269,7 +275,7 @@ namespace RALMETEC.Matching.Plugin.ViewModel
                 {
                     // Stores a copy so later edits to the displayed collection do not change the
                     // group until this step runs again.
-                    SelectGroup.GroupMembers = new List<GroupMemberModel>(GroupMemberList);
+                    SelectGroup.GroupMembers = new List<GroupMemberModel>(TempMemberList);
                     GroupList[i] = SelectGroup;
                     // Assigning SelectGroup again calls OnSelectGroupChangeExecute, which rebuilds
                     // the member list and reruns the CRM search. The counts below are then
@@ -317,6 +323,7 @@ namespace RALMETEC.Matching.Plugin.ViewModel
                         bankqbid = item.bankqbid
                     };
                     GroupMemberList.Remove(item);
+                    TempMemberList.Remove(item);
                     GroupDataPoList.Add(add);
                 }
             }
@@ -324,7 +331,7 @@ namespace RALMETEC.Matching.Plugin.ViewModel
             {
                 if (GroupList[i] == SelectGroup)
                 {
-                    SelectGroup.GroupMembers = new List<GroupMemberModel>(GroupMemberList);
+                    SelectGroup.GroupMembers = new List<GroupMemberModel>(TempMemberList);
                     GroupList[i] = SelectGroup;
                     SelectGroup = GroupList[i];
                 }
@@ -417,9 +424,9 @@ namespace RALMETEC.Matching.Plugin.ViewModel
             }
             else
             {
-                // A null TempMemberList here throws, because the collection constructor does not
-                // accept null.
-                GroupMemberList = new ObservableCollection<GroupMemberModel>(TempMemberList);
+                // The collection constructor does not accept null, so a null TempMemberList is
+                // treated as an empty list.
+                GroupMemberList = new ObservableCollection<GroupMemberModel>(TempMemberList ?? new List<GroupMemberModel>());
             }
         }
         /// <summary>
