@@ -294,8 +294,8 @@ namespace RALMETEC.Matching.Plugin.ViewModel
             input.id = sessionmodel.Id;
             input.sessionid = sessionmodel.Sessionid;
             // "--" is the placeholder key when no offer or bid is chosen; a volume of exactly "0"
-            // is rejected, but other non-numeric text reaches Convert.ToDecimal and throws.
-            if (sessionmodel.OfrKey == "--" || sessionmodel.BidKey == "--" || sessionmodel.VolVal == "0")
+            // or one that is not a number is rejected with the hint.
+            if (sessionmodel.OfrKey == "--" || sessionmodel.BidKey == "--" || sessionmodel.VolVal == "0" || !decimal.TryParse(sessionmodel.VolVal, out _))
             {
                 sessionmodel.HintVisibility = Visibility.Visible;
                 return;
@@ -583,12 +583,13 @@ namespace RALMETEC.Matching.Plugin.ViewModel
 
                 List<SessionItem> sessionitem = new List<SessionItem>();
                 List<SessionItem> sessionitemdone = new List<SessionItem>();
-                // Unlike the single-session handler, this work is not marshalled to the
-                // dispatcher: the collections are replaced from the pool thread, and an exception
-                // thrown inside it is not caught by the surrounding try, which only covers
-                // queueing.
+                // The lists are built on a pool thread and only the collection replacement is
+                // marshalled to the dispatcher; an exception thrown inside the work item is
+                // caught and logged there, since the surrounding try only covers queueing.
                 ThreadPool.QueueUserWorkItem(t =>
                 {
+                    try
+                    {
                     for (int i = 0; i < sessionlist.Count; i++)
                     {
                         if (sessionlist[i].status == "4" || sessionlist[i].status == "5")
@@ -666,11 +667,19 @@ namespace RALMETEC.Matching.Plugin.ViewModel
                     }
                     // Whole collections are replaced rather than edited, so bindings pick up the
                     // change through the property setters instead of per-item notifications.
+                    System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                    {
                     this.Sessionlist = new ObservableCollection<SessionItem>(sessionitem);
                     this.SessionDonelist = new ObservableCollection<SessionItem>(sessionitemdone);
                     RedVisibility = Sessionlist.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
                     VisibilityPreheating = Sessionlist.Count > 0 ? Visibility.Collapsed : Visibility.Visible;
                     VisibilityDone = SessionDonelist.Count > 0 ? Visibility.Collapsed : Visibility.Visible;
+                    }));
+                    }
+                    catch (Exception ex)
+                    {
+                        RALMETEC.Frame.Utils.LogHelper.Error("get session error," + ex.Message, ex);
+                    }
                 });
             }
             catch (Exception ec)
