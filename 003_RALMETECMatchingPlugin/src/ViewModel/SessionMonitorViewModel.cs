@@ -387,9 +387,11 @@ namespace RALMETEC.Matching.Plugin.ViewModel
                     return;
                 }
                 // The try/catch around this only covers queuing the work item. Exceptions thrown
-                // while building the lists happen on the pool thread, outside it.
+                // while building the lists happen on the pool thread and are caught inside it.
                 ThreadPool.QueueUserWorkItem((m) =>
                 {
+                    try
+                    {
                     // sl holds running sessions, sl1 preheating ones and sl2 lost ones. They are
                     // built as plain lists first, and each bound collection is replaced in one
                     // assignment.
@@ -449,12 +451,20 @@ namespace RALMETEC.Matching.Plugin.ViewModel
                                 break;
                         }
                     }
-                    Sessionlist = new ObservableCollection<SessionItem>(sl);
-                    SessionPreheatinglist = new ObservableCollection<SessionItem>(sl1);
-                    SessionLostlist = new ObservableCollection<SessionItem>(sl2);
-                    VisibilitySession = Sessionlist.Count <= 0 ? Visibility.Visible : Visibility.Collapsed;
-                    VisibilityPreheating = SessionPreheatinglist.Count <= 0 ? Visibility.Visible : Visibility.Collapsed;
-                    VisibilityLost = SessionLostlist.Count <= 0 ? Visibility.Visible : Visibility.Collapsed;
+                    Application.Current.Dispatcher.Invoke((Action)(() =>
+                    {
+                        Sessionlist = new ObservableCollection<SessionItem>(sl);
+                        SessionPreheatinglist = new ObservableCollection<SessionItem>(sl1);
+                        SessionLostlist = new ObservableCollection<SessionItem>(sl2);
+                        VisibilitySession = Sessionlist.Count <= 0 ? Visibility.Visible : Visibility.Collapsed;
+                        VisibilityPreheating = SessionPreheatinglist.Count <= 0 ? Visibility.Visible : Visibility.Collapsed;
+                        VisibilityLost = SessionLostlist.Count <= 0 ? Visibility.Visible : Visibility.Collapsed;
+                    }));
+                    }
+                    catch (Exception err)
+                    {
+                        LogHelper.Error("get session error," + err.Message, err);
+                    }
                 });
             }
             catch (Exception err)
