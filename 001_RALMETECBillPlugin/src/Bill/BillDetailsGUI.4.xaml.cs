@@ -851,7 +851,7 @@ namespace RALMETEC.Bill.Plugin.Bill
             // with "99999" in the box and the caret at the end, typing "9" gives 999999, which is
             // accepted. Typing another "9" would give 9999999, which is above maxNum and is
             // rejected.
-            int cursorPos = tbDrawerQty.SelectionStart;
+            int cursorPos = Math.Min(tbDrawerQty.SelectionStart, preStr.Length);
             // Parsing into a decimal means a long run of digits does not overflow before it is
             // compared with the limits.
             if (decimal.TryParse(preStr.Insert(cursorPos, e.Text), out num))

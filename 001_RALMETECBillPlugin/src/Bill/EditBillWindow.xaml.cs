@@ -427,7 +427,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                 decimal inputNum = 0;
 
                 String strNextinput = tbNumber.Text.Trim();
-                int iCurSel = tbNumber.SelectionStart;
+                int iCurSel = Math.Min(tbNumber.SelectionStart, strNextinput.Length);
                 strNextinput = strNextinput.Insert(iCurSel, e.Text);
 
                 if (strNextinput.Substring(0, 1).Equals("0"))

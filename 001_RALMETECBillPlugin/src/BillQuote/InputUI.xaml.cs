@@ -1870,7 +1870,7 @@ namespace RALMETEC.Bill.Plugin.BillQuote
             decimal result;
             string textValue = tbNumber.Text.Trim();
             //光标位置
-            int index = tbNumber.SelectionStart;
+            int index = Math.Min(tbNumber.SelectionStart, textValue.Length);
             string fullText = textValue.Insert(index, e.Text);
             string startText = fullText.Substring(0, 1);
 

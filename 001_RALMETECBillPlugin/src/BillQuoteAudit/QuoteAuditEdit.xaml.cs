@@ -1462,7 +1462,7 @@ namespace RALMETEC.Bill.Plugin.BillQuoteAudit
             _Max = new decimal();
 
             string qty = this.tbNumber.Text.Trim();
-            int cursor = this.tbNumber.SelectionStart;
+            int cursor = Math.Min(this.tbNumber.SelectionStart, qty.Length);
             // The new character is inserted at the caret and the whole result is checked, so any
             // selected text is not replaced in the check. With "99" and the caret at the end,
             // typing "1" gives "991", which is refused.

@@ -502,7 +502,7 @@ namespace RALMETEC.Bill.Plugin.View
             decimal d = 0;
             string num = this.tbNumber.Text.Trim();
             //需要判断的值
-            int selectionStart = this.tbNumber.SelectionStart;//光标所在位置       
+            int selectionStart = Math.Min(this.tbNumber.SelectionStart, num.Length);//光标所在位置       
             // The candidate text is rebuilt with the new input at the caret, so the range check
             // applies to what the box would contain, e.g. typing "5" after "1" tests "15".
             num = num.Insert(selectionStart, e.Text);//插入字符
