@@ -17,7 +17,29 @@ namespace RALMETEC.Matching.Plugin.ViewModel
     /// </summary>
     public class GroupManageViewModel : BaseViewModel
     {
-        public Window MyWindow { get; set; }
+        public Window MyWindow
+        {
+            get { return myWindow; }
+            set
+            {
+                myWindow = value;
+                if (value != null)
+                {
+                    value.Closed += MyWindow_Closed;
+                }
+            }
+        }
+
+        private Window myWindow;
+
+        /// <summary>
+        /// 窗口关闭时注销事件
+        /// </summary>
+        private void MyWindow_Closed(object sender, EventArgs e)
+        {
+            ((Window)sender).Closed -= MyWindow_Closed;
+            MatchingHandler.Instance.OnGroupEdit -= Instance_OnGroup;
+        }
         private string winTitle;
         public string WinTitle
         {
@@ -539,8 +561,7 @@ namespace RALMETEC.Matching.Plugin.ViewModel
             // Loads the cached groups before subscribing, then loads the default candidates. Later
             // OnGroupEdit events replace the whole group list.
             Instance_OnGroup(MatchingHandler.Instance.GroupTotalData);
-            // The handler is never removed, so the event keeps this view model alive after its
-            // window closes.
+            // The handler is removed when the window closes.
             MatchingHandler.Instance.OnGroupEdit += Instance_OnGroup;
             SearchCRMToData();
         }
