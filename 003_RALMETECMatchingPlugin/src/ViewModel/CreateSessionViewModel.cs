@@ -339,7 +339,7 @@ namespace RALMETEC.Matching.Plugin.ViewModel
             string groups = "";
             // Ids of checked groups joined with commas, e.g. groups 3 and 7 give "3,7"; the
             // trailing comma is trimmed below.
-            foreach (var item in GroupList)
+            foreach (var item in GroupList ?? new ObservableCollection<GroupModel>())
             {
                 if (item.IsCheck)
                 {
