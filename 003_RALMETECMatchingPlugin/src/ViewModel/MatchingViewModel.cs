@@ -419,6 +419,8 @@ namespace RALMETEC.Matching.Plugin.ViewModel
                 SynchronizationContext.SetSynchronizationContext(
                                                                 new DispatcherSynchronizationContext(
                                                                     System.Windows.Application.Current.Dispatcher));
+                try
+                {
                 // Send blocks the pool thread until the UI work finishes, so the handler's caller
                 // is not held up, but events arriving close together are applied one at a time in
                 // arrival order.
@@ -521,6 +523,11 @@ namespace RALMETEC.Matching.Plugin.ViewModel
                         }
                     }
                 }, null);
+                }
+                catch (Exception ex)
+                {
+                    RALMETEC.Frame.Utils.LogHelper.Error("get session error," + ex.Message, ex);
+                }
             });
         }
 
@@ -575,9 +582,12 @@ namespace RALMETEC.Matching.Plugin.ViewModel
                 if (sessionlist == null || sessionlist.Count == 0)
                 {
                     LogHelper.Info("session is not null");
+                    System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                    {
                     this.Sessionlist = new ObservableCollection<SessionItem>();
                     this.RedVisibility = Visibility.Collapsed;
                     this.SessionDonelist = new ObservableCollection<SessionItem>();
+                    }));
                     return;
                 }
 

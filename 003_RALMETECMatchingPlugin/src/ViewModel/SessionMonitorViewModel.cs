@@ -241,6 +241,8 @@ namespace RALMETEC.Matching.Plugin.ViewModel
             {
                 // The context is set on the pool thread only, for the duration of this callback.
                 SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext(Application.Current.Dispatcher));
+                try
+                {
                 SynchronizationContext.Current.Send((pl) =>
                 {
                     List<SessionModel> l = new List<SessionModel>();
@@ -365,6 +367,11 @@ namespace RALMETEC.Matching.Plugin.ViewModel
                         }
                     }
                 }, null);
+                }
+                catch (Exception err)
+                {
+                    LogHelper.Error("get session error," + err.Message, err);
+                }
             });
         }
 
