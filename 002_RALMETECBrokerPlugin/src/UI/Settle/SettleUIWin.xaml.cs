@@ -145,7 +145,10 @@ namespace RALMETEC.Broker.Plugin.UI.Settle
 
         private void SettleUIWin_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            this.DragMove();
+            if (e.ChangedButton == MouseButton.Left)
+            {
+                this.DragMove();
+            }
         }
 
         private void Window_PreviewKeyDown(object sender, KeyEventArgs e)
