@@ -37,7 +37,30 @@ namespace RALMETEC.Matching.Plugin.ViewModel
         /// <summary>
         /// 当前窗口
         /// </summary>
-        public Window MyWindow { get; set; }
+        public Window MyWindow
+        {
+            get { return myWindow; }
+            set
+            {
+                myWindow = value;
+                if (value != null)
+                {
+                    value.Closed += MyWindow_Closed;
+                }
+            }
+        }
+
+        private Window myWindow;
+
+        /// <summary>
+        /// 窗口关闭时注销事件
+        /// </summary>
+        private void MyWindow_Closed(object sender, EventArgs e)
+        {
+            ((Window)sender).Closed -= MyWindow_Closed;
+            MatchingHandler.Instance.OnGroupEdit -= Instance_OnGroup;
+            MatchingHandler.Instance.OnParameter -= Instance_OnParameter;
+        }
 
         private Visibility visibilityGroup;
 
@@ -316,7 +339,7 @@ namespace RALMETEC.Matching.Plugin.ViewModel
             string groups = "";
             // Ids of checked groups joined with commas, e.g. groups 3 and 7 give "3,7"; the
             // trailing comma is trimmed below.
-            foreach (var item in GroupList)
+            foreach (var item in GroupList ?? new ObservableCollection<GroupModel>())
             {
                 if (item.IsCheck)
                 {

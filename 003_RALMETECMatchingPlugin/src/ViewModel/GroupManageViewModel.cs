@@ -17,7 +17,29 @@ namespace RALMETEC.Matching.Plugin.ViewModel
     /// </summary>
     public class GroupManageViewModel : BaseViewModel
     {
-        public Window MyWindow { get; set; }
+        public Window MyWindow
+        {
+            get { return myWindow; }
+            set
+            {
+                myWindow = value;
+                if (value != null)
+                {
+                    value.Closed += MyWindow_Closed;
+                }
+            }
+        }
+
+        private Window myWindow;
+
+        /// <summary>
+        /// 窗口关闭时注销事件
+        /// </summary>
+        private void MyWindow_Closed(object sender, EventArgs e)
+        {
+            ((Window)sender).Closed -= MyWindow_Closed;
+            MatchingHandler.Instance.OnGroupEdit -= Instance_OnGroup;
+        }
         private string winTitle;
         public string WinTitle
         {
@@ -152,7 +174,12 @@ namespace RALMETEC.Matching.Plugin.ViewModel
         private void OnSaveGroupExecute()
         {
             // Every group is sent on each save, including groups with no members, so the server
-            // receives the complete set.
+            // receives the complete set. With no group loaded or added nothing is sent, as an
+            // empty set would clear the server's groups.
+            if (GroupList == null)
+            {
+                return;
+            }
             List<GroupTotalModel> groupSaveList = new List<GroupTotalModel>();
             foreach (var item in GroupList)
             {
@@ -260,6 +287,7 @@ namespace RALMETEC.Matching.Plugin.ViewModel
                 if (item.IsCheck && !GroupMemberList.Contains(item))
                 {
                     GroupMemberList.Add(item);
+                    TempMemberList.Add(item);
                     GroupDataPoList.Remove(item);
                 }
             }
@@ -269,7 +297,7 @@ namespace RALMETEC.Matching.Plugin.ViewModel
                 {
                     // Stores a copy so later edits to the displayed collection do not change the
                     // group until this step runs again.
-                    SelectGroup.GroupMembers = new List<GroupMemberModel>(GroupMemberList);
+                    SelectGroup.GroupMembers = new List<GroupMemberModel>(TempMemberList);
                     GroupList[i] = SelectGroup;
                     // Assigning SelectGroup again calls OnSelectGroupChangeExecute, which rebuilds
                     // the member list and reruns the CRM search. The counts below are then
@@ -317,6 +345,7 @@ namespace RALMETEC.Matching.Plugin.ViewModel
                         bankqbid = item.bankqbid
                     };
                     GroupMemberList.Remove(item);
+                    TempMemberList.Remove(item);
                     GroupDataPoList.Add(add);
                 }
             }
@@ -324,7 +353,7 @@ namespace RALMETEC.Matching.Plugin.ViewModel
             {
                 if (GroupList[i] == SelectGroup)
                 {
-                    SelectGroup.GroupMembers = new List<GroupMemberModel>(GroupMemberList);
+                    SelectGroup.GroupMembers = new List<GroupMemberModel>(TempMemberList);
                     GroupList[i] = SelectGroup;
                     SelectGroup = GroupList[i];
                 }
@@ -417,9 +446,9 @@ namespace RALMETEC.Matching.Plugin.ViewModel
             }
             else
             {
-                // A null TempMemberList here throws, because the collection constructor does not
-                // accept null.
-                GroupMemberList = new ObservableCollection<GroupMemberModel>(TempMemberList);
+                // The collection constructor does not accept null, so a null TempMemberList is
+                // treated as an empty list.
+                GroupMemberList = new ObservableCollection<GroupMemberModel>(TempMemberList ?? new List<GroupMemberModel>());
             }
         }
         /// <summary>
@@ -532,8 +561,7 @@ namespace RALMETEC.Matching.Plugin.ViewModel
             // Loads the cached groups before subscribing, then loads the default candidates. Later
             // OnGroupEdit events replace the whole group list.
             Instance_OnGroup(MatchingHandler.Instance.GroupTotalData);
-            // The handler is never removed, so the event keeps this view model alive after its
-            // window closes.
+            // The handler is removed when the window closes.
             MatchingHandler.Instance.OnGroupEdit += Instance_OnGroup;
             SearchCRMToData();
         }
