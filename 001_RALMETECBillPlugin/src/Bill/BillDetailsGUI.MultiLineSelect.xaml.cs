@@ -26,7 +26,7 @@ namespace RALMETEC.Bill.Plugin.Bill
         {
             // Divisor that turns the summed QtyNum into the "亿" figure. For example, selected
             // quantities totalling 25000 display as "2.5亿".
-            decimal y = 10000;
+            decimal wanPerYi = 10000;
             Xceed.Wpf.DataGrid.DataRow dr = sender as Xceed.Wpf.DataGrid.DataRow;
             object t = dr.DataContext;
 
@@ -108,8 +108,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                             // and null quantities are skipped. When none are flagged, Sum returns
                             // 0 and the label shows "0亿".
                             decimal? b = defaultlist.OfferDetails.Where(x => x.IsToExport).Select(x => x.QtyNum).Sum();
-                            decimal q = (decimal)y;
-                            b = b / q;
+                            b = b / wanPerYi;
                             defaultlist.SelectedAmount = b.ToString() + "亿";
                         }
                     }
@@ -131,8 +130,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                         {
                             RalmetecBrokerBillOffer ids = DefaultOfferList.Where(o => o.Id.Equals(po.Offerid)).ToList<RalmetecBrokerBillOffer>()[0];
                             decimal? b = ids.OfferDetails.Where(x => x.IsToExport).Select(x => x.QtyNum).Sum();
-                            decimal q = (decimal)y;
-                            b = b / q;
+                            b = b / wanPerYi;
                             ids.SelectedAmount = b.ToString() + "亿";
                         }
                     }

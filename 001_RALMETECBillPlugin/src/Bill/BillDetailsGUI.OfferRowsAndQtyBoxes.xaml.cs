@@ -93,10 +93,10 @@ namespace RALMETEC.Bill.Plugin.Bill
                                 // The list is searched by Id so that the reused object is the same
                                 // one the grid already holds, not only the copy kept in the
                                 // lookup.
-                                List<RalmetecBrokerBillOffer> lstfer = DefaultOfferList.Where(o => o.Id.Equals(dr["Id"].ToString())).ToList<RalmetecBrokerBillOffer>();
-                                if (lstfer != null && lstfer.Count > 0)
+                                List<RalmetecBrokerBillOffer> shownOffers = DefaultOfferList.Where(o => o.Id.Equals(dr["Id"].ToString())).ToList<RalmetecBrokerBillOffer>();
+                                if (shownOffers != null && shownOffers.Count > 0)
                                 {
-                                    offermodel = lstfer.First();
+                                    offermodel = shownOffers.First();
                                 }
                                 else
                                 {
@@ -112,10 +112,10 @@ namespace RALMETEC.Bill.Plugin.Bill
                         {
                             if (TransOfferDic.ContainsKey(dr["Id"].ToString()))
                             {
-                                List<RalmetecBrokerBillOffer> lstfer = TransOfferList.Where(o => o.Id.Equals(dr["Id"].ToString())).ToList<RalmetecBrokerBillOffer>();
-                                if (lstfer != null && lstfer.Count > 0)
+                                List<RalmetecBrokerBillOffer> shownOffers = TransOfferList.Where(o => o.Id.Equals(dr["Id"].ToString())).ToList<RalmetecBrokerBillOffer>();
+                                if (shownOffers != null && shownOffers.Count > 0)
                                 {
-                                    offermodel = lstfer.First();
+                                    offermodel = shownOffers.First();
                                 }
                                 else
                                 {
@@ -131,10 +131,10 @@ namespace RALMETEC.Bill.Plugin.Bill
                         {
                             if (DeleteOfferDic.ContainsKey(dr["Id"].ToString()))
                             {
-                                List<RalmetecBrokerBillOffer> lstfer = DeleteOfferList.Where(o => o.Id.Equals(dr["Id"].ToString())).ToList<RalmetecBrokerBillOffer>();
-                                if (lstfer != null && lstfer.Count > 0)
+                                List<RalmetecBrokerBillOffer> shownOffers = DeleteOfferList.Where(o => o.Id.Equals(dr["Id"].ToString())).ToList<RalmetecBrokerBillOffer>();
+                                if (shownOffers != null && shownOffers.Count > 0)
                                 {
-                                    offermodel = lstfer.First();
+                                    offermodel = shownOffers.First();
                                 }
                                 else
                                 {

@@ -342,11 +342,11 @@ namespace RALMETEC.Bill.Plugin.Bill
                             #region bill
 
                             Dictionary<string, List<RalmetecBrokerBillOfferdetail>> DbilldetailDict = new Dictionary<string, List<RalmetecBrokerBillOfferdetail>>();
-                            Dictionary<string, List<RalmetecBrokerBillOffer>> DbeillDict = new Dictionary<string, List<RalmetecBrokerBillOffer>>();
+                            Dictionary<string, List<RalmetecBrokerBillOffer>> DbillDict = new Dictionary<string, List<RalmetecBrokerBillOffer>>();
                             List<RalmetecBrokerBillOfferdetail> billdetailList = new List<RalmetecBrokerBillOfferdetail>();
                             if (offerView)
                             {
-                                List<RalmetecBrokerBillOffer> Browofferlist = new List<RalmetecBrokerBillOffer>();
+                                List<RalmetecBrokerBillOffer> offerRows = new List<RalmetecBrokerBillOffer>();
                                 // Names that contain a backslash skip the detail query, so
                                 // billdetailList stays empty for them.
                                 if (!LocalEnv.UserInfo.FullName.Contains(@"\"))//不是处理ptm订阅推送过来的消息转存在本地的产品别名
@@ -416,18 +416,18 @@ namespace RALMETEC.Bill.Plugin.Bill
                                     }
                                 }
 
-                                Browofferlist = RalmetecDao.GetRalmetecBrokerBillOffer("And " + sqlCondition);
-                                if (Browofferlist != null && Browofferlist.Count > 0)
+                                offerRows = RalmetecDao.GetRalmetecBrokerBillOffer("And " + sqlCondition);
+                                if (offerRows != null && offerRows.Count > 0)
                                 {
-                                    foreach (var item in Browofferlist)
+                                    foreach (var item in offerRows)
                                     {
-                                        if (!DbeillDict.ContainsKey(item.Id))
+                                        if (!DbillDict.ContainsKey(item.Id))
                                         {
-                                            DbeillDict.Add(item.Id, new List<RalmetecBrokerBillOffer>() { item });
+                                            DbillDict.Add(item.Id, new List<RalmetecBrokerBillOffer>() { item });
                                         }
                                         else
                                         {
-                                            DbeillDict[item.Id].Add(item);
+                                            DbillDict[item.Id].Add(item);
                                         }
                                     }
                                 }
@@ -436,7 +436,7 @@ namespace RALMETEC.Bill.Plugin.Bill
 
                             #region Trans
                             Dictionary<string, List<RalmetecBrokerBillOfferdetail>> DbilldetailDict2 = new Dictionary<string, List<RalmetecBrokerBillOfferdetail>>();
-                            Dictionary<string, List<RalmetecBrokerBillOffer>> DbeillDict2 = new Dictionary<string, List<RalmetecBrokerBillOffer>>();
+                            Dictionary<string, List<RalmetecBrokerBillOffer>> DbillDict2 = new Dictionary<string, List<RalmetecBrokerBillOffer>>();
                             if (transView)
                             {
                                 List<RalmetecBrokerBillOfferdetail> billdetailList2 = RalmetecDao.GetRalmetecBrokerBillOfferdetail2("And " + sqlCondition, LocalEnv.UserInfo.FullName);
@@ -454,18 +454,18 @@ namespace RALMETEC.Bill.Plugin.Bill
                                         }
                                     }
                                 }
-                                var Browofffferlist2 = RalmetecDao.GetRalmetecBrokerBillOffer2("And " + sqlCondition, LocalEnv.UserInfo.FullName);
-                                if (Browofffferlist2 != null && Browofffferlist2.Count > 0)
+                                var transOfferRows = RalmetecDao.GetRalmetecBrokerBillOffer2("And " + sqlCondition, LocalEnv.UserInfo.FullName);
+                                if (transOfferRows != null && transOfferRows.Count > 0)
                                 {
-                                    foreach (var item in Browofffferlist2)
+                                    foreach (var item in transOfferRows)
                                     {
-                                        if (!DbeillDict2.ContainsKey(item.Id))
+                                        if (!DbillDict2.ContainsKey(item.Id))
                                         {
-                                            DbeillDict2.Add(item.Id, new List<RalmetecBrokerBillOffer>() { item });
+                                            DbillDict2.Add(item.Id, new List<RalmetecBrokerBillOffer>() { item });
                                         }
                                         else
                                         {
-                                            DbeillDict2[item.Id].Add(item);
+                                            DbillDict2[item.Id].Add(item);
                                         }
                                     }
                                 }
@@ -474,7 +474,7 @@ namespace RALMETEC.Bill.Plugin.Bill
 
                             #region delete
                             Dictionary<string, List<RalmetecBrokerBillOfferdetail>> DbilldetailDict3 = new Dictionary<string, List<RalmetecBrokerBillOfferdetail>>();
-                            Dictionary<string, List<RalmetecBrokerBillOffer>> DbeillDict3 = new Dictionary<string, List<RalmetecBrokerBillOffer>>();
+                            Dictionary<string, List<RalmetecBrokerBillOffer>> DbillDict3 = new Dictionary<string, List<RalmetecBrokerBillOffer>>();
                             if (deleteView)
                             {
                                 List<RalmetecBrokerBillOfferdetail> billdetailList3 = RalmetecDao.GetRalmetecBrokerBillOfferdetail3(sqlCondition);
@@ -492,18 +492,18 @@ namespace RALMETEC.Bill.Plugin.Bill
                                         }
                                     }
                                 }
-                                var Browofffferlist3 = RalmetecDao.GetRalmetecBrokerBillOffer3(sqlCondition);
-                                if (Browofffferlist3 != null && Browofffferlist3.Count > 0)
+                                var deleteOfferRows = RalmetecDao.GetRalmetecBrokerBillOffer3(sqlCondition);
+                                if (deleteOfferRows != null && deleteOfferRows.Count > 0)
                                 {
-                                    foreach (var item in Browofffferlist3)
+                                    foreach (var item in deleteOfferRows)
                                     {
-                                        if (!DbeillDict3.ContainsKey(item.Id))
+                                        if (!DbillDict3.ContainsKey(item.Id))
                                         {
-                                            DbeillDict3.Add(item.Id, new List<RalmetecBrokerBillOffer>() { item });
+                                            DbillDict3.Add(item.Id, new List<RalmetecBrokerBillOffer>() { item });
                                         }
                                         else
                                         {
-                                            DbeillDict3[item.Id].Add(item);
+                                            DbillDict3[item.Id].Add(item);
                                         }
                                     }
                                 }
@@ -511,7 +511,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                             #endregion
 
                             List<RalmetecBrokerBillOffer> listOffer = new List<RalmetecBrokerBillOffer>();
-                            List<RalmetecBrokerBillOffer> Tz = new List<RalmetecBrokerBillOffer>();
+                            List<RalmetecBrokerBillOffer> loadedOffers = new List<RalmetecBrokerBillOffer>();
                             if (transView)
                             {
                                 #region 交易传统
@@ -519,14 +519,14 @@ namespace RALMETEC.Bill.Plugin.Bill
                                 // Trade offers are added to TransOfferDic only if missing, so an
                                 // existing cached entry is reused with new details attached. A new
                                 // entry is copied through toOffer with Qty reset to 0.
-                                foreach (var d in DbeillDict2)
+                                foreach (var d in DbillDict2)
                                 {
                                     if (!TransOfferDic.ContainsKey(d.Key))
                                     {
-                                        RalmetecBrokerBillOffer las = new RalmetecBrokerBillOffer();
-                                        las = toOffer(d.Value.FirstOrDefault());
-                                        las.Qty = "0";
-                                        TransOfferDic.Add(d.Key, las);
+                                        RalmetecBrokerBillOffer newOffer = new RalmetecBrokerBillOffer();
+                                        newOffer = toOffer(d.Value.FirstOrDefault());
+                                        newOffer.Qty = "0";
+                                        TransOfferDic.Add(d.Key, newOffer);
                                     }
                                     var offerDetails = d.Value.FirstOrDefault().OfferDetails.Cast<RalmetecBrokerBillOfferdetail>().ToList();
                                     DateTime date;
@@ -571,7 +571,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                     }
                                     TransOfferDic.TryGetValue(d.Key, out RalmetecBrokerBillOffer OfferValueS);
                                     OfferValueS.OfferDetails = tempOfferDetails;
-                                    Tz.Add(OfferValueS);//整理成真实的数据并存数据字典
+                                    loadedOffers.Add(OfferValueS);//整理成真实的数据并存数据字典
                                 }
 
                                 this.Dispatcher.Invoke(() =>
@@ -580,21 +580,21 @@ namespace RALMETEC.Bill.Plugin.Bill
                                     object isExpanded;
                                     object isToExport;
 
-                                    foreach (var item in Tz)
+                                    foreach (var item in loadedOffers)
                                     {
                                         if (!TransOfferDic.ContainsKey(item.Id))
                                             TransOfferDic.Add(item.Id, item);
                                     }
-                                    // Offers already shown in TransOfferList are dropped from Tz,
+                                    // Offers already shown in TransOfferList are dropped from loadedOffers,
                                     // leaving only offers not yet on screen.
                                     if(TransOfferList!= null)
                                     foreach (RalmetecBrokerBillOffer order in TransOfferList)
                                             {
-                                        foreach (RalmetecBrokerBillOffer iguana in Tz.ToList())
+                                        foreach (RalmetecBrokerBillOffer loaded in loadedOffers.ToList())
                                         {
-                                            if (iguana != null && order.Id == iguana.Id)
+                                            if (loaded != null && order.Id == loaded.Id)
                                             {
-                                                Tz.Remove(iguana);
+                                                loadedOffers.Remove(loaded);
                                             }
                                         }
                                     }
@@ -627,7 +627,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                         // Each remaining offer is recorded in OldTransOfferDic so
                                         // toOfferValue can restore its expanded and checked state
                                         // later.
-                                        foreach (var OfferValueS in Tz.ToList())
+                                        foreach (var OfferValueS in loadedOffers.ToList())
                                     {
                                             OldTransOfferDic[OfferValueS.Id] = OfferValueS;
 
@@ -656,17 +656,17 @@ namespace RALMETEC.Bill.Plugin.Bill
                             {
                                 #region 询价
                                 //获取query值，将同一条询价下面的询价详情给放到询价list对应的属性中
-                                foreach (var d2 in DbeillDict)
+                                foreach (var d2 in DbillDict)
                                 {
                                     {
                                         // Unlike the trade and delete pages, the offer page always
                                         // replaces the cached offer. Each reload therefore starts
                                         // from a fresh copy with Qty 0.
                                         DefaultOfferDic.Remove(d2.Key);
-                                        RalmetecBrokerBillOffer las = new RalmetecBrokerBillOffer();
-                                        las = toOffer(d2.Value.FirstOrDefault());
-                                        las.Qty = "0";
-                                        DefaultOfferDic.Add(d2.Key, las);
+                                        RalmetecBrokerBillOffer newOffer = new RalmetecBrokerBillOffer();
+                                        newOffer = toOffer(d2.Value.FirstOrDefault());
+                                        newOffer.Qty = "0";
+                                        DefaultOfferDic.Add(d2.Key, newOffer);
                                     }
                                     var offerDetails2 = d2.Value.FirstOrDefault().OfferDetails.Cast<RalmetecBrokerBillOfferdetail>().ToList();
 
@@ -724,21 +724,21 @@ namespace RALMETEC.Bill.Plugin.Bill
                                     }
                                     DefaultOfferDic.TryGetValue(d2.Key, out RalmetecBrokerBillOffer OfferValueS);
                                     OfferValueS.OfferDetails = tempOfferDetails;
-                                    Tz.Add(OfferValueS);//整理成真实的数据并存数据字典
+                                    loadedOffers.Add(OfferValueS);//整理成真实的数据并存数据字典
                                 }
                                 this.Dispatcher.Invoke(() =>
                                 {
                                     #region 数据显示
-                                        foreach (var OfferValueS in Tz.ToList())
+                                        foreach (var OfferValueS in loadedOffers.ToList())
                                     {
                                             OldDefaultOfferDic[OfferValueS.Id] = OfferValueS;
-                                            int ctt = 0;
+                                            int tickedCount = 0;
                                             foreach (RalmetecBrokerBillOfferdetail odt in OfferValueS.OfferDetails)
                                             {
                                                 if (odt.IsToExport == true)
-                                                    ctt++;
+                                                    tickedCount++;
                                             }
-                                            if (ctt == OfferValueS.OfferDetails.Count)
+                                            if (tickedCount == OfferValueS.OfferDetails.Count)
                                                 OfferValueS.IsAllCheck = true;
                                             else
                                                 OfferValueS.IsAllCheck = false;
@@ -757,14 +757,14 @@ namespace RALMETEC.Bill.Plugin.Bill
 
                                 // The delete page follows the same steps as the trade page, using
                                 // DeleteOfferDic, DeleteOfferList and dgDeleteView.
-                                foreach (var d in DbeillDict3)
+                                foreach (var d in DbillDict3)
                                 {
                                     if (!DeleteOfferDic.ContainsKey(d.Key))
                                     {
-                                        RalmetecBrokerBillOffer las = new RalmetecBrokerBillOffer();
-                                        las = toOffer(d.Value.FirstOrDefault());
-                                        las.Qty = "0";
-                                        DeleteOfferDic.Add(d.Key, las);
+                                        RalmetecBrokerBillOffer newOffer = new RalmetecBrokerBillOffer();
+                                        newOffer = toOffer(d.Value.FirstOrDefault());
+                                        newOffer.Qty = "0";
+                                        DeleteOfferDic.Add(d.Key, newOffer);
                                     }
                                     var offerDetails = d.Value.FirstOrDefault().OfferDetails.Cast<RalmetecBrokerBillOfferdetail>().ToList();
                                     DateTime date;
@@ -802,7 +802,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                     }
                                     DeleteOfferDic.TryGetValue(d.Key, out RalmetecBrokerBillOffer OfferValueS);
                                     OfferValueS.OfferDetails = tempOfferDetails;
-                                    Tz.Add(OfferValueS);//整理成真实的数据并存数据字典
+                                    loadedOffers.Add(OfferValueS);//整理成真实的数据并存数据字典
                                 }
 
 
@@ -811,7 +811,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                     #region 数据显示
                                     object isExpanded;
                                     object isToExport;
-                                    foreach (var item in Tz)
+                                    foreach (var item in loadedOffers)
                                     {
                                         if(!DeleteOfferDic.ContainsKey(item.Id))
                                             DeleteOfferDic.Add(item.Id, item);
@@ -820,11 +820,11 @@ namespace RALMETEC.Bill.Plugin.Bill
                                     if (DeleteOfferList != null)
                                         foreach (RalmetecBrokerBillOffer order in DeleteOfferList)
                                         {
-                                            foreach (RalmetecBrokerBillOffer iguana in Tz.ToList())
+                                            foreach (RalmetecBrokerBillOffer loaded in loadedOffers.ToList())
                                             {
-                                                if (iguana != null && order.Id == iguana.Id)
+                                                if (loaded != null && order.Id == loaded.Id)
                                                 {
-                                                    Tz.Remove(iguana);
+                                                    loadedOffers.Remove(loaded);
                                                 }
                                             }
                                         }
@@ -852,16 +852,16 @@ namespace RALMETEC.Bill.Plugin.Bill
                                             }
                                         }
                                     }
-                                        foreach (var OfferValueS in Tz.ToList())
+                                        foreach (var OfferValueS in loadedOffers.ToList())
                                         {
                                         OldDeleteOfferDic[OfferValueS.Id] = OfferValueS;
-                                        int ctt = 0;
+                                        int tickedCount = 0;
                                         foreach (RalmetecBrokerBillOfferdetail odt in OfferValueS.OfferDetails)
                                         {
                                             if (odt.IsToExport == true)
-                                                ctt++;
+                                                tickedCount++;
                                         }
-                                        if (ctt == OfferValueS.OfferDetails.Count)
+                                        if (tickedCount == OfferValueS.OfferDetails.Count)
                                             OfferValueS.IsAllCheck = true;
                                         else
                                             OfferValueS.IsAllCheck = false;

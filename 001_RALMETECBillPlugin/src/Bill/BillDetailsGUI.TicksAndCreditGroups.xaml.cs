@@ -39,7 +39,7 @@ namespace RALMETEC.Bill.Plugin.Bill
         #region 新增汇票参数
         private void HeaderCellCheckBox_Checked(object sender, RoutedEventArgs e)
         {
-            int ss = 10000;
+            int wanPerYi = 10000;
             Xceed.Wpf.DataGrid.DataRow datarow = this.FindVisualParent<Xceed.Wpf.DataGrid.DataRow>(sender as CheckBox);
             //这一行数据
             CheckBox checkBox = (sender as CheckBox);
@@ -130,10 +130,9 @@ namespace RALMETEC.Bill.Plugin.Bill
                         // The total is recomputed from every ticked detail of the offer, not
                         // adjusted by this one detail, so repeated clicks cannot drift the figure.
                         var _amount = item.OfferDetails.Where(x => x.IsToExport).Select(x => x.QtyNum).Sum();
-                        decimal _sssInt = ss;
                         // QtyNum is divided by 10000 to give units of one hundred million, the
                         // unit the "亿" suffix names; for example 25000 summed becomes 2.5亿.
-                        _amount = _amount / _sssInt;
+                        _amount = _amount / wanPerYi;
                         item.SelectedAmount = _amount.ToString() + "亿";
                     }
                 }
@@ -162,8 +161,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                     {
                         var item = DefaultOfferList.Where(o => o.Id.Equals(po.Offerid)).ToList()[0];
                         var _amount = item.OfferDetails.Where(x => x.IsToExport).Select(x => x.QtyNum).Sum();
-                        decimal _sssInt = ss;
-                        _amount = _amount / _sssInt;
+                        _amount = _amount / wanPerYi;
                         item.SelectedAmount = _amount.ToString() + "亿";
                     }
                 }
@@ -321,7 +319,7 @@ namespace RALMETEC.Bill.Plugin.Bill
         #region 任务组信息设计方法
         private List<RalmetecBrokerBillOfferdetail> GetRalmetecBrokerBillOfferdetails(List<RalmetecBrokerBillOffer> ralmetecBrokerBillOffers, List<OrganizationInfoModel> organizationInfoList)
         {
-            int ss = 10000;
+            int wanPerYi = 10000;
             List<RalmetecBrokerBillOfferdetail> result = new List<RalmetecBrokerBillOfferdetail>();
             if (ralmetecBrokerBillOffers.Count > 0)
             {
@@ -390,7 +388,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                                 // number string between steps; a value that fails to
                                                 // parse is left unchanged and this detail is not
                                                 // added.
-                                                organization.OrganizationMoney = (billQty + item.QtyNum / ss).ToString();
+                                                organization.OrganizationMoney = (billQty + item.QtyNum / wanPerYi).ToString();
                                             }
 
                                         }
@@ -410,7 +408,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                             decimal billQty = 0;
                                             if (decimal.TryParse(organization.OrganizationMoney, out billQty))
                                             {
-                                                organization.OrganizationMoney = (billQty + item.QtyNum / ss).ToString();
+                                                organization.OrganizationMoney = (billQty + item.QtyNum / wanPerYi).ToString();
                                             }
 
                                         }

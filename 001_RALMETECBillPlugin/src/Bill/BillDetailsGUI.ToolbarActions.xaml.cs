@@ -46,24 +46,24 @@ namespace RALMETEC.Bill.Plugin.Bill
             cbMyDeal.Visibility = Visibility.Hidden;
             btnEdit.Visibility = Visibility.Hidden;
             clearControl();
-            // A reload happens only when status is set. tads is true only while the deal tab and
+            // A reload happens only when status is set. myDealsOnly is true only while the deal tab and
             // "my deals" are both checked, which cannot happen when this tab is chosen, so it is
             // normally false here.
             if (status)
             {
                 rbStatus = false;
-                bool tads = false;
+                bool myDealsOnly = false;
                 if (rbTransaction != null && cbMyDeal != null)
                 {
                     if (rbTransaction.IsChecked == true && cbMyDeal.IsChecked == true)
                     {
-                        tads = true;
+                        myDealsOnly = true;
                     }
                 }
                 // Only the quote tab reloads credit groups, because the other tabs hide the
                 // grouping panel.
                 LoadCreditGroupingData();
-                refreshData(tads);
+                refreshData(myDealsOnly);
             }
         }
 
@@ -914,7 +914,7 @@ namespace RALMETEC.Bill.Plugin.Bill
             if (status)
             {
                 rbStatus = false;
-                bool tads = false;
+                bool myDealsOnly = false;
                 // isclearCheck is set only on the deal tab, before refreshData runs, so the reload
                 // clears existing checks.
                 isclearCheck = true;
@@ -922,10 +922,10 @@ namespace RALMETEC.Bill.Plugin.Bill
                 {
                     if (rbTransaction.IsChecked == true && cbMyDeal.IsChecked == true)
                     {
-                        tads = true;
+                        myDealsOnly = true;
                     }
                 }
-                refreshData(tads);
+                refreshData(myDealsOnly);
             }
         }
 
@@ -956,15 +956,15 @@ namespace RALMETEC.Bill.Plugin.Bill
             if (status)
             {
                 rbStatus = false;
-                bool tads = false;
+                bool myDealsOnly = false;
                 if (rbTransaction != null && cbMyDeal != null)
                 {
                     if (rbTransaction.IsChecked == true && cbMyDeal.IsChecked == true)
                     {
-                        tads = true;
+                        myDealsOnly = true;
                     }
                 }
-                refreshData(tads);
+                refreshData(myDealsOnly);
             }
         }
 
