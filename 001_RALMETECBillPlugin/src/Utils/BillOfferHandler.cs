@@ -155,7 +155,7 @@ namespace RALMETEC.Bill.Plugin.Utils
                 BillCEDASvr.Instance.Topic_offerReview
             });
 
-            BillCEDASvr.Instance.OnSystemParameter += Instance_OnSystemParamete;
+            BillCEDASvr.Instance.OnSystemParameter += Instance_OnSystemParameter;
             // Subscribed with image, so the current system parameters arrive straight away and
             // BillHttpUrl and the Excel mappings are set without waiting for a change.
             BillCEDASvr.Instance.SubScribeWithImage(new string[] { BillCEDASvr.Instance.Topic_SystemParas });
@@ -952,7 +952,7 @@ namespace RALMETEC.Bill.Plugin.Utils
                 dataRow["Adjust"] = i.Adjust;
                 // Qty is shown in units of ten thousand: "5000000" gives "500". A value that does
                 // not parse throws, and the whole push or page is aborted in the caller.
-                dataRow["Qty"] = (decimal.Parse(i.Qty) / (decimal)10000).ToString();
+                dataRow["Qty"] = (decimal.Parse(i.Qty) / 10000).ToString();
                 dataRow["Brokerid"] = i.Brokerid;
                 dataRow["Brokername"] = i.Brokername;
                 dataRow["Status"] = i.Status;
@@ -1584,9 +1584,9 @@ namespace RALMETEC.Bill.Plugin.Utils
                     ObservableCollection<RalmetecBrokerBillOfferdetail> delOfferDetailList = new ObservableCollection<RalmetecBrokerBillOfferdetail>();
                     foreach (RalmetecBrokerBillOfferdetail offerDetail in offerDetailList)
                     {
-                        RalmetecBrokerBillOfferdetail piz = new RalmetecBrokerBillOfferdetail();
-                        piz.Billid = offerDetail.Billid;
-                        delOfferDetailList.Add(piz);
+                        RalmetecBrokerBillOfferdetail delDetail = new RalmetecBrokerBillOfferdetail();
+                        delDetail.Billid = offerDetail.Billid;
+                        delOfferDetailList.Add(delDetail);
                         foreach (XmlNode xmlNode in xmll.SelectNodes("RalmetecBrokerBillOffer"))
                         {
                             // A stored offer matches either by the pushed offer's Id or by the
@@ -1696,7 +1696,7 @@ namespace RALMETEC.Bill.Plugin.Utils
         /// are handed to BillSystemParasManage and the upload and download URLs are built. Finally
         /// the column mappings are merged into excelPo.
         /// </summary>
-        private void Instance_OnSystemParamete(BillSystemParameter po)
+        private void Instance_OnSystemParameter(BillSystemParameter po)
         {
             try
             {
@@ -1729,16 +1729,16 @@ namespace RALMETEC.Bill.Plugin.Utils
         /// </summary>
         private void ProcessSystemParameter(BillSystemParameter po, bool v)
         {
-            BillSystemParameter siteOrderParameterP = Copy(po);
+            BillSystemParameter parameterP = Copy(po);
             #region 初始化表头信息字段
-            if (!string.IsNullOrEmpty(siteOrderParameterP.excelImportSetting))
+            if (!string.IsNullOrEmpty(parameterP.excelImportSetting))
             {
                 // Each value is parsed a second time because the array arrives as a JSON string,
                 // not as a nested array.
-                JObject jsessage = (JObject)JsonConvert.DeserializeObject(siteOrderParameterP.excelImportSetting);
-                if (jsessage["Billid"] != null && !string.IsNullOrEmpty(jsessage["Billid"].ToString()))
+                JObject importSetting = (JObject)JsonConvert.DeserializeObject(parameterP.excelImportSetting);
+                if (importSetting["Billid"] != null && !string.IsNullOrEmpty(importSetting["Billid"].ToString()))
                 {
-                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(jsessage["Billid"].ToString());
+                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(importSetting["Billid"].ToString());
                     foreach (JToken item in ShowFieldsJaObjArray)
                     {
                         // Headers are only ever added, never removed, and duplicates are skipped,
@@ -1749,9 +1749,9 @@ namespace RALMETEC.Bill.Plugin.Utils
                         }
                     }
                 }
-                if (jsessage["Issuedate"] != null && !string.IsNullOrEmpty(jsessage["Issuedate"].ToString()))
+                if (importSetting["Issuedate"] != null && !string.IsNullOrEmpty(importSetting["Issuedate"].ToString()))
                 {
-                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(jsessage["Issuedate"].ToString());
+                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(importSetting["Issuedate"].ToString());
                     foreach (JToken item in ShowFieldsJaObjArray)
                     {
                         if (!string.IsNullOrEmpty(item.ToString()) && !excelPo.IssuedateDic.Keys.Contains(item.ToString()))
@@ -1761,9 +1761,9 @@ namespace RALMETEC.Bill.Plugin.Utils
                     }
                 }
 
-                if (jsessage["Maturitydate"] != null && !string.IsNullOrEmpty(jsessage["Maturitydate"].ToString()))
+                if (importSetting["Maturitydate"] != null && !string.IsNullOrEmpty(importSetting["Maturitydate"].ToString()))
                 {
-                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(jsessage["Maturitydate"].ToString());
+                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(importSetting["Maturitydate"].ToString());
                     foreach (JToken item in ShowFieldsJaObjArray)
                     {
                         if (!string.IsNullOrEmpty(item.ToString()) && !excelPo.MaturitydateDic.Keys.Contains(item.ToString()))
@@ -1773,9 +1773,9 @@ namespace RALMETEC.Bill.Plugin.Utils
                     }
                 }
 
-                if (jsessage["Qty"] != null && !string.IsNullOrEmpty(jsessage["Qty"].ToString()))
+                if (importSetting["Qty"] != null && !string.IsNullOrEmpty(importSetting["Qty"].ToString()))
                 {
-                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(jsessage["Qty"].ToString());
+                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(importSetting["Qty"].ToString());
                     foreach (JToken item in ShowFieldsJaObjArray)
                     {
                         if (!string.IsNullOrEmpty(item.ToString()) && !excelPo.QtyDic.Keys.Contains(item.ToString()))
@@ -1785,9 +1785,9 @@ namespace RALMETEC.Bill.Plugin.Utils
                     }
                 }
 
-                if (jsessage["Drawee"] != null && !string.IsNullOrEmpty(jsessage["Drawee"].ToString()))
+                if (importSetting["Drawee"] != null && !string.IsNullOrEmpty(importSetting["Drawee"].ToString()))
                 {
-                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(jsessage["Drawee"].ToString());
+                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(importSetting["Drawee"].ToString());
                     foreach (JToken item in ShowFieldsJaObjArray)
                     {
                         if (!string.IsNullOrEmpty(item.ToString()) && !excelPo.DraweeDic.Keys.Contains(item.ToString()))
@@ -1797,9 +1797,9 @@ namespace RALMETEC.Bill.Plugin.Utils
                     }
                 }
 
-                if (jsessage["Draweeinstid"] != null && !string.IsNullOrEmpty(jsessage["Draweeinstid"].ToString()))
+                if (importSetting["Draweeinstid"] != null && !string.IsNullOrEmpty(importSetting["Draweeinstid"].ToString()))
                 {
-                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(jsessage["Draweeinstid"].ToString());
+                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(importSetting["Draweeinstid"].ToString());
                     foreach (JToken item in ShowFieldsJaObjArray)
                     {
                         if (!string.IsNullOrEmpty(item.ToString()) && !excelPo.DraweeinstidDic.Keys.Contains(item.ToString()))
@@ -1808,9 +1808,9 @@ namespace RALMETEC.Bill.Plugin.Utils
                         }
                     }
                 }
-                if (jsessage["Payee"] != null && !string.IsNullOrEmpty(jsessage["Payee"].ToString()))
+                if (importSetting["Payee"] != null && !string.IsNullOrEmpty(importSetting["Payee"].ToString()))
                 {
-                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(jsessage["Payee"].ToString());
+                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(importSetting["Payee"].ToString());
                     foreach (JToken item in ShowFieldsJaObjArray)
                     {
                         if (!string.IsNullOrEmpty(item.ToString()) && !excelPo.PayeeDic.Keys.Contains(item.ToString()))
@@ -1819,9 +1819,9 @@ namespace RALMETEC.Bill.Plugin.Utils
                         }
                     }
                 }
-                if (jsessage["Payeeinstid"] != null && !string.IsNullOrEmpty(jsessage["Payeeinstid"].ToString()))
+                if (importSetting["Payeeinstid"] != null && !string.IsNullOrEmpty(importSetting["Payeeinstid"].ToString()))
                 {
-                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(jsessage["Payeeinstid"].ToString());
+                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(importSetting["Payeeinstid"].ToString());
                     foreach (JToken item in ShowFieldsJaObjArray)
                     {
                         if (!string.IsNullOrEmpty(item.ToString()) && !excelPo.PayeeinstidDic.Keys.Contains(item.ToString()))
@@ -1830,9 +1830,9 @@ namespace RALMETEC.Bill.Plugin.Utils
                         }
                     }
                 }
-                if (jsessage["Acceptbank"] != null && !string.IsNullOrEmpty(jsessage["Acceptbank"].ToString()))
+                if (importSetting["Acceptbank"] != null && !string.IsNullOrEmpty(importSetting["Acceptbank"].ToString()))
                 {
-                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(jsessage["Acceptbank"].ToString());
+                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(importSetting["Acceptbank"].ToString());
                     foreach (JToken item in ShowFieldsJaObjArray)
                     {
                         if (!string.IsNullOrEmpty(item.ToString()) && !excelPo.AcceptbankDic.Keys.Contains(item.ToString()))
@@ -1842,9 +1842,9 @@ namespace RALMETEC.Bill.Plugin.Utils
                     }
                 }
 
-                if (jsessage["Acceptbanknum"] != null && !string.IsNullOrEmpty(jsessage["Acceptbanknum"].ToString()))
+                if (importSetting["Acceptbanknum"] != null && !string.IsNullOrEmpty(importSetting["Acceptbanknum"].ToString()))
                 {
-                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(jsessage["Acceptbanknum"].ToString());
+                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(importSetting["Acceptbanknum"].ToString());
                     foreach (JToken item in ShowFieldsJaObjArray)
                     {
                         if (!string.IsNullOrEmpty(item.ToString()) && !excelPo.AcceptbanknumDic.Keys.Contains(item.ToString()))
@@ -1854,9 +1854,9 @@ namespace RALMETEC.Bill.Plugin.Utils
                     }
                 }
 
-                if (jsessage["Directbank"] != null && !string.IsNullOrEmpty(jsessage["Directbank"].ToString()))
+                if (importSetting["Directbank"] != null && !string.IsNullOrEmpty(importSetting["Directbank"].ToString()))
                 {
-                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(jsessage["Directbank"].ToString());
+                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(importSetting["Directbank"].ToString());
                     foreach (JToken item in ShowFieldsJaObjArray)
                     {
                         if (!string.IsNullOrEmpty(item.ToString()) && !excelPo.DirectbankDic.Keys.Contains(item.ToString()))
@@ -1866,9 +1866,9 @@ namespace RALMETEC.Bill.Plugin.Utils
                     }
                 }
 
-                if (jsessage["Directbanknum"] != null && !string.IsNullOrEmpty(jsessage["Directbanknum"].ToString()))
+                if (importSetting["Directbanknum"] != null && !string.IsNullOrEmpty(importSetting["Directbanknum"].ToString()))
                 {
-                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(jsessage["Directbanknum"].ToString());
+                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(importSetting["Directbanknum"].ToString());
                     foreach (JToken item in ShowFieldsJaObjArray)
                     {
                         if (!string.IsNullOrEmpty(item.ToString()) && !excelPo.DirectbanknumDic.Keys.Contains(item.ToString()))
@@ -1877,9 +1877,9 @@ namespace RALMETEC.Bill.Plugin.Utils
                         }
                     }
                 }
-                if (jsessage["Adjust"] != null && !string.IsNullOrEmpty(jsessage["Adjust"].ToString()))
+                if (importSetting["Adjust"] != null && !string.IsNullOrEmpty(importSetting["Adjust"].ToString()))
                 {
-                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(jsessage["Adjust"].ToString());
+                    JArray ShowFieldsJaObjArray = (JArray)JsonConvert.DeserializeObject(importSetting["Adjust"].ToString());
                     foreach (JToken item in ShowFieldsJaObjArray)
                     {
                         if (!string.IsNullOrEmpty(item.ToString()) && !excelPo.AdjustDic.Keys.Contains(item.ToString()))
