@@ -59,28 +59,28 @@ namespace RALMETEC.Matching.Plugin
         {
             LoadConfig.LoadBond = true;
             /*Session监控*/
-            SessionMonitorPanel buyTeacherPanel = new SessionMonitorPanel();
+            SessionMonitorPanel sessionMonitorPanel = new SessionMonitorPanel();
 
             var tab1 = new SessionMonitorViewModel();
             OnitemMouseEnter += tab1.Instance_Set;
-            buyTeacherPanel.DataContext = tab1;
+            sessionMonitorPanel.DataContext = tab1;
 
             // The style is looked up from the panel's resources, so the panel must exist before
             // the tab item's style is set.
-            var newstyle = buyTeacherPanel.TryFindResource("WinTabItemStyle");
+            var newstyle = sessionMonitorPanel.TryFindResource("WinTabItemStyle");
             item.Style = newstyle as Style;
-            item.Content = buyTeacherPanel;
+            item.Content = sessionMonitorPanel;
             item.Header = "Session监控";
             Application.Panel.Items.Add(item);
 
             /*匹配*/
-            MatchingPanel buyStudentPanel = new MatchingPanel();
+            MatchingPanel matchingPanel = new MatchingPanel();
 
             var tab = new MatchingViewModel();
             Onitem2MouseEnter += tab.Instance_Set;
             OnSelectTabItemChange += tab.Instance_SelectTabItemChange;
-            item2.Content = buyStudentPanel;
-            var newstyle2 = buyStudentPanel.TryFindResource("TabItemNewStyle");
+            item2.Content = matchingPanel;
+            var newstyle2 = matchingPanel.TryFindResource("TabItemNewStyle");
             item2.Style = newstyle2 as Style;
             item2.DataContext = tab;
 

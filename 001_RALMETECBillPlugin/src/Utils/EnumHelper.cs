@@ -61,10 +61,10 @@ namespace RALMETEC.Bill.Plugin.Utils
                 string enum_key = enum_id.ToString();
                 //枚举文本值
                 System.Reflection.FieldInfo fi = en.GetType().GetField(en.ToString());
-                Object[] cuss = fi.GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), true);
-                if (null != cuss && cuss.Length != 0)
+                Object[] attributes = fi.GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), true);
+                if (null != attributes && attributes.Length != 0)
                 {
-                    System.ComponentModel.DescriptionAttribute da = cuss[0] as System.ComponentModel.DescriptionAttribute;
+                    System.ComponentModel.DescriptionAttribute da = attributes[0] as System.ComponentModel.DescriptionAttribute;
                     comboxModel m = new comboxModel();
                     m.KeyValue = enum_key;
                     m.DisplayValue = da.Description;

@@ -60,10 +60,10 @@ namespace RALMETEC.Broker.Plugin.Utils
         public CalSettlementDatePo SearchCalSettlementDate(CalSettlementDateReqPo requestParam)
         {
             string requestParamC = MsgHelper.Serializer(requestParam);
-            var politicalRightActionMsg = RequestMessage<CalSettlementDatePo>(SvrId, topic_CalDate, requestParamC, "JSON");
-            if (politicalRightActionMsg != null && politicalRightActionMsg.Body != null)
+            var calDatePo = RequestMessage<CalSettlementDatePo>(SvrId, topic_CalDate, requestParamC, "JSON");
+            if (calDatePo != null && calDatePo.Body != null)
             {
-                return politicalRightActionMsg.Body;
+                return calDatePo.Body;
             }
             return null;
         }

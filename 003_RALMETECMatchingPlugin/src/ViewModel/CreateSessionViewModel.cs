@@ -523,12 +523,12 @@ namespace RALMETEC.Matching.Plugin.ViewModel
             {
                 List<GroupMemberModel> groupMemberList = new List<GroupMemberModel>();
                 // Every member starts unchecked; the groupUser list is taken to be non-null.
-                foreach (var gua in item.groupUser)
+                foreach (var user in item.groupUser)
                 {
                     GroupMemberModel memberModel = new GroupMemberModel()
                     {
-                        MemberNm = gua.bankagentcode,
-                        MeOrganization = gua.bankcode,
+                        MemberNm = user.bankagentcode,
+                        MeOrganization = user.bankcode,
                         IsCheck = false
                     };
                     groupMemberList.Add(memberModel);
