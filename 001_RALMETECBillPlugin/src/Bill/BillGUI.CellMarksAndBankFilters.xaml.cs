@@ -260,7 +260,6 @@ namespace RALMETEC.Bill.Plugin.Bill
                         od.OfferDetails[selIndex].IsToExport = (bool)cb.IsChecked;
                         sel = od.OfferDetails[selIndex];
 
-                        #region 三期沟槽
 
 
                         // OldDefaultDetailsDic holds exactly the details currently marked for
@@ -336,7 +335,6 @@ namespace RALMETEC.Bill.Plugin.Bill
                         // click.
                         setDraweeSumQtyDic();
 
-                        #endregion 三期沟槽
                     }
 
                     if ((bool)cb.IsChecked)
@@ -438,7 +436,6 @@ namespace RALMETEC.Bill.Plugin.Bill
                         od.OfferDetails[selIndex].IsToExport = (bool)cb.IsChecked;
                         sel = od.OfferDetails[selIndex];
 
-                        #region 三期沟槽
 
 
                         if (sel.IsToExport)
@@ -502,7 +499,6 @@ namespace RALMETEC.Bill.Plugin.Bill
                         // The traded totals are recomputed before the limit check for the same
                         // ordering reason as in the quoted branch.
                         setTransDraweeSumQtyDic();
-                        #endregion 三期沟槽
                     }
 
                     if ((bool)cb.IsChecked)
@@ -588,7 +584,6 @@ namespace RALMETEC.Bill.Plugin.Bill
                         od.OfferDetails[selIndex].IsToExport = (bool)cb.IsChecked;
                         sel = od.OfferDetails[selIndex];
 
-                        #region 三期沟槽
 
 
                         if (sel.IsToExport)
@@ -652,7 +647,6 @@ namespace RALMETEC.Bill.Plugin.Bill
                         // The deleted totals are recomputed before setViewBack reads
                         // DeletedraweeSumQty.
                         setDeleteDraweeSumQtyDic();
-                        #endregion 三期沟槽
                     }
 
                     if ((bool)cb.IsChecked)
