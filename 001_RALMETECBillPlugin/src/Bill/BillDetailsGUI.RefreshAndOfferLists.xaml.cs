@@ -523,8 +523,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                 {
                                     if (!TransOfferDic.ContainsKey(d.Key))
                                     {
-                                        RalmetecBrokerBillOffer newOffer = new RalmetecBrokerBillOffer();
-                                        newOffer = toOffer(d.Value.FirstOrDefault());
+                                        RalmetecBrokerBillOffer newOffer = toOffer(d.Value.FirstOrDefault());
                                         newOffer.Qty = "0";
                                         TransOfferDic.Add(d.Key, newOffer);
                                     }
@@ -663,8 +662,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                         // replaces the cached offer. Each reload therefore starts
                                         // from a fresh copy with Qty 0.
                                         DefaultOfferDic.Remove(d2.Key);
-                                        RalmetecBrokerBillOffer newOffer = new RalmetecBrokerBillOffer();
-                                        newOffer = toOffer(d2.Value.FirstOrDefault());
+                                        RalmetecBrokerBillOffer newOffer = toOffer(d2.Value.FirstOrDefault());
                                         newOffer.Qty = "0";
                                         DefaultOfferDic.Add(d2.Key, newOffer);
                                     }
@@ -761,8 +759,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                 {
                                     if (!DeleteOfferDic.ContainsKey(d.Key))
                                     {
-                                        RalmetecBrokerBillOffer newOffer = new RalmetecBrokerBillOffer();
-                                        newOffer = toOffer(d.Value.FirstOrDefault());
+                                        RalmetecBrokerBillOffer newOffer = toOffer(d.Value.FirstOrDefault());
                                         newOffer.Qty = "0";
                                         DeleteOfferDic.Add(d.Key, newOffer);
                                     }

@@ -205,7 +205,7 @@ namespace RALMETEC.Bill.Plugin.Utils
             {
                 for (int i = 0; i < values.Length; i++)
                 {
-                    cmd.Parameters.AddWithValue("@p" + i, (object)values[i] ?? DBNull.Value);
+                    cmd.Parameters.AddWithValue("@p" + i, values[i] ?? DBNull.Value);
                 }
                 return cmd.ExecuteNonQuery();
             }

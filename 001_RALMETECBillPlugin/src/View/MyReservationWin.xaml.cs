@@ -816,7 +816,7 @@ namespace RALMETEC.Bill.Plugin.View
                     RalmetecBrokerBillOffer item = billofferList.Where(o => o.Id.Equals(offer.Offerid)).ToList()[0];
                     var sum = item.OfferDetails.Where(x => x.IsToExport ).Select(x => x.QtyNum).Sum();
                     // 将sum除以wyi，结果是decimal类型
-                    decimal result = (decimal)sum / WYIAmount;
+                    decimal result = sum / WYIAmount;
                     item.SelectedAmount = result.ToString() + "亿";
                 }
             }
@@ -887,7 +887,7 @@ namespace RALMETEC.Bill.Plugin.View
                         RalmetecBrokerBillOffer oo = billofferList.Where(o => o.Id.Equals(item.Id)).ToList()[0];
                         var sum = oo.OfferDetails.Where(x => x.IsToExport).Select(x => x.QtyNum).Sum();
                         // 将sum除以wyi，结果是decimal类型
-                        decimal result = (decimal)sum / WYIAmount;
+                        decimal result = sum / WYIAmount;
                         oo.SelectedAmount = result.ToString() + "亿";
                     }
                 }
@@ -909,7 +909,7 @@ namespace RALMETEC.Bill.Plugin.View
                         RalmetecBrokerBillOffer oo = billofferList.Where(o => o.Id.Equals(item.Id)).ToList()[0];
                         var sum = oo.OfferDetails.Where(x => x.IsToExport).Select(x => x.QtyNum).Sum();
                         // 将sum除以wyi，结果是decimal类型
-                        decimal result = (decimal)sum / WYIAmount;
+                        decimal result = sum / WYIAmount;
                         oo.SelectedAmount = result.ToString() + "亿";
                     }
                 }
@@ -1090,7 +1090,7 @@ namespace RALMETEC.Bill.Plugin.View
                             RalmetecBrokerBillOffer item = billofferList.Where(o => o.Id.Equals(detail.Offerid)).ToList()[0];
                             var sum = item.OfferDetails.Where(x => x.IsToExport).Select(x => x.QtyNum).Sum();
                             // 将sum除以wyi，结果是decimal类型
-                            decimal result = (decimal)sum / WYIAmount;
+                            decimal result = sum / WYIAmount;
                             item.SelectedAmount = result.ToString() + "亿";
                         }
                     }
@@ -1145,7 +1145,7 @@ namespace RALMETEC.Bill.Plugin.View
                             RalmetecBrokerBillOffer item = billofferList.Where(o => o.Id.Equals(detail.Offerid)).ToList()[0];
                             var sum = item.OfferDetails.Where(x => x.IsToExport).Select(x => x.QtyNum).Sum();
                             // 将sum除以wyi，结果是decimal类型
-                            decimal result = (decimal)sum / WYIAmount;
+                            decimal result = sum / WYIAmount;
                             item.SelectedAmount = result.ToString() + "亿";
                         }
                     }
@@ -1173,7 +1173,7 @@ namespace RALMETEC.Bill.Plugin.View
                             }
                             RalmetecBrokerBillOffer current = billofferList.Where(o => o.Id.Equals(detail.Offerid)).ToList()[0];
                             var sum = current.OfferDetails.Where(x => x.IsToExport).Select(x => x.QtyNum).Sum();
-                            decimal result = (decimal)sum / WYIAmount;
+                            decimal result = sum / WYIAmount;
                             current.SelectedAmount = result.ToString() + "亿";
                         }
                     }

@@ -458,7 +458,7 @@ namespace RALMETEC.Matching.Plugin.ViewModel
                                 break;
                         }
                     }
-                    Application.Current.Dispatcher.Invoke((Action)(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         Sessionlist = new ObservableCollection<SessionItem>(sl);
                         SessionPreheatinglist = new ObservableCollection<SessionItem>(sl1);
@@ -466,7 +466,7 @@ namespace RALMETEC.Matching.Plugin.ViewModel
                         VisibilitySession = Sessionlist.Count <= 0 ? Visibility.Visible : Visibility.Collapsed;
                         VisibilityPreheating = SessionPreheatinglist.Count <= 0 ? Visibility.Visible : Visibility.Collapsed;
                         VisibilityLost = SessionLostlist.Count <= 0 ? Visibility.Visible : Visibility.Collapsed;
-                    }));
+                    });
                     }
                     catch (Exception err)
                     {

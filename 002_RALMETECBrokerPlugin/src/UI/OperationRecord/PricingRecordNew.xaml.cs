@@ -230,7 +230,7 @@ namespace RALMETEC.Broker.Plugin.UI.OperationRecord
                             }));
                             if (filterByDate)
                             {
-                                list = list.Where(a => DateTimeEx.GetDatetime((long)a.createTime.Value).ToShortDateString() == date).ToList();
+                                list = list.Where(a => DateTimeEx.GetDatetime(a.createTime.Value).ToShortDateString() == date).ToList();
                             }
                             InitRecord(list);
                             // The detail window is cleared and refreshed from the newly loaded orders so
@@ -839,7 +839,7 @@ namespace RALMETEC.Broker.Plugin.UI.OperationRecord
             {
                 var date = this.dpMaturityDate.SelectedDate?.ToShortDateString();
                 var list = OrderHandler.Instance.GetAllOrder(false);
-                list = list.Where(a => DateTimeEx.GetDatetime((long)a.createTime.Value).ToShortDateString() == date).ToList();
+                list = list.Where(a => DateTimeEx.GetDatetime(a.createTime.Value).ToShortDateString() == date).ToList();
                 InitRecord(list);
             }
         }
@@ -854,7 +854,7 @@ namespace RALMETEC.Broker.Plugin.UI.OperationRecord
             {
                 var date = this.dpMaturityDate.SelectedDate?.ToShortDateString();
                 var list = OrderHandler.Instance.GetAllOrder(false);
-                list = list.Where(a => DateTimeEx.GetDatetime((long)a.createTime.Value).ToShortDateString() == date).ToList();
+                list = list.Where(a => DateTimeEx.GetDatetime(a.createTime.Value).ToShortDateString() == date).ToList();
                 InitRecord(list);
             }
             if (cbAll.IsChecked == true)
@@ -866,7 +866,6 @@ namespace RALMETEC.Broker.Plugin.UI.OperationRecord
 
         private void btnSendLog_Click(object sender, RoutedEventArgs e)
         {
-            var p = new OrderSyncModel();
             BrokerCEDAServer.Instance.Test();
         }
     }
