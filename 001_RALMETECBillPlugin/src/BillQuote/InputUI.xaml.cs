@@ -1222,7 +1222,8 @@ namespace RALMETEC.Bill.Plugin.BillQuote
                     excelName = System.IO.Path.GetFileName(excelFileName);
                     string lyfilesource = System.IO.Path.GetExtension(excelFileName);
                     DataTable dt = null;
-                    if (lyfilesource.ToLowerInvariant().Equals(".bmp") || lyfilesource.ToLowerInvariant().Equals(".jpeg") || lyfilesource.ToLowerInvariant().Equals(".jpg") || lyfilesource.ToLowerInvariant().Equals(".png"))
+                    string extension = lyfilesource.ToLowerInvariant();
+                    if (extension.Equals(".bmp") || extension.Equals(".jpeg") || extension.Equals(".jpg") || extension.Equals(".png"))
                     {
                         //图片
                         string fileres = ImageToBase64(excelFileName);
@@ -1445,33 +1446,9 @@ namespace RALMETEC.Bill.Plugin.BillQuote
                         }
                         else
                         {
-                            this.Dispatcher.Invoke(() =>
-                            {
-                                btnImport.Visibility = Visibility.Visible;
-                                pbExport.Visibility = Visibility.Collapsed;
-                                btnGiveUp.Visibility = Visibility.Collapsed;
-                                tbInfo.Visibility = Visibility.Collapsed;
-                                SysWarnGUI syswarn = new SysWarnGUI();
-                                Window window = Window.GetWindow(this);//父窗口句柄
-                                if (window != null)
-                                {
-                                    syswarn.Owner = window;
-                                }
-                                syswarn.tbTitle.Text = "提示";
-
-                                // 99 can only come from the .xlsx reader; the .xls path leaves
-                                // lyresult at 0.
-                                if (lyresult == 99)
-                                {
-                                    syswarn.tbMsg.Text = "多个sheet格式不一致";
-                                }
-                                else
-                                {
-                                    syswarn.tbMsg.Text = "未识别到有效数据";
-                                }
-
-                                syswarn.ShowDialog();
-                            });
+                            // 99 can only come from the .xlsx reader; the .xls path leaves
+                            // lyresult at 0.
+                            ImportFailed(lyresult == 99 ? "多个sheet格式不一致" : "未识别到有效数据");
                         }
                     }
                     #endregion
@@ -1479,25 +1456,34 @@ namespace RALMETEC.Bill.Plugin.BillQuote
                 catch (Exception ex)
                 {
                     LogHelper.Error(ex);
-                    this.Dispatcher.Invoke(() =>
-                    {
-                        btnImport.Visibility = Visibility.Visible;
-                        pbExport.Visibility = Visibility.Collapsed;
-                        btnGiveUp.Visibility = Visibility.Collapsed;
-                        tbInfo.Visibility = Visibility.Collapsed;
-                        SysWarnGUI syswarn = new SysWarnGUI();
-                        Window window = Window.GetWindow(this);//父窗口句柄
-                        if (window != null)
-                        {
-                            syswarn.Owner = window;
-                        }
-                        syswarn.tbTitle.Text = "提示";
-                        syswarn.tbMsg.Text = "未识别到有效数据";
-                        syswarn.ShowDialog();
-                    });
+                    ImportFailed("未识别到有效数据");
                 }
             });
 
+        }
+
+        /// <summary>
+        /// Shows the import button again, hides the progress, and tells the user why nothing was
+        /// imported.
+        /// </summary>
+        private void ImportFailed(string msg)
+        {
+            this.Dispatcher.Invoke(() =>
+            {
+                btnImport.Visibility = Visibility.Visible;
+                pbExport.Visibility = Visibility.Collapsed;
+                btnGiveUp.Visibility = Visibility.Collapsed;
+                tbInfo.Visibility = Visibility.Collapsed;
+                SysWarnGUI syswarn = new SysWarnGUI();
+                Window window = Window.GetWindow(this);//父窗口句柄
+                if (window != null)
+                {
+                    syswarn.Owner = window;
+                }
+                syswarn.tbTitle.Text = "提示";
+                syswarn.tbMsg.Text = msg;
+                syswarn.ShowDialog();
+            });
         }
 
         private void MessageBoxGUI_MClosed()
