@@ -31,21 +31,8 @@ namespace RALMETEC.Broker.Plugin.UI.UserControls
             {
                 if (e.NewValue is string newValue)
                 {
-                    string value = newValue.Trim();
-                    if (string.IsNullOrWhiteSpace(value))
-                    {
-                        tb.TB_Name.Visibility = Visibility.Collapsed;
-                        tb.TBox_Name.Visibility = Visibility.Visible;
-                    }
-                    else
-                    {
-                        tb.TB_Name.Visibility = Visibility.Visible;
-                        tb.TBox_Name.Visibility = Visibility.Collapsed;
-                        DragDrop.CanDrop = true;
-                    }
-                    tb.SetCurrentValue(TextProperty, value);
-                    tb.TB_Name.Text = tb.Text;
-                    tb.TBox_Name.Text = tb.Text;
+                    tb.SetCurrentValue(TextProperty, newValue.Trim());
+                    tb.ShowText();
                 }
             }
         }
@@ -59,22 +46,30 @@ namespace RALMETEC.Broker.Plugin.UI.UserControls
 
             set
             {
-                if (string.IsNullOrWhiteSpace(value))
-                {
-                    TB_Name.Visibility = Visibility.Collapsed;
-                    TBox_Name.Visibility = Visibility.Visible;
-                }
-                else
-                {
-                    TB_Name.Visibility = Visibility.Visible;
-                    TBox_Name.Visibility = Visibility.Collapsed;
-                    DragDrop.CanDrop = true;
-                }
-                // The label and box read Text back after SetValue, so both show the stored value.
                 SetValue(TextProperty, value);
-                TB_Name.Text = Text;
-                TBox_Name.Text = Text;
+                ShowText();
             }
+        }
+
+        /// <summary>
+        /// Shows the label for a stored text and the box for an empty one; both read Text back,
+        /// so they show the stored value.
+        /// </summary>
+        private void ShowText()
+        {
+            if (string.IsNullOrWhiteSpace(Text))
+            {
+                TB_Name.Visibility = Visibility.Collapsed;
+                TBox_Name.Visibility = Visibility.Visible;
+            }
+            else
+            {
+                TB_Name.Visibility = Visibility.Visible;
+                TBox_Name.Visibility = Visibility.Collapsed;
+                DragDrop.CanDrop = true;
+            }
+            TB_Name.Text = Text;
+            TBox_Name.Text = Text;
         }
 
         private void TBoxName_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
