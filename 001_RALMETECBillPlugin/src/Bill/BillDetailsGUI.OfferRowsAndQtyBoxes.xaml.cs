@@ -429,10 +429,10 @@ namespace RALMETEC.Bill.Plugin.Bill
                                                     string tmpAc = detailsmodel.Acceptbank.Substring(0, acIndex) + "银行";
                                                     if (tmpAc == obName || obj.ShortNames.Contains(tmpAc) || obj.OrganizationName.Contains(tmpAc))
                                                     {
-                                                        // This add runs once for each chosen organisation
-                                                        // that matches, so the inner loop does not stop at
-                                                        // the first match.
+                                                        // The first matching organisation adds the
+                                                        // detail once, and the loop stops there.
                                                         details.Add(detailsmodel);
+                                                        break;
                                                     }
                                                 }
                                                 else
@@ -440,6 +440,7 @@ namespace RALMETEC.Bill.Plugin.Bill
                                                     if (detailsmodel.Acceptbank.Contains(obj.OrganizationName) || InstBankHandler.Instance.IsContainBank(obj.ShortNames, detailsmodel.Acceptbank))
                                                     {
                                                         details.Add(detailsmodel);
+                                                        break;
                                                     }
                                                 }
                                             }
@@ -474,26 +475,32 @@ namespace RALMETEC.Bill.Plugin.Bill
                             // Only the open-offer tab drops offers whose detail rows were all
                             // removed by the bank filter. The other tabs always keep the offer,
                             // since they skip that filter.
-                            if (offermodel.OfferDetails != null && offermodel.OfferDetails.Count > 0)
+                            // A model reused for a repeated Id is already in the list and
+                            // the lookup, so only a new one is added.
+                            if (offermodel.OfferDetails != null && offermodel.OfferDetails.Count > 0 && !DefaultOfferDic.ContainsKey(offermodel.Id))
                             {
                                 tmpList.Add(offermodel);
                                 DefaultOfferList.Add(offermodel);
-                                // Dictionary.Add throws on a key that is already present, so each
-                                // Id must appear at most once per call.
                                 DefaultOfferDic.Add(offermodel.Id, offermodel);
                             }
                         }
                         else if (rbTransaction.IsChecked.Value)
                         {
-                            tmpList.Add(offermodel);
-                            TransOfferList.Add(offermodel);
-                            TransOfferDic.Add(offermodel.Id, offermodel);
+                            if (!TransOfferDic.ContainsKey(offermodel.Id))
+                            {
+                                tmpList.Add(offermodel);
+                                TransOfferList.Add(offermodel);
+                                TransOfferDic.Add(offermodel.Id, offermodel);
+                            }
                         }
                         else if (rbDelete.IsChecked.Value)
                         {
-                            tmpList.Add(offermodel);
-                            DeleteOfferList.Add(offermodel);
-                            DeleteOfferDic.Add(offermodel.Id, offermodel);
+                            if (!DeleteOfferDic.ContainsKey(offermodel.Id))
+                            {
+                                tmpList.Add(offermodel);
+                                DeleteOfferList.Add(offermodel);
+                                DeleteOfferDic.Add(offermodel.Id, offermodel);
+                            }
                         }
                     }
                 }
