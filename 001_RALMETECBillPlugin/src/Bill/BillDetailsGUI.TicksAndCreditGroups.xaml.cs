@@ -513,10 +513,11 @@ namespace RALMETEC.Bill.Plugin.Bill
                     if (_selectedIndex >= 0 && _selectedIndex <= 3)
                     {
                         // Within the newest four, the last four groups are shown and the slot is
-                        // counted back from slot 3; for example with 10 groups and GroupIndex 9,
-                        // the offset is 1 and slot 2 is selected.
+                        // counted back from the last filled slot; for example with 10 groups and
+                        // GroupIndex 9, the offset is 1 and slot 2 is selected, and with 2 groups
+                        // and GroupIndex 1, slot 0 is selected.
                         creDitGroupingModelList = new ObservableCollection<CreDitGroupingModel>(sourceCreDitGroupingModelList.Skip(groupcount - 4).Take(4));
-                        lbCreditGrouping.SelectedIndex = 3 - _selectedIndex;
+                        lbCreditGrouping.SelectedIndex = Math.Min(groupcount, 4) - 1 - _selectedIndex;
                     }
                     else if (_selectedIndex > 3)
                     {
