@@ -152,12 +152,14 @@ namespace RALMETEC.Bill.Plugin.View
             {
                 this.detailsList = new ObservableCollection<RalmetecBrokerBillOfferdetail>(offerdetails);
             }
-            // Unlike the constructor, a refresh does not reset the price or its unit marker, so
-            // the price from the previous quote stays in the box.
             _excelHelper = new ExcelHelper();
 
             if (brokerBillOffer != null)
             {
+                // The price and its unit marker are reset from the new quote, as in the
+                // constructor.
+                this.tbPrice.Text = brokerBillOffer.Price == "--" ? "" : brokerBillOffer.Price;
+                tbuit.Visibility = string.IsNullOrWhiteSpace(tbPrice.Text) ? Visibility.Collapsed : Visibility.Visible;
                 if (brokerBillOffer.QtyUnit.EndsWith("亿"))
                 {
                     lbUnit.SelectedIndex = 0;
@@ -170,6 +172,8 @@ namespace RALMETEC.Bill.Plugin.View
                 }
             }
             this.tbBroker.Text = LocalEnv.UserInfo.FullName;
+            // The summary and the side that the deal is sent with show the new quote.
+            Window_Loaded(this, null);
         }
 
         private void btnCloseWin_Click(object sender, RoutedEventArgs e)
@@ -1047,10 +1051,14 @@ namespace RALMETEC.Bill.Plugin.View
             if (this.txtside != null && !string.IsNullOrWhiteSpace(brokerBillOffer.Side))
             {
                 // Any side other than "Bid" switches the labels to the receiving-side wording and
-                // the B-side trader and broker captions.
+                // the B-side trader and broker captions; "Bid" sets them back, for a window
+                // reused from another quote.
                 if ("Bid".Equals(brokerBillOffer.Side))
                 {
                     this.txtside.Foreground = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)(System.Windows.Media.ColorConverter.ConvertFromString("#FF9200")));
+                    this.txtname.Text = "出票方：";
+                    this.txtname1.Text = "Trader(A)：";
+                    this.txtname2.Text = "Broker(A)：";
                 }
                 else
                 {
