@@ -1096,7 +1096,7 @@ namespace RALMETEC.Bill.Plugin.BillQuoteAudit
         private void lbAcceptingBank_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             var lbi = (sender as ListBox).SelectedItem as ListBoxItem;
-            if (lbi.IsSelected)
+            if (lbi != null && lbi.IsSelected)
             {
                 if (!"None".Equals(lbi.Tag))
                 {
