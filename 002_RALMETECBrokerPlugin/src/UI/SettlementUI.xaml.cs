@@ -39,6 +39,10 @@ namespace RALMETEC.Broker.Plugin.UI
         private bool IsWeekChange = false;
 
         private bool IsDateChange = false;
+        /// <summary>
+        /// The last date request sent. A reply to any other request is stale and is dropped.
+        /// </summary>
+        private CalSettleDateRequestPo lastSettleRequest;
 
         public SettlementUI()
         {
@@ -144,7 +148,7 @@ namespace RALMETEC.Broker.Plugin.UI
             {
                 // A calendar date is stored as "MM.dd+N", for example "03.05+1", which splits into
                 // "03.05" and "1". The year is not stored, so the current year is assumed. A month
-                // or day outside the calendar throws here.
+                // or day that this year does not have (such as 02.29) leaves no date selected.
                 string[] strArray = SettlementPo.Settle.Split(new string[] { "+" }, StringSplitOptions.RemoveEmptyEntries);
                 if (strArray != null && strArray.Length > 1)
                 {
@@ -153,10 +157,16 @@ namespace RALMETEC.Broker.Plugin.UI
                     int day = 0;
                     if (strArray2 != null && strArray2.Length > 1 && int.TryParse(strArray2[0], out result) && int.TryParse(strArray2[1], out day))
                     {
-                        DateTime date = new DateTime(DateTime.Now.Year, result, day);
-                        if (!dpDate.BlackoutDates.Contains(date))
+                        try
                         {
-                            dpDate.SelectedDate = date;
+                            DateTime date = new DateTime(DateTime.Now.Year, result, day);
+                            if (!dpDate.BlackoutDates.Contains(date))
+                            {
+                                dpDate.SelectedDate = date;
+                            }
+                        }
+                        catch (ArgumentOutOfRangeException)
+                        {
                         }
                     }
                     if (strArray[1].Equals("0"))
@@ -282,6 +292,8 @@ namespace RALMETEC.Broker.Plugin.UI
             // these handlers from re-entering each other.
             if (IsInit || IsDateChange || IsWeekChange || IsSpotInit) return;
             IsSettleChange = true;
+            // A term change outdates any reply still pending; a request sent below is the new one.
+            lastSettleRequest = null;
             // In a multiple-selection list, deselecting raises the event with no added items, so
             // the current selected item is used as a fallback.
             ListBoxItem item = e.AddedItems.Count > 0 ? e.AddedItems[0] as ListBoxItem : null;
@@ -401,14 +413,15 @@ namespace RALMETEC.Broker.Plugin.UI
         private void CalSettleDate(CalSettleDateRequestPo request)
         {
             // The service call blocks, so it runs on the thread pool and only the TextBlock
-            // updates are marshalled back. Answers can arrive out of order, so a slower earlier
-            // request can overwrite a newer one.
+            // updates are marshalled back. Answers can arrive out of order, so only the answer to
+            // the last request sent is shown.
+            lastSettleRequest = request;
             System.Threading.ThreadPool.QueueUserWorkItem((o) =>
             {
                 var result = BrokerCEDAServer.Instance.CalSettleDate(request);
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    if (result != null && result.Data != null)
+                    if (request == lastSettleRequest && result != null && result.Data != null)
                     {
                         // The dates come back as yyyyMMdd, so they are shown as yyyy-MM-dd. For
                         // example "20240305" becomes "2024-03-05". Shorter strings are ignored.

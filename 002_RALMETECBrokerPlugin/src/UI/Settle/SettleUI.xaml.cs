@@ -33,6 +33,10 @@ namespace RALMETEC.Broker.Plugin.UI.Settle
         private bool IsSettleChange;
         private bool IsWeekChange;
         private bool IsDateChange;
+        /// <summary>
+        /// The last date request sent. A reply to any other request is stale and is dropped.
+        /// </summary>
+        private CalSettleDateRequestPo lastSettleRequest;
 
         public SettleUI()
         {
@@ -80,11 +84,12 @@ namespace RALMETEC.Broker.Plugin.UI.Settle
                     int day = 0;
                     if (afterSplitInner != null && afterSplitInner.Length > 1 && int.TryParse(afterSplitInner[0], out month) && int.TryParse(afterSplitInner[1], out day))
                     {
-                        DateTime datetime = new DateTime(DateTime.Now.Year, month, day);
                         try
                         {
-                            // Setting a date before today, which is blacked out, throws, and that
-                            // date is then left unselected.
+                            // A day that this year does not have (such as 02.29), or a date
+                            // before today, which is blacked out, throws, and no date is then
+                            // selected.
+                            DateTime datetime = new DateTime(DateTime.Now.Year, month, day);
                             dpDate.SelectedDate = datetime;
                         }
                         catch (Exception)
@@ -199,9 +204,9 @@ namespace RALMETEC.Broker.Plugin.UI.Settle
                             int day = 0;
                             if (afterSplitInner != null && afterSplitInner.Length > 1 && int.TryParse(afterSplitInner[0], out month) && int.TryParse(afterSplitInner[1], out day))
                             {
-                                DateTime datetime = new DateTime(DateTime.Now.Year, month, day);
                                 try
                                 {
+                                    DateTime datetime = new DateTime(DateTime.Now.Year, month, day);
                                     dpDate.SelectedDate = datetime;
                                 }
                                 catch (Exception)
@@ -328,6 +333,8 @@ namespace RALMETEC.Broker.Plugin.UI.Settle
                 return;
             }
             IsSettleChange = true;
+            // A term change outdates any reply still pending; a request sent below is the new one.
+            lastSettleRequest = null;
 
             // In Multiple mode, a deselection adds no item, so the handler falls back to the first
             // still-selected item.
@@ -459,14 +466,15 @@ namespace RALMETEC.Broker.Plugin.UI.Settle
         private void CalSettleDate(CalSettleDateRequestPo request)
         {
             // The server call runs on a pool thread so the dialog does not block. The text boxes
-            // are written only through the Dispatcher, and each reply is applied whenever it
-            // arrives.
+            // are written only through the Dispatcher, and only the reply to the last request
+            // sent is applied.
+            lastSettleRequest = request;
             ThreadPool.QueueUserWorkItem(o =>
             {
                 CalSettleDateReplyPo result = BrokerCEDAServer.Instance.CalSettleDate(request);
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    if (result != null && result.Data != null)
+                    if (request == lastSettleRequest && result != null && result.Data != null)
                     {
                         // Expects yyyyMMdd. The second Insert counts the first dash, so "12345678"
                         // becomes "1234-56-78". Shorter values leave the text unchanged.
