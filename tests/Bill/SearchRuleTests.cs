@@ -4,6 +4,7 @@ using System.Data;
 using System.Linq;
 using RALMETEC.Bill.Plugin.Model;
 using RALMETEC.Bill.Plugin.Utils;
+using RALMETEC.Frame.Utils;
 using Xunit;
 
 namespace RALMETEC.Tests.Bill
@@ -102,6 +103,26 @@ namespace RALMETEC.Tests.Bill
         public void Drawer(string choose, string text, string expected)
         {
             Assert.Equal(expected, Query(new searchOfferDetailsPo { DraweeChooseStatus = choose, DraweeStr = text }));
+        }
+
+        [Fact]
+        public void BrokerKeepsTheUsersOwnBills()
+        {
+            LocalEnv.UserInfo = new UserInfo { UserId = "u1", FullName = "张三" };
+            var bills = new ObservableCollection<RalmetecBrokerBillOfferdetail>
+            {
+                Bill("d6", "k1", "", "1000000", "2025-03-10", "戊"), Bill("d7", "k1", "", "1000000", "2025-03-10", "戊")
+            };
+            foreach (RalmetecBrokerBillOfferdetail bill in bills)
+            {
+                bill.Id = "S2" + bill.Billid;
+                bill.Offerid = "S2";
+                bill.Brokername = bill.Billid == "d6" ? "张三" : "李四";
+            }
+            BillTestEnv.Push(BillCEDASvr.Instance.Topic_Offer, new RalmetecBrokerBillOffer { Id = "S2", Side = "1", Status = "0", OfferDetails = bills });
+
+            DataTable dt = BillOfferHandler.Instance.QueryOfferDetails(new searchOfferDetailsPo { offerId = "S2", Brokername = "1" });
+            Assert.Equal("d6", Assert.Single(dt.Rows.Cast<DataRow>())["Billid"]);
         }
 
         private static DateTime? Date(string text)

@@ -2756,20 +2756,20 @@ namespace RALMETEC.Bill.Plugin.Utils
                     sql = sql + " and (InstProvince <> '' and AcceptBankProvince <> '' and InstProvince = AcceptBankProvince)";
                 }
             }
-            // When Brokername is set, the filter is the current user's full name as broker or
-            // counterparty broker, whatever text the field holds. The same-city rule for
-            // RelativeArea "1" applies only when Brokername is blank.
+            // When Brokername is set, the filter is the current user's full name as the bill's
+            // broker, whatever text the field holds; a bill has no counterparty broker column.
+            // The same-city rule for RelativeArea "1" applies only when Brokername is blank.
             if (!string.IsNullOrWhiteSpace(searchPo.Brokername))
             {
                 if (string.IsNullOrWhiteSpace(sql))
                 {
-                    sql = "  Brokername='" + LocalEnv.UserInfo.FullName + "' OR Opponentbroker='" + LocalEnv.UserInfo.FullName + "' ";
+                    sql = "  Brokername='" + LocalEnv.UserInfo.FullName + "' ";
 
                 }
                 else
                 {
 
-                    sql = sql + " AND (Brokername='" + LocalEnv.UserInfo.FullName + "' OR Opponentbroker='" + LocalEnv.UserInfo.FullName + "')  ";
+                    sql = sql + " AND (Brokername='" + LocalEnv.UserInfo.FullName + "')  ";
                 }
             }
             else
