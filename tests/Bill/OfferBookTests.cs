@@ -110,6 +110,24 @@ namespace RALMETEC.Tests.Bill
         }
 
         [Fact]
+        public void APushThatEmptiesAReservationGroupStillReachesTheLaterGroups()
+        {
+            string file = state.TempFile(".config");
+            File.WriteAllText(file, "<root><Bid><BidId>1</BidId><RalmetecBrokerBillOffer><Id>P2</Id>"
+                + "<OfferDetails><Billid>B1</Billid></OfferDetails></RalmetecBrokerBillOffer></Bid>"
+                + "<Bid><BidId>2</BidId><RalmetecBrokerBillOffer><Id>P2</Id><OfferDetails><Billid>B1</Billid></OfferDetails>"
+                + "<OfferDetails><Billid>B2</Billid></OfferDetails></RalmetecBrokerBillOffer></Bid></root>");
+            Consts.Xmlpath = file;
+
+            BillTestEnv.Push(svr.Topic_Offer, Offer("P2", "2", Bill("P2", "B1", "3000000", "1"), Bill("P2", "B2", "2000000")));
+
+            var doc = new XmlDocument();
+            doc.Load(file);
+            Assert.Equal(new[] { "2" }, doc.SelectNodes("//BidId").Cast<XmlNode>().Select(n => n.InnerText));
+            Assert.Equal(new[] { "B2" }, doc.SelectNodes("//OfferDetails/Billid").Cast<XmlNode>().Select(n => n.InnerText));
+        }
+
+        [Fact]
         public void SystemParameterPushSetsUrlsHeaderMapAndPermissions()
         {
             var po = new BillSystemParameter

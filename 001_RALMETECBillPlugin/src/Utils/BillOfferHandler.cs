@@ -1574,7 +1574,8 @@ namespace RALMETEC.Bill.Plugin.Utils
                 XmlDocument doc = new XmlDocument();
                 doc.Load(xmlPf);
                 XmlElement rootNode = doc.DocumentElement;
-                foreach (XmlNode xmll in rootNode.ChildNodes)
+                // A copy of the group list, so removing an emptied group does not end the loop.
+                foreach (XmlNode xmll in rootNode.ChildNodes.Cast<XmlNode>().ToList())
                 {
                     List<RalmetecBrokerBillOfferdetail> offerDetailList = offer.OfferDetails.Where(x => x.Status != "0").ToList();
                     if (offerDetailList == null || offerDetailList.Count == 0)
