@@ -55,5 +55,14 @@ namespace RALMETEC.Tests.Bill
             Assert.Equal(new[] { "Q2" }, Search(new searchOfferPo { Side = "'Ofr'", Maturitydate = "一月", Maturitydate2 = "Jan" }));
             Assert.Equal(new[] { "Q1" }, Search(new searchOfferPo { StartDate = new DateTime(2025, 4, 1), EndDate = new DateTime(2025, 6, 30) }));
         }
+
+        [Fact]
+        public void AMaturityRangeAcrossTheYearEndHasItsMonths()
+        {
+            Push("Q5", "2", "", "2025-11-10至2026-02-20");
+
+            Assert.Equal("Nov,Dec,Jan,Feb", BillOfferHandler.Instance.dtOffer.Rows.Find("Q5")["Month"]);
+            Assert.Equal(new[] { "Q5" }, Search(new searchOfferPo { StartDate = new DateTime(2025, 11, 1), EndDate = new DateTime(2026, 1, 31) }));
+        }
     }
 }

@@ -692,13 +692,15 @@ namespace RALMETEC.Bill.Plugin.Utils
                         bool product = (strTimes.Length == 2 && DateTime.TryParse(strTimes[0], out dateS) && DateTime.TryParse(strTimes[1], out dateE));
                         if (product)
                         {
-                            int interval = dateE.Month - dateS.Month + 1;
+                            // Counted across years, so "2024-11-10至2025-02-20" gives
+                            // "Nov,Dec,Jan,Feb".
+                            int interval = (dateE.Year - dateS.Year) * 12 + dateE.Month - dateS.Month + 1;
 
                             string intervalMonth = "";
                             for (int j = 0; j < interval; j++)
                             {
                                 string tmp = "";
-                                if (monthDic.TryGetValue((dateS.Month + j).ToString(), out tmp))
+                                if (monthDic.TryGetValue(((dateS.Month + j - 1) % 12 + 1).ToString(), out tmp))
                                 {
                                     intervalMonth += tmp + ",";
                                 }
@@ -1219,11 +1221,11 @@ namespace RALMETEC.Bill.Plugin.Utils
                     string tmpSql = "";
                     DateTime begin = condition.StartDate.Value;
                     DateTime end = condition.EndDate.Value;
-                    int interval = end.Month - begin.Month + 1; //month interval
+                    int interval = (end.Year - begin.Year) * 12 + end.Month - begin.Month + 1; //month interval, across years
                     for (int i = 0; i < interval; i++)
                     {
                         string tmp = "";
-                        if (monthDic.TryGetValue((condition.StartDate.Value.Month + i).ToString(), out tmp))
+                        if (monthDic.TryGetValue(((condition.StartDate.Value.Month + i - 1) % 12 + 1).ToString(), out tmp))
                         {
                             if (i == 0)
                             {
