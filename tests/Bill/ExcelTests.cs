@@ -2,6 +2,9 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using OfficeOpenXml;
@@ -98,6 +101,46 @@ namespace RALMETEC.Tests.Bill
             }
 
             AssertImported(new ExcelHelper().ReadExcelByLinqToExcel(file, null));
+        }
+
+        [Fact]
+        public void AnXlsWithoutABillListReadsAsNoData()
+        {
+            string file = state.TempFile(".xls");
+            var workbook = new HSSFWorkbook();
+            workbook.CreateSheet("空");
+            using (var fs = File.Create(file))
+            {
+                workbook.Write(fs);
+            }
+
+            Assert.Null(new ExcelHelper().ReadExcelByLinqToExcel(file, null));
+            Assert.Null(new ExcelHelper().ReadExcelByLinqToExcel(file));
+        }
+
+        [Fact]
+        public void ExportExcelDownloadsTheGivenUrlInPlaceOfAnOlderFile()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            using (var server = new HttpListener())
+            {
+                server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                server.Start();
+                Task.Run(() =>
+                {
+                    HttpListenerContext context = server.GetContext();
+                    context.Response.OutputStream.Write(new byte[] { 1, 2 }, 0, 2);
+                    context.Response.Close();
+                });
+                string file = state.TempFile(".xlsx");
+                File.WriteAllBytes(file, new byte[] { 9, 9, 9 });
+
+                Assert.True(new ExcelHelper().ExportExcel("http://127.0.0.1:" + port + "/list.xlsx", file, null));
+                Assert.Equal(new byte[] { 1, 2 }, File.ReadAllBytes(file));
+            }
         }
 
         [Fact]

@@ -785,8 +785,8 @@ namespace RALMETEC.Bill.Plugin.Utils
                 LogHelper.Error(ex);
                 return null;
             }
-            // All accepted sheets are merged into one table.
-            return GetAllDataTable(dataTable.Values.ToList());
+            // All accepted sheets are merged into one table; with none accepted there is no data.
+            return dataTable.Count > 0 ? GetAllDataTable(dataTable.Values.ToList()) : null;
         }
 
         /// <summary>
@@ -1378,8 +1378,9 @@ namespace RALMETEC.Bill.Plugin.Utils
             catch (Exception ex)
             {
                 LogHelper.Error(ex);
+                return null;
             }
-            return GetAllDataTable(dataTable.Values.ToList());
+            return dataTable.Count > 0 ? GetAllDataTable(dataTable.Values.ToList()) : null;
         }
 
         /// <summary>
@@ -1393,12 +1394,8 @@ namespace RALMETEC.Bill.Plugin.Utils
         {
             try
             {
-                #region 测试代码
-                url = "http://localhost:8082/LoadFile/3.28.xlsx";
-                #endregion
-                // FileMode.Append adds the downloaded bytes to the end of any existing file rather
-                // than replacing it.
-                FileStream fs = new FileStream(fileName, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
+                // FileMode.Create replaces any existing file with the downloaded bytes.
+                FileStream fs = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
                 Stream ms = ((HttpWebResponse)((HttpWebRequest)WebRequest.Create(url)).GetResponse()).GetResponseStream();
                 //1k的缓冲
                 byte[] buffer = new byte[1024];
