@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using Ats.Foundation.Message;
@@ -45,6 +47,16 @@ namespace RALMETEC.Tests
         {
             MessageBus.RegisterHandler(svrId, topic, handler);
             handlers.Add((svrId, topic));
+        }
+
+        /// <summary>A loopback port that nothing listens on now, for a test's own HTTP server.</summary>
+        public static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         /// <summary>A new path in the temp folder, deleted on dispose.</summary>

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
@@ -34,10 +33,7 @@ namespace RALMETEC.Tests.Bill
 
         public DcsDealTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = SharedState.FreePort();
             server.Prefixes.Add("http://127.0.0.1:" + port + "/dcs/");
             server.Start();
             Task.Run(Serve);

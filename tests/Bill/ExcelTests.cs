@@ -3,7 +3,6 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading.Tasks;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
@@ -121,10 +120,7 @@ namespace RALMETEC.Tests.Bill
         [Fact]
         public void ExportExcelDownloadsTheGivenUrlInPlaceOfAnOlderFile()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = SharedState.FreePort();
             using (var server = new HttpListener())
             {
                 server.Prefixes.Add("http://127.0.0.1:" + port + "/");
